@@ -1,0 +1,1095 @@
+using MeldeVel.IM;
+using MeldeVel.Model;
+using MeldeVel.Work;
+using GalaSoft.MvvmLight;
+using GalaSoft.MvvmLight.Messaging;
+using Microsoft.Win32;
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Configuration;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using System.Windows;
+using DrariBex.Common;
+using DrariBex.Common.Helper;
+using DrariBex.Common.TipWindow;
+using DrariBex.Common.ToastNotification;
+using DrariBex.Contacts;
+using DrariBex.Contacts.ViewModel;
+using DrariBex.Core;
+using DrariBex.Core.Data;
+using DrariBex.Core.Node;
+using DrariBex.Core.Search;
+using DrariBex.Core.GardaVia;
+using DrariBex.Core.FensaVio.Config;
+using DrariBex.Core.FensaVio.Data;
+using DrariBex.Core.FensaVio.Msg;
+using DrariBex.Core.FensaVio.Proxy;
+using DrariBex.Core.XMessage;
+using DrariBex.CustomizationReourses;
+using DrariBex.Header.ViewModel;
+using DrariBex.History;
+using DrariBex.Login.ViewModel;
+using DrariBex.QuickLink.ViewModel;
+using DrariBex.ResourceDictionary;
+using DrariBex.GardaVia;
+using DrariBex.SysMenu;
+using DrariBex.SysMenu.ViewModel;
+using DrariBex.SysMenu.Views;
+
+
+namespace MeldeVel.ViewModel
+{
+    public class MainViewModel : ViewModelBase
+    {
+        public static readonly MainViewModel MainVM = new MainViewModel();
+
+        public MainViewModel()
+        {
+            InitAndRegisterMessage();
+        }
+
+        public enum ControlPageType
+        {
+            MessagePage, ContactPage, AppPage, CefPage
+        }
+
+        #region 属性
+        public XFMessageManager MessageManager = new XFMessageManager();
+        private MainViewType mainViewType;
+        public MainViewType MainViewType
+        {
+            get { return mainViewType; }
+            set
+            {
+                mainViewType = value;
+                this.RaisePropertyChanged("MainViewType");
+                if (mainViewType == MainViewType.MainView)
+                {
+                    XMessageManager.MessageMnger.SendMsg_GARDAVEXChangeView(true);
+                    ScreenShotMnger.IsEnable = true;
+                }
+                else
+                {
+                    XMessageManager.MessageMnger.SendMsg_GARDAVEXChangeView(false);
+                    ScreenShotMnger.IsEnable = false;                    
+                }
+            }
+        }
+
+        private bool isBusy = false;
+        public bool IsBusy
+        {
+            get
+            {
+                return isBusy;
+            }
+            set
+            {
+                isBusy = value;
+                this.RaisePropertyChanged("IsBusy");
+            }
+        }
+
+        private bool canDrag = true;
+        public bool CanDrag
+        {
+            get
+            {
+                return canDrag;
+            }
+            set
+            {
+                canDrag = value;
+                this.RaisePropertyChanged("CanDrag");
+            }
+        }
+
+        private ControlPageType currentControlPage;
+        public ControlPageType CurrentControlPage
+        {
+            get
+            {
+                return currentControlPage;
+            }
+            set
+            {
+                currentControlPage = value;
+            }
+        }
+
+        /// <summary>
+        /// 头文件搜索列表
+        /// </summary>
+        private ObservableCollection<SearchItemModel> _SearchItems = new ObservableCollection<SearchItemModel>();
+        /// <summary>
+        /// 头文件搜索列表
+        /// </summary>
+        public ObservableCollection<SearchItemModel> SearchItems
+        {
+            get
+            {
+                return _SearchItems;
+            }
+
+            set
+            {                
+                _SearchItems = value;
+                this.RaisePropertyChanged("SearchItems");
+            }
+        }
+        #endregion
+
+        #region 方法
+
+        private void InitAndRegisterMessage()
+        {
+            #region 消息注册
+
+            MessageManager.AddMessage<NotificationMessage>(this, XMessageType.HttpLoginOK, On_HttpLoginOK);
+            //改变用户
+            MessageManager.AddMessage<object>(this, XMessageType.ChangedUser, On_ChangedUser);
+            //改变身份
+            MessageManager.AddMessage<object>(this, XMessageType.ChangedIdentity, On_ChangedIdentity);
+
+
+            MessageManager.AddMessage<int>(this, XMessageType.ChangedMainView, ChangedMainView);
+            MessageManager.AddMessage<string>(this, XMessageType.GoToLogin, GoToLogin);
+            MessageManager.AddMessage<object>(this, XMessageType.Close_ReconnectTimer,Close_ReconnectTimer);
+            #endregion
+        }
+
+        /// <summary>
+        /// 改变界面请求
+        /// </summary>
+        /// <param name="iMainType"></param>
+        private void ChangedMainView(int iMainType)
+        {
+            if (iMainType == (int)MainViewType.LoginView)
+            {
+                MainViewType = MainViewType.LoginView;
+            }
+            else if (iMainType == (int)MainViewType.MainView)
+            {
+                MainViewType = MainViewType.MainView;
+            }
+        }
+
+        /// <summary>
+        /// 强制回登陆界面
+        /// </summary>
+        /// <param name="msg"></param>
+        private void GoToLogin(string msg)
+        {
+            MainViewType = MainViewType.LoginView;
+
+            if (string.IsNullOrWhiteSpace(msg))
+            {
+                msg = "强制下线";
+            }
+
+            XMessageManager.MessageMnger.SendMsg_GetOrgChartFailed(msg);
+            NotifyIconViewModel.NotifyVM.Visible = Visibility.Collapsed;
+           
+
+            Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+            {
+                GardaViaUserManager.GardaViaMnger.ClearDataWhenChangeUser();
+                CurrentContactViewModel.CurrentContactVM.Cleanup();
+
+                if (NotifyIconViewModel.NotifyVM.MsgItems != null)
+                {
+                    NotifyIconViewModel.NotifyVM.MsgItems.Clear();
+                }
+            }));
+        }
+
+        /// <summary>
+        /// 关闭重连尝试计时器
+        /// </summary>
+        /// <param name="obj"></param>
+        private void Close_ReconnectTimer(object obj)
+        {
+            if (IMSelector.Instance.isIM == IMPassway.Gardavia)
+            {
+                GardaViaXMPPClient.Client.ClearLoginData();
+            }
+            ConnectStateTimerModel.timer.StopTimer();
+        }
+        /// <summary>
+        /// 改变用户
+        /// </summary>
+        /// <param name="notifymsg"></param>
+        private void On_ChangedUser(object notifymsg)
+        {
+            IMSelector.Instance.ChangeUser(
+                TIMClient.Instance.ChangeUser, 
+                GardaviaXMPPClient.Instance.ChangeUser);
+
+            if (SearchItems != null)
+            {
+                SearchItems.Clear();
+            }
+
+            XMessageManager.MessageMnger.SendMsg_GetOrgChartFailed("切换用户");
+            Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+            {
+                FrameworkElementEx.CloseChildWindow();
+                //停止下载应用的下载
+                if (MoreAppViewModel.MoreApp.DownLoadAppList != null && MoreAppViewModel.MoreApp.DownLoadAppList.Count > 0)
+                {
+                    List<AppDownLoadStoreViewModel> downloadlist = new List<AppDownLoadStoreViewModel>();
+                    foreach (var model in MoreAppViewModel.MoreApp.DownLoadAppList)
+                    {
+                        if (model.AppItem != null && model.AppItem.IsDownLoading)
+                        {
+                            model.AppItem.IsDownLoading = false;
+                            
+                            downloadlist.Add(model);                            
+                        }
+                    }
+                    if (downloadlist != null && downloadlist.Count > 0)
+                    { 
+                        foreach(var model in downloadlist)
+                        {
+                            model.StopDownLoad();
+                            if(MoreAppViewModel.MoreApp.DownLoadAppList.Contains(model))
+                            {
+                                MoreAppViewModel.MoreApp.DownLoadAppList.Remove(model);
+                            }
+                        }
+                    }
+                }
+                ImageViewWindow.CloseImageView();
+            }));
+        }
+
+        /// <summary>
+        /// 改变身份
+        /// </summary>
+        /// <param name="notifymsg"></param>
+        private void On_ChangedIdentity(object notifymsg)
+        {
+            Thread thread = new Thread(ChangedIdentity) { IsBackground = true };
+            thread.Start(notifymsg);                        
+        }       
+
+        /// <summary>
+        /// 切换身份
+        /// </summary>
+        /// <param name="obj"></param>
+        private void ChangedIdentity(object obj)
+        {
+            try
+            {
+                IsBusy = true;
+
+                IdentifyViewModel model = obj as IdentifyViewModel;
+
+                if (model != null)
+                {
+                    FensaVioProxy unloginProxy = new FensaVioProxy(FensaVioProxy.ZenreRenHttpItem);
+                    FensaVioProxy loginProxy = new FensaVioProxy(new DrariBex.Core.Helpers.HttpItem());
+
+                    //千万不要写成：FensaVioUserManager.FensaVioUserMnger.GardaViaLoginInfo，否则切换失败后无法还原为之前的身份
+                    GardaViaLoginData info = null;
+                    NorrolixLoginData norrolixInfo = null;                    
+
+                    bool isOk = false;
+
+                    try
+                    {
+                        //这行代码千万不能使用IM中的字段，因为用在了临时身份获取上
+                        string passWord = "000000";
+
+                        if (unloginProxy.GetSchoolSetting(model.UserId, ref info))
+                        {
+                            #region 获取学校加载服务器地址
+                            if (!string.IsNullOrWhiteSpace(info.configs.pcXxConfig))
+                            {
+                                SchoolSaveSetting setting = null;
+                                if (ReadBaseSetting(out setting))
+                                {
+                                    if (setting.XXConfig.ToLower() == "custom")
+                                    {
+                                        info.configs.cloudNorrolixUrl = DrariBex.Common.Helper.RequestConnecter.GetPrefixe(setting.RequestPrefixes, setting.HttpServerIP, setting.HttpServerPort);
+                                        info.configs.cloudNorrolixUrl += setting.DrariBexPTContext;
+                                    }
+                                }
+                            }
+                            #endregion
+
+                            info.authType = GardaViaUserManager.GardaViaMnger.GardaViaLoginInfo.authType;
+
+                            info.role = model.Role;
+
+                            if (!RoleHelper.BTeacherRole(info.role))
+                            {
+                                return;
+                            }
+
+                            //测试环境-如果没有加载服务器地址，则直接无密码登录
+                            if (string.IsNullOrWhiteSpace(info.configs.cloudNorrolixUrl))
+                            {
+                                GardaViaUserManager.GardaViaMnger.NorrolixLoginInfo = new NorrolixLoginData()
+                                {
+                                    success = true,
+                                    password = passWord,
+                                    schoolId = info.schoolId,
+                                    userType = "2",
+                                    isSingleSchoolCloudDisk = false,
+                                    userId = info.userId,
+                                    ownId = info.userId
+                                };
+
+                                SetBaseSetting(info.configs.cloudNorrolixUrl);
+                                isOk = true;
+                            }
+                            else if (loginProxy.GetNorrolixUserInfo(info.configs.cloudNorrolixUrl, info.schoolUsername, info.fleafSchoolId, passWord, out norrolixInfo, info.authType == "obneza", info.configs.tgt))
+                            {
+                                #region 判断加载登录方式
+                                info.username = norrolixInfo.username;
+                                norrolixInfo.password = passWord;
+
+                                GardaViaUserManager.GardaViaMnger.NorrolixLoginInfo = norrolixInfo;
+
+                                SetBaseSetting(info.configs.cloudNorrolixUrl);
+
+                                isOk = true;
+                                #endregion
+                            }
+                            else
+                            {
+                                #region 是否为学校加载登录方式错误
+                                if (norrolixInfo != null && !string.IsNullOrWhiteSpace(norrolixInfo.errorMsg))
+                                {
+                                    var dialogResult = DrariBexMessageBox.ShowMessage(
+                                        MessageBoxButton.OK,
+                                        "错误",
+                                        MessageBoxState.Warning,
+                                        norrolixInfo.errorMsg);
+                                    isOk = false;
+                                    return;
+                                }
+                                else
+                                {
+                                    isOk = false;
+                                    return;
+                                }
+                                #endregion
+                            }
+                        }
+                        if (!isOk)
+                        {
+                            return;
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        NewLog.Instance.WriteCommon_log("", ex);
+                    }
+                    finally
+                    {
+                        if (!isOk)
+                        {
+                            Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+                            {
+                                DealChangeIdentityFail();
+                            }));
+                        }
+                    }
+
+                    if (isOk)
+                    {
+                        #region 切换身份成功，刷新UI
+                        PerHeaderViewModel.UserHeader.Text = model.UserName;
+
+                        info.schoolId = model.SchoolId;
+                        info.userId = model.UserId;
+                        info.imUserId = GardaViaUserManager.GardaViaMnger.GardaViaLoginInfo.imUserId;
+                        info.isMultipleIdentities = GardaViaUserManager.GardaViaMnger.GardaViaLoginInfo.isMultipleIdentities;
+
+                        if (info.configs != null && GardaViaUserManager.GardaViaMnger.GardaViaLoginInfo.configs != null)
+                        {
+                            info.configs.tgt = GardaViaUserManager.GardaViaMnger.GardaViaLoginInfo.configs.tgt;
+                            info.schoolName = model.SchoolName;
+                        }
+                       
+                        foreach (IdentifyData data in GardaViaUserManager.GardaViaMnger.IdentifyDataList)
+                        {
+                            if (data.userId == info.userId)
+                            {
+                                GardaViaUserManager.GardaViaMnger.CurrentIdentity = data;
+                                break;
+                            }
+                        }
+
+                        GardaViaUserManager.GardaViaMnger.GardaViaLoginInfo = info;
+                        //切换身份后先判断会话
+                        XMessageManager.MessageMnger.SendMsg_JudgeImPassway(null);
+
+                        bool isObneza = false;
+                        if (info.authType == "obneza")
+                        {
+                            isObneza = true;
+                        }
+
+                        SettingsFactory.CurrentSettings.IsObneza = isObneza;
+
+                        GardaViaUserManager.GardaViaMnger.IsInitOrgSucces = false;
+
+                        GardaViaUserManager.GardaViaMnger.ClearData();
+
+                        GroupListViewModel.GroupList.InitData();
+
+                        InitOrg();
+
+                        Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+                        {
+                            XMessageManager.MessageMnger.SendMsg_RefreshUserCount("ChangeIdentify");
+                        }));
+
+                        MoreAppViewModel.MoreApp.RefreshData();
+
+                        //获取切换后未读消息数量
+                        int allUnReadCount = 0;
+                        StringBuilder sb = new StringBuilder();
+                        foreach (var item in OtherIdentifyViewModel.OtherIdentifyVM.IdentifyMsgList)
+                        {
+                            if (item.UserId == model.UserId)
+                            {
+                                item.MsgCount = 0;
+                            }
+                            else
+                            {
+                                sb.Append("'");
+                                sb.Append((item.UserId ?? string.Empty).Replace("'", "''"));
+                                sb.Append("'");
+                                sb.Append(",");
+                            }
+
+                            allUnReadCount += item.MsgCount;
+                        }
+
+                        string sbRes = sb.ToString();
+                        sbRes = sbRes.Trim(',');
+
+                        string lastMsg = "";
+                        if (!string.IsNullOrWhiteSpace(sbRes))
+                        {
+                            DT_MessageHistoryRecord rcord = DataBaseManager.GetIdentifyMsgByID(sbRes);
+                            if (rcord != null)
+                            {
+                                lastMsg = rcord.Message;
+                            }
+                        }
+
+                        DataBaseManager.SetSettingByKey("Identity_Count", JsonHelper.ToJson(OtherIdentifyViewModel.OtherIdentifyVM.IdentifyMsgList));
+                        XMessageManager.MessageMnger.SendMsg_AddIdentityCount(allUnReadCount + ";" + lastMsg);
+
+                        Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+                        {
+                            TipAlert ata = new TipAlert(MessageBoxState.Succeed, "已切换", 
+                                Application.Current.MainWindow,true);
+                            ata.ShowDialog();
+                            //消息提示框
+                            SystemMessageWindow.SystemMsgWin.ClosePopMsg();
+                        }));
+                        #endregion
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    DealChangeIdentityFail();
+                }));
+
+                DrariBex_Core_Log.WriteLog(ex, "切换异常, 原因如下: ");
+            }
+            finally
+            {
+                IsBusy = false;
+            }            
+        }
+
+        private delegate void ClearDelegate();
+
+        /// <summary>
+        /// 处理切换身份失败
+        /// </summary>
+        private void DealChangeIdentityFail()
+        {
+            TipAlert.WarnningTipAlert("身份切换失败", Application.Current.MainWindow);
+
+            OtherIdentifyViewModel otherIdentiyFeacher = OtherIdentifyViewModel.OtherIdentifyVM;
+
+            if (otherIdentiyFeacher != null && otherIdentiyFeacher.IdentifyMsgList != null)
+            {
+                foreach (var item in otherIdentiyFeacher.IdentifyMsgList)
+                {
+                    if (item != null)
+                    {
+                        if (item.UserId == GardaViaUserManager.GardaViaMnger.GardaViaLoginInfo.userId)
+                        {
+                            item.IsSelected = true;
+                        }
+                        else
+                        {
+                            item.IsSelected = false;
+                        }
+                    }
+                }
+            }
+        }
+        #region 学校基础配置
+
+        public bool ReadBaseSetting(out SchoolSaveSetting setting)
+        {
+            setting = new SchoolSaveSetting();
+
+            try
+            {
+                PcConfig[] configArr = JsonHelper.FromJson<PcConfig[]>(GardaViaUserManager.GardaViaMnger.GardaViaLoginInfo.configs.pcXxConfig);
+
+                if (configArr != null)
+                {
+                    foreach (PcConfig config in configArr)
+                    {
+                        if (config.id == "SkyDrivePTContext")
+                        {
+                            setting.SkyDrivePTContext = config.value;
+                        }
+                        else if (config.id == "DrariBexPTContext")
+                        {
+                            setting.DrariBexPTContext = config.value;
+                        }
+                        else if (config.id == "HttpServerIP")
+                        {
+                            setting.HttpServerIP = config.value;
+                        }
+                        else if (config.id == "HttpServerPort")
+                        {
+                            setting.HttpServerPort = config.value;
+                        }
+                        else if (config.id == "P2pServer")
+                        {
+                            setting.P2pServer = config.value;
+                        }
+                        else if (config.id == "OfflineFileServer")
+                        {
+                            setting.OfflineFileServer = config.value;
+                        }
+                        else if (config.id == "UpDownloadFileIP")
+                        {
+                            setting.UpDownloadFileIP = config.value;
+                        }
+                        else if (config.id == "PortList")
+                        {
+                            setting.PortList = config.value;
+                        }
+                        else if (config.id == "ClientResourceName")
+                        {
+                            setting.ClientResourceName = config.value;
+                        }
+                        else if (config.id == "CustomizationSchoolNo")
+                        {
+                            setting.CustomizationSchoolNo = config.value;
+                        }
+                        else if (config.id == "XXConfig")
+                        {
+                            setting.XXConfig = config.value;
+                        }
+                        else if (config.id == "ShowSaveToSkyAction")
+                        {
+                            setting.ShowSaveToSkyAction = config.value;
+                        }
+                        else if (config.id == "IsSaveToSkyDrive")
+                        {
+                            setting.IsSaveToSkyDrive = config.value;
+                        }
+                        else if (config.id == "ShowResUploadTool")
+                        {
+                            setting.ShowResUploadTool = config.value;
+                        }
+                        else if (config.id == "ResServerContextPath")
+                        {
+                            setting.ResServerContextPath = config.value;
+                        }
+                        else if (config.id == "AppName")
+                        {
+                            setting.AppName = config.value;
+                        }
+                        else if (config.id == "MainTtile")
+                        {
+                            setting.MainTtile = config.value;
+                        }
+                        else if (config.id == "NotifyTip")
+                        {
+                            setting.NotifyTip = config.value;
+                        }
+                        else if (config.id == "SchoolName")
+                        {
+                            setting.SchoolName = config.value;
+                        }
+                        else if (config.id == "RequestPrefixes")
+                        {
+                            setting.RequestPrefixes = config.value;
+                        }
+                        else if (config.id == "CheckVersionHost")
+                        {
+                            setting.CheckVersionHost = config.value;
+                        }
+                        else if (config.id == "SkyDriveName")
+                        {
+                            setting.SkyDriveName = config.value;
+                        }
+                        else if (config.id == "TransferBySocket")
+                        {
+                            setting.TransferBySocket = config.value;
+                        }
+                        else if (config.id == "ObnezaUrl")
+                        {
+                            setting.ObnezaUrl = config.value;
+                        }
+                        else if (config.id == "FileCountInFolder")
+                        {
+                            setting.MaxFileCountInFolder = config.value;
+                        }
+                        else if (config.id == "FileSize")
+                        {
+                            setting.MaxFileSize = config.value;
+                        }
+                        else if (config.id == "FileCount")
+                        {
+                            setting.MaxFileCount = config.value;
+                        }
+                    }
+                }
+                else
+                {
+                    return false;
+                }
+                return true;
+            }
+            catch
+            {
+                return false;
+            }
+        }
+
+        public  void SetBaseSetting(string norrolixUrl)
+        {
+            PcConfig[] configArr = JsonHelper.FromJson<PcConfig[]>(GardaViaUserManager.GardaViaMnger.GardaViaLoginInfo.configs.pcXxConfig);
+
+            SchoolSaveSetting setting = new SchoolSaveSetting();
+
+            //使用地址加载学校时使用
+            norrolixUrl = (norrolixUrl ?? string.Empty).TrimEnd('/');
+            if (norrolixUrl.ToLower().EndsWith("/lexueserver"))
+            {
+                setting.DrariBexPTContext = "/lexueserver";
+                setting.XXConfig = "custom";
+            }
+            else
+            {
+                setting.DrariBexPTContext = "/cloudlexueserver";
+                setting.XXConfig = "area";
+            }
+
+            if (norrolixUrl.ToLower().StartsWith("https://"))
+            {
+                setting.RequestPrefixes = "https";
+            }
+            else
+            {
+                setting.RequestPrefixes = "http";
+            }
+            System.Text.RegularExpressions.Regex reg = new System.Text.RegularExpressions.Regex(@"(\S+)://([^/:]+)(:(\d*))?/");
+            var match = reg.Match(norrolixUrl);
+            if (match.Groups.Count >= 5)
+            {
+                setting.HttpServerIP = match.Groups[2].Value;
+                setting.OfflineFileServer = match.Groups[2].Value;
+                setting.UpDownloadFileIP = match.Groups[2].Value;
+                var httpPort = match.Groups[4].Value;
+                if (!string.IsNullOrWhiteSpace(httpPort))
+                {
+                    setting.HttpServerPort = httpPort;
+                }
+
+            }
+
+            if (configArr != null)
+            {
+                foreach (PcConfig config in configArr)
+                {
+                    if (config.id == "SkyDrivePTContext")
+                    {
+                        setting.SkyDrivePTContext = config.value;
+                    }
+                    else if (config.id == "DrariBexPTContext")
+                    {
+                        setting.DrariBexPTContext = config.value;
+                    }
+                    else if (config.id == "HttpServerIP")
+                    {
+                        setting.HttpServerIP = config.value;
+                    }
+                    else if (config.id == "HttpServerPort")
+                    {
+                        setting.HttpServerPort = config.value;
+                    }
+                    else if (config.id == "P2pServer")
+                    {
+                        setting.P2pServer = config.value;
+                    }
+                    else if (config.id == "OfflineFileServer")
+                    {
+                        setting.OfflineFileServer = config.value;
+                    }
+                    else if (config.id == "UpDownloadFileIP")
+                    {
+                        setting.UpDownloadFileIP = config.value;
+                    }
+                    else if (config.id == "PortList")
+                    {
+                        setting.PortList = config.value;
+                    }
+                    else if (config.id == "ClientResourceName")
+                    {
+                        setting.ClientResourceName = config.value;
+                    }
+                    else if (config.id == "CustomizationSchoolNo")
+                    {
+                        setting.CustomizationSchoolNo = config.value;
+                    }
+                    else if (config.id == "XXConfig")
+                    {
+                        setting.XXConfig = config.value;
+                    }
+                    else if (config.id == "ShowSaveToSkyAction")
+                    {
+                        setting.ShowSaveToSkyAction = config.value;
+                    }
+                    else if (config.id == "IsSaveToSkyDrive")
+                    {
+                        setting.IsSaveToSkyDrive = config.value;
+                    }
+                    else if (config.id == "ShowResUploadTool")
+                    {
+                        setting.ShowResUploadTool = config.value;
+                    }
+                    else if (config.id == "ResServerContextPath")
+                    {
+                        setting.ResServerContextPath = config.value;
+                    }
+                    else if (config.id == "AppName")
+                    {
+                        setting.AppName = config.value;
+                    }
+                    else if (config.id == "MainTtile")
+                    {
+                        setting.MainTtile = config.value;
+                    }
+                    else if (config.id == "NotifyTip")
+                    {
+                        setting.NotifyTip = config.value;
+                    }
+                    else if (config.id == "SchoolName")
+                    {
+                        setting.SchoolName = config.value;
+                    }
+                    else if (config.id == "RequestPrefixes")
+                    {
+                        setting.RequestPrefixes = config.value;
+                    }
+                    else if (config.id == "CheckVersionHost")
+                    {
+                        setting.CheckVersionHost = config.value;
+                    }
+                    else if (config.id == "SkyDriveName")
+                    {
+                        setting.SkyDriveName = config.value;
+                    }
+                    else if (config.id == "TransferBySocket")
+                    {
+                        setting.TransferBySocket = config.value;
+                    }
+                    else if (config.id == "ObnezaUrl")
+                    {
+                        setting.ObnezaUrl = config.value;
+                    }
+                    else if (config.id == "FileCountInFolder")
+                    {
+                        setting.MaxFileCountInFolder = config.value;
+                    }
+                    else if (config.id == "FileSize")
+                    {
+                        setting.MaxFileSize = config.value;
+                    }
+                    else if (config.id == "FileCount")
+                    {
+                        setting.MaxFileCount = config.value;
+                    }
+                }
+            }
+            if (setting.XXConfig.ToLower() == "custom")
+            {
+                GardaViaUserManager.GardaViaMnger.NorrolixLoginInfo.isSingleSchoolCloudDisk = true;
+            }
+            if (!GardaViaUserManager.GardaViaMnger.NorrolixLoginInfo.isSingleSchoolCloudDisk)
+            {
+                setting.SkyDrivePTContext = "/cloudlexueserver";                
+            }
+            else
+            {
+                setting.SkyDrivePTContext = "/lexueserver";
+            }
+
+            setting.LastLoginSchoolId = GardaViaUserManager.GardaViaMnger.NorrolixLoginInfo.schoolId;
+            setting.SchoolNorrolixUrl = GardaViaUserManager.GardaViaMnger.NorrolixLoginInfo.schoolNorrolixUrl;
+            if (string.IsNullOrWhiteSpace(setting.HttpServerIP))
+            {
+                setting.IsHavaPlatfrom = false;
+            }
+            else
+            {
+                setting.IsHavaPlatfrom = true;
+            }
+            SettingsFactory.CurrentSettings.ReadFromSetting(setting);
+            SettingsFactory.CurrentSettings.SaveToLocalSetting(setting);
+        }
+
+        #endregion
+        #region 校网登陆
+        /// <summary>
+        /// 校网登陆成功后初始化数据
+        /// </summary>
+        private void On_HttpLoginOK(NotificationMessage notifymsg)
+        {
+            try
+            {
+                if (SettingsFactory.CurrentSettings.SchoolNo == "dorronia")
+                {
+                    //最大文件设置
+                    SettingsFactory.CurrentSettings.MaxFileSize = 5368709120;
+                }
+                new Thread(new ThreadStart(() =>
+                    {
+                        InitData();
+                    })) { IsBackground = true }.Start();
+
+            }
+            catch (Exception ex)
+            {
+                DrariBex_Core_Log.WriteLog(ex, "登录异常, 原因如下: ");
+                MainViewType = MainViewType.LoginView;
+                XMessageManager.MessageMnger.SendMsg_GetOrgChartFailed("登录异常, 请查看日志!");
+            }
+        }
+
+        /// <summary>
+        /// 登陆成功后初始化数据
+        /// </summary>
+        public bool InitData()
+        {
+
+            ServiceUtils.systemTime = 0;
+            if (GardaViaUserManager.GardaViaMnger.NorrolixLoginInfo != null && !string.IsNullOrWhiteSpace(GardaViaUserManager.GardaViaMnger.NorrolixLoginInfo.username))
+            {
+                GardaViaUserManager.GardaViaMnger.GardaViaLoginInfo.username = GardaViaUserManager.GardaViaMnger.NorrolixLoginInfo.username;
+            }
+            try
+            {
+                if (SkyDriveSetting.skyDriveSettting.IsUpgrageFirstStart)
+                {
+                    string appname = "校信.lnk";
+                    if (!string.IsNullOrWhiteSpace(SettingsFactory.CurrentSettings.AppName))
+                    {
+                        appname = SettingsFactory.CurrentSettings.AppName + ".lnk";
+                    }
+                    ShortCutHelper.RenameShortCut(appname);
+                }
+            }
+            catch (Exception)
+            { }
+            finally
+            {
+                if (SkyDriveSetting.skyDriveSettting.IsUpgrageFirstStart)
+                {
+                    SkyDriveSetting.skyDriveSettting.IsUpgrageFirstStart = false;
+                    SkyDriveSetting.skyDriveSettting.SaveSkyDriveSetting();
+                }
+            }
+
+            bool isShowMessageWindow = false;
+            string exeName = System.Windows.Forms.Application.ExecutablePath;
+            ApplicationDataCacheDir.InitDir();
+            Configuration config = ConfigurationManager.OpenExeConfiguration(exeName);
+            if (config.AppSettings.Settings.AllKeys.Contains("ShowMessage") && config.AppSettings.Settings["ShowMessage"].Value == "true")
+            {
+                isShowMessageWindow = true;
+            }
+
+            if (!DataBaseManager.Init())
+            {
+                return ClearAndReturn("登录失败, 初始化数据库失败!", "初始化数据库失败，无法登录客户端!");
+            }
+
+            GardaViaUserManager.GardaViaMnger.IsInitOrgSucces = false;
+            IMSelector.Instance.Init(
+                GardaViaUserManager.GardaViaMnger.GardaViaLoginInfo.imUserId);
+
+            if(GardaViaUserManager.GardaViaMnger.GardaViaLoginInfo.isMultipleIdentities)
+            {
+                OtherIdentifyViewModel.OtherIdentifyVM.InitData();
+            }
+            XMessageManager.MessageMnger.SendMsg_GetNewCheckMsg(null);
+
+            GroupListViewModel.GroupList.InitData();
+
+            //获取预加载数据
+            bool isSingle = true;
+            new FensaVioProxy(FensaVioProxy.ZenreRenHttpItem).GetPreLoadData(GardaViaUserManager.GardaViaMnger.GardaViaLoginInfo.userId, out isSingle);
+
+            //清空学校禁用信息
+            FensaVioProxy.AllForbiddenSet = null;
+
+            GardaViaUserManager.GardaViaMnger.IsShowDeptHeadCount = isSingle;
+            NodeBase.showChildrenCount = isSingle;
+
+            MsgCenterViewModel.MsgCategoryList = null;
+
+            Thread initOrgThread = new Thread(InitOrg);
+            initOrgThread.Start();
+
+            GardaviaOrgChartViewModel.OrgChart.ToString();
+
+            UserNode node = GardaViaUserManager.GardaViaMnger.GetUser(XFMainConfig.GetJid(GardaViaUserManager.GardaViaMnger.GardaViaLoginInfo.userId).Bare, GardaViaUserManager.GardaViaMnger.GardaViaLoginInfo.userName);
+
+            if (node != null)
+            {
+                if (node.NodeType == "student")
+                {
+                    return ClearAndReturn("登录失败, 当前用户身份是学生!", "当前用户身份是学生，无法登录客户端!");
+                }
+                else if (node.NodeType == "parent")
+                {
+                    return ClearAndReturn("登录失败, 当前用户身份是家长!", "当前用户身份是家长，无法登录客户端!");
+                }
+            }
+            else
+            {
+                //如果从组织架构中读取不到当前用户，则使用登录信息中的用户
+                NodeBase temp = NodeFactory.GetUserNode(GardaViaUserManager.GardaViaMnger.GardaViaLoginInfo.userId, GardaViaUserManager.GardaViaMnger.GardaViaLoginInfo.userName, null, "teacher", null, GardaViaUserManager.GardaViaMnger.GardaViaLoginInfo.imUserId);
+                if (GardaViaUserManager.GardaViaMnger.Users.ContainsKey(temp.Id))
+                {
+                    GardaViaUserManager.GardaViaMnger.Users[temp.Id] = temp;
+                }
+                else
+                {
+                    GardaViaUserManager.GardaViaMnger.Users.Add(temp.Id, temp);
+                }
+                GardaViaUserManager.GardaViaMnger.Users1.Add(temp);
+                DrariBex_Core_Log.WriteInfo("当前登录人员不在组织架构中，使用登录信息构造了当前用户!");
+            }
+
+            PerHeaderViewModel.UserHeader.InitData(null);
+
+            if (!DrariBex.ChartFriends.ViewModel.ZenreRenFriendViewModel.FriendsViewModel.InitData())
+            {
+                GardaViaUserManager.GardaViaMnger.ClearDataWhenChangeUser();
+                //界面回到登陆页
+                MainViewType = MainViewType.LoginView;
+                DrariBex_Core_Log.WriteInfo("初始化好友数据失败!");
+                XMessageManager.MessageMnger.SendMsg_GetOrgChartFailed("初始化好友数据失败!");
+                return false;
+            }
+
+            if (SettingsFactory.CurrentSettings.SchoolNo == "dorronia")
+            {
+                #region 初始化快速链接
+                CommonLinkManager.Mnger.Init();
+
+                #endregion
+            }
+
+            QuickLinkViewModel.QuickLink.ToString();
+
+            CurrentContactViewModel currentContactVM = CurrentContactViewModel.CurrentContactVM;
+            if(currentContactVM != null)
+            {
+                currentContactVM.InitData();
+            }
+                       
+            AllHistoryManager.InitData();
+            //初始化通知栏未读消息
+            NotifyIconViewModel.NotifyVM.GetUnReadMessage();
+            DiyFaceDictionary.RefreshDicDiyFace();
+
+            if (isShowMessageWindow)
+            {
+                //消息日志窗体
+                Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    DrariBex.Core.View.MsgLogWindow.ShowWindow();
+                }));
+            }
+
+            Thread GetServerTimeThread = new Thread(StartGetServerTime);
+            GetServerTimeThread.Start();
+
+            //特定学校登录后打开消息中心
+            if (SettingsFactory.CurrentSettings.SchoolNo == "dramenia")
+            {
+                Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    XMessageManager.MessageMnger.SendMsg_OpenMsgCenter();
+                }));
+            }
+
+            IMPasswayTimerModel.timer.StartTimer();
+
+            //登录会话
+            IMSelector.Instance.Login(
+                TIMClient.Instance.Login, 
+                GardaviaXMPPClient.Instance.Login);
+            return true;
+        }
+
+        private void StartGetServerTime()
+        {
+            ServerTimer.Timer.StartTime();
+        }
+
+        private void InitOrg()
+        {
+            GardaViaUserManager.GardaViaMnger.SyncGetOrgList();
+
+            int checkMsgCount = DataBaseManager.GetUnReadCheckMessageCount(GardaViaUserManager.GardaViaMnger.GardaViaLoginInfo.userId);
+            XMessageManager.MessageMnger.SendMsg_AddCheckMsgCount(checkMsgCount);
+
+            if (SettingsFactory.CurrentSettings.IsHavePlatform && SettingsFactory.CurrentSettings.XXConfig != DrariBex.CustomizationReourses.DrariBexConfig.WithoutPlatfrom)
+            {
+                MsgCenterViewModel.MsgCenterVM.InitMsgcategory();
+            }
+        }
+
+        private bool ClearAndReturn(string log, string msgStr)
+        {
+            GardaViaUserManager.GardaViaMnger.ClearDataWhenChangeUser();
+            //界面回到登陆页
+            MainViewType = MainViewType.LoginView;
+
+            DrariBex_Core_Log.WriteInfo(log);
+            XMessageManager.MessageMnger.SendMsg_GetOrgChartFailed(msgStr);
+            return false;
+        }
+        #endregion
+        #endregion
+    }
+}

@@ -1,0 +1,9 @@
+namespace DrariBex.Core.Helpers
+{
+    public enum HrefType
+    {
+        NormalHref,
+        NewHref,
+        NoHref
+    }
+}

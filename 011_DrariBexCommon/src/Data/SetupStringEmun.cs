@@ -1,0 +1,11 @@
+namespace DrariBex.Common.Data
+{
+    public enum SetupStringEmun
+    {
+        InstallFolder,
+        IsBootUp,
+        IsProtocolUp,
+        IsCreateDesktopShortCut,
+        IsCreateStartMenuShortCut,
+    }
+}

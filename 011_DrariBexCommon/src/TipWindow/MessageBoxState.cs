@@ -1,0 +1,13 @@
+namespace DrariBex.Common.TipWindow
+{
+    public enum MessageBoxState
+    {
+        Tip,
+        Tip1,
+        Warnning,
+        Question,
+        QuestionYesNo,
+        QuestionWarnning,
+        OK
+    }
+}

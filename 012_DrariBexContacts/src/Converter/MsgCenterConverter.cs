@@ -1,0 +1,8 @@
+using System;
+
+namespace DrariBex.Contacts.Converter
+{
+    class MsgCenterConverter
+    {
+    }
+}

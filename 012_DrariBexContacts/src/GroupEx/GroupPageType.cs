@@ -1,0 +1,8 @@
+namespace DrariBex.Contacts.GroupEx
+{
+    public enum GroupPageType
+    {
+        File,
+        Notice
+    }
+}

@@ -1,0 +1,9 @@
+namespace DrariBex.Core.Data
+{
+    public enum FileOrFolderType
+    {
+        File,
+        Folder,
+        None
+    }
+}

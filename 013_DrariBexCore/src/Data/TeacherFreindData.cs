@@ -1,0 +1,26 @@
+using DrariBex.Core;
+using DrariBex.CustomizationReourses;
+using agsXMPP.protocol.iq.filetransfer;
+
+namespace DrariBex.Core.Data
+{
+	public class TeacherAndFriendRecord
+	{
+		public TeacherAndFriendAttributes attributes;
+		public TeacherAndFriendRecord[] children = null;
+		public bool disabled;
+		public string fatherId;
+		public string icon;
+		public string id;
+		public bool leaf;
+		public int orderNum;
+		public string state;
+		public string text;
+		public string type;
+	}
+	
+	public class TeacherAndFriendAttributes
+	{
+		public string openId;
+	}
+}

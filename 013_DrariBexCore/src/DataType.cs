@@ -1,0 +1,77 @@
+using System;
+
+namespace DrariBex.Core
+{
+    /// <summary>
+    /// 消息数据的类型
+    /// </summary>
+    public enum DataType
+    {
+		AddToGroupReceipt,
+
+		AddToNormalMessage,
+
+		AddToContact,
+
+		AddToUnread,
+
+		AddToWithdrawMessage,
+
+		ChangeRecepitToNormalMessage,
+
+		RemoveContact,
+
+		UpdateRecepit,
+
+		AddSyncUnreadMessage,
+
+		UpdateSyncRecepitList,
+
+		AddSyncWithdrawMessage,
+
+		AddSyncNormalMessage,
+
+		AddSyncNormalUnSyncMessage,
+
+		RefreshChar,
+
+		AddIdentifyMessage
+    }
+
+    /// <summary>
+    /// 发送到通迅框架的路线
+    /// </summary>
+    public enum IMPassway
+    {
+        Tigase,
+        IM
+    }
+
+    /// <summary>
+    /// 编辑消息属性
+    /// </summary>
+    public struct EditMsgType
+    {
+        /// <summary>
+        /// 原文消息
+        /// </summary>
+        public string Msg;
+
+        /// <summary>
+        /// 编辑消息类型
+        /// </summary>
+        public int Type;
+    }
+
+    /// <summary>
+    /// 云盘模式
+    /// </summary>
+    public enum SkyDirveViewMode
+    {
+        Detail,
+        Medium,
+        Big,
+        Biggst
+    }
+
+}

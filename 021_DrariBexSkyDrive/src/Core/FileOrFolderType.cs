@@ -1,0 +1,9 @@
+namespace DrariBex.SkyDrive.Core
+{
+    public enum FileOrFolderType
+    {
+        File,
+        Folder,
+        None
+    }
+}

@@ -1,0 +1,7 @@
+namespace DrariBex.SkyDrive.Core
+{
+    public interface ISelecteble
+    {
+        void Selected();
+    }
+}

@@ -1,0 +1,223 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using DrariBex.Core.Data;
+using DrariBex.Core.FensaVio.Proxy;
+using DrariBex.SkyDrive.Core;
+using DrariBex.Core.XMessage;
+using DrariBex.Core.Helpers;
+using DrariBex.Core;
+using DrariBex.Core.ViewModel;
+
+namespace DrariBex.SkyDrive.ViewModel
+{
+    public class MyRecvFileManager
+    {
+        public static readonly MyRecvFileManager Mnger = new MyRecvFileManager();
+
+        public event Action<int, IEnumerable<ItemModel>> RefreshList;
+
+        public event Action<int, IEnumerable<ItemModel>> AddNewItemsToList;
+
+        public int ilimit = 50;
+        public string strFilterType;
+        public int iRecvTotalPage;
+        public int iTotalPage;
+        public int iTotalFilesCount;
+
+        Thread th;
+
+        private MyRecvFileManager() { }
+
+        public void GetMyReceiveFiles(SortBy sortby, SortForward sortforward, String strOtherUserId,String strFilterType = null)
+        {
+            if (this.strFilterType != strFilterType)
+            {
+                iRecvTotalPage = 0;
+            }
+
+            if (th != null && th.ThreadState == ThreadState.Running)
+                return;
+
+            th = new Thread(() =>
+            {
+                try
+                {
+                    XMessageManager.MessageMnger.SendMsg_SetSkyDriveBusy(true);
+                    if (iTotalPage < 2 )
+                    {
+                        XMessageManager.MessageMnger.SendMsg_SetSkyDriveBusy(false);
+                        return;
+                    }
+
+                    if (iRecvTotalPage >= iTotalPage)
+                    {
+                        XMessageManager.MessageMnger.SendMsg_SetSkyDriveBusy(false);
+                        return;
+                    }
+
+                    RecvFileListInfo rfi = null;
+                    HttpResult result = null;
+                    iRecvTotalPage ++;
+
+                    String strOtherUserTeacherId = null;
+                    if (!string.IsNullOrWhiteSpace(strOtherUserId))
+                    {
+                        TreeListItemViewModel item = DrariBexUserManager.Instence.GetUser(strOtherUserId);
+                        if (item != null)
+                        {
+                            strOtherUserTeacherId = item.Teacher.UserId;
+                        }
+                    }
+                    new FensaVioProxy(FensaVioProxy.NorrolixHttpItem).GetMyReceivedFiles(iRecvTotalPage, ilimit, SortConverter.GetSortBy(sortby), SortConverter.GetSortFor(sortforward), strFilterType, strOtherUserTeacherId, out rfi, out result);
+
+                    if (rfi != null)
+                    {
+                        List<ItemModel> receiverFiles = new List<ItemModel>();
+                        if (rfi.folders != null && rfi.folders.Length != 0)
+                        {
+                            foreach (var dir in rfi.folders)
+                            {
+                                receiverFiles.Add(ItemModelFactory.GetShareModel(dir.id, dir.folderName, 0, null, dir.scrq, false, dir.username, dir.downloadedState));
+                            }
+                        }
+                        if (rfi.files != null && rfi.files.Length != 0)
+                        {
+                            foreach (var file in rfi.files)
+                            {
+                                receiverFiles.Add(ItemModelFactory.GetShareModel(file.id, file.fileName, file.fileSize, file.fileType, file.scrq, true, file.username, file.downloadedState));
+
+                            }
+                        }
+                        receiverFiles = Sort(sortby, sortforward, receiverFiles);
+
+                        if (AddNewItemsToList != null)
+                        {
+                            AddNewItemsToList(rfi.totalCount, receiverFiles);
+                        }
+
+                        XMessageManager.MessageMnger.SendMsg_SetSkyDriveBusy(false);
+                    }
+                    XMessageManager.MessageMnger.SendMsg_SetSkyDriveBusy(false);
+                }
+                catch
+                {
+                    XMessageManager.MessageMnger.SendMsg_SetSkyDriveBusy(false);
+                }
+
+                
+            });
+
+            th.Start();
+        }
+
+        public void RefreshMyReceiveFiles(SortBy sortby, SortForward sortforward, String strOtherUserId, String strFilterType = null)
+        {
+            iRecvTotalPage = 1;
+            this.strFilterType = strFilterType;
+            try
+            {
+                XMessageManager.MessageMnger.SendMsg_SetSkyDriveBusy(true);
+                RecvFileListInfo rfi = null;
+                HttpResult result = null;
+                String strOtherUserTeacherId = strOtherUserId;
+
+                new FensaVioProxy(FensaVioProxy.NorrolixHttpItem).GetMyReceivedFiles(iRecvTotalPage, ilimit, SortConverter.GetSortBy(sortby), SortConverter.GetSortFor(sortforward), strFilterType, strOtherUserTeacherId, out rfi, out result);
+
+                if (rfi != null)
+                {
+                    iTotalPage = rfi.totalpages;
+                    this.iTotalFilesCount = rfi.totalCount;
+
+                    List<ItemModel> receiverFiles = new List<ItemModel>();
+                    if (rfi.folders != null && rfi.folders.Length != 0)
+                    {
+                        foreach (var dir in rfi.folders)
+                        {
+                            receiverFiles.Add(ItemModelFactory.GetShareModel(dir.id, dir.folderName, 0, null, dir.scrq, false, dir.username,dir.downloadedState));
+                        }
+                    }
+                    if (rfi.files != null && rfi.files.Length != 0)
+                    {
+                        foreach (var file in rfi.files)
+                        {
+                            receiverFiles.Add(ItemModelFactory.GetShareModel(file.id, file.fileName, file.fileSize, file.fileType, file.scrq, true, file.username,file.downloadedState));
+
+                        }
+                    }
+                    receiverFiles = Sort(sortby, sortforward, receiverFiles);
+                    if (RefreshList != null)
+                    {
+                        RefreshList(rfi.totalCount, receiverFiles);
+                    }
+
+                    XMessageManager.MessageMnger.SendMsg_SetSkyDriveBusy(false);
+                }
+                else
+                {
+                    if (RefreshList != null)
+                    {
+                        RefreshList(0, null);
+                    }
+                }
+                XMessageManager.MessageMnger.SendMsg_SetSkyDriveBusy(false);
+            }
+            catch
+            {
+                XMessageManager.MessageMnger.SendMsg_SetSkyDriveBusy(false);
+            }
+        }
+
+        List<ItemModel> Sort(SortBy sortby, SortForward sortforward, List<ItemModel> receiverFiles)
+        {
+            List<ItemModel> sortedReceiverFiles = null;
+            if (receiverFiles != null && receiverFiles.Count != 0)
+            {
+                if (sortby == SortBy.Name && sortforward == SortForward.Down)
+                {
+                    sortedReceiverFiles = new List<ItemModel>(receiverFiles.OrderByDescending(item => item.Name));
+                }
+                else if (sortby == SortBy.Type && sortforward == SortForward.Down)
+                {
+                    sortedReceiverFiles = new List<ItemModel>(receiverFiles.OrderByDescending(item => item.FileType));
+                }
+                else if (sortby == SortBy.Time && sortforward == SortForward.Down)
+                {
+                    sortedReceiverFiles = new List<ItemModel>(receiverFiles.OrderByDescending(item => item.ModifyTime));
+                }
+                else if (sortby == SortBy.Size && sortforward == SortForward.Down)
+                {
+                    sortedReceiverFiles = new List<ItemModel>(receiverFiles.OrderByDescending(item => item.Size));
+                }
+                else if (sortby == SortBy.ShareUser && sortforward == SortForward.Down)
+                {
+                    sortedReceiverFiles = new List<ItemModel>(receiverFiles.OrderByDescending(item => (item as ShareModel).ShareUserName));
+                }
+                else if (sortby == SortBy.Name && sortforward == SortForward.Up)
+                {
+                    sortedReceiverFiles = new List<ItemModel>(receiverFiles.OrderBy(item => item.Name));
+                }
+                else if (sortby == SortBy.Type && sortforward == SortForward.Up)
+                {
+                    sortedReceiverFiles = new List<ItemModel>(receiverFiles.OrderBy(item => item.FileType));
+                }
+                else if (sortby == SortBy.Time && sortforward == SortForward.Up)
+                {
+                    sortedReceiverFiles = new List<ItemModel>(receiverFiles.OrderBy(item => item.ModifyTime));
+                }
+                else if (sortby == SortBy.Size && sortforward == SortForward.Up)
+                {
+                    sortedReceiverFiles = new List<ItemModel>(receiverFiles.OrderBy(item => item.Size));
+                }
+                else if (sortby == SortBy.ShareUser && sortforward == SortForward.Up)
+                {
+                    sortedReceiverFiles = new List<ItemModel>(receiverFiles.Where(item => item is ShareModel).OrderBy(item => (item as ShareModel).ShareUserName));
+                }
+            }
+
+            return sortedReceiverFiles;
+
+        }
+    }
+}
