@@ -5,7 +5,8 @@ namespace DrariBex.Common
         MouseLeave,
         MouseEnter,
         MouseClick,
-        MouseUp
+        MouseUp,
+        Normal = MouseLeave
     }
     public struct LogInfo
     {
