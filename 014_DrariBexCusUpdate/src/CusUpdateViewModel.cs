@@ -324,10 +324,10 @@ namespace DrariBex.CusUpdate
                 #region 解压缩压缩包到主程序完成
                 try
                 {
-                    SharpCompress.Archive.ArchiveFactory.WriteToDirectory(
+                    SharpCompress.Archives.ArchiveFactory.WriteToDirectory(
                         strUpdateRarPath,
                         AppStartupPath,
-                        SharpCompress.Common.ExtractOptions.Overwrite | SharpCompress.Common.ExtractOptions.ExtractFullPath);
+                        new SharpCompress.Common.ExtractionOptions { Overwrite = true, ExtractFullPath = true });
                     Process.Start(AppStartupPath + "\\" + AppExcuteFileName);
                     if (System.IO.File.Exists(strUpdateRarPath))
                     {
