@@ -149,7 +149,7 @@ namespace WebChartLibrary
             Application.Current.Dispatcher.BeginInvoke(evaluateScriptDelegate, jsStr);
         }
 
-        private void InsertMoreElement(string newElementHtml)
+        public void InsertMoreElement(string newElementHtml)
         {
             if (newElementHtml != null)
             {
@@ -196,6 +196,179 @@ namespace WebChartLibrary
             Application.Current.Dispatcher.BeginInvoke(evaluateScriptDelegate, jsStr);
         }
 
+        /// <summary>
+        /// 插入或更新消息块；isWhole为true时整块替换已有的消息块（如撤回提示替换原消息），newElementHtml为空时用emptyHtml
+        /// </summary>
+        public void InsertOrReviseElement(string uuid, string newElementHtml, HrefType hrefType, bool isWhole, string emptyHtml)
+        {
+            this.ReviseElement(uuid, newElementHtml, hrefType, isWhole, emptyHtml, true);
+        }
+
+        /// <summary>
+        /// 更新消息块；isWhole为true时整块替换，bCreate为true时找不到则加到末尾
+        /// </summary>
+        public void ReviseElement(string uuid, string newElementHtml, HrefType hrefType, bool isWhole, string emptyHtml, bool bCreate)
+        {
+            if (string.IsNullOrEmpty(newElementHtml))
+            {
+                newElementHtml = emptyHtml;
+            }
+            if (!isWhole)
+            {
+                if (bCreate)
+                {
+                    this.InsertOrReviseElement(uuid, newElementHtml, hrefType);
+                }
+                else
+                {
+                    this.ReviseElement(uuid, newElementHtml, hrefType);
+                }
+                return;
+            }
+            this.ReplaceWholeElement(uuid, newElementHtml, hrefType, bCreate);
+        }
+
+        private void ReplaceWholeElement(string uuid, string newElementHtml, HrefType hrefType, bool bCreate)
+        {
+            string jsStr = GetTopElement(uuid, "oldDiv");
+            jsStr += JSTextHelper.CreateDiv("newDiv", newElementHtml.Replace("\"", "\\\"").Replace("\r\n", ""));
+            jsStr += "if(oldDiv){document.body.replaceChild(newDiv,oldDiv);}";
+            if (bCreate)
+            {
+                jsStr += "else{" + JSTextHelper.InsertElementToBody("newDiv") + "}";
+            }
+            if (hrefType == HrefType.NormalHref)
+            {
+                jsStr += JSTextHelper.setNewMessageEleNull();
+                jsStr += JSTextHelper.LocationElement("ok");
+                jsStr += JSTextHelper.RemoveElement("newOk");
+            }
+            jsStr += JSTextHelper.RemoveElement("ok");
+            EvaluateScriptDelegate evaluateScriptDelegate = new EvaluateScriptDelegate(EvaluateScriptMethod);
+            Application.Current.Dispatcher.BeginInvoke(evaluateScriptDelegate, jsStr);
+        }
+
+        /// <summary>
+        /// 页面脚本：取包含该id元素的整个消息块（body下的一层）存入变量varName
+        /// </summary>
+        private static string GetTopElement(string id, string varName)
+        {
+            return string.Format("var {0} = document.getElementById('{1}');while({0} && {0}.parentNode && {0}.parentNode != document.body){{{0} = {0}.parentNode;}}", varName, id);
+        }
+
+        private static string JsString(string value)
+        {
+            return value == null ? "" : value.Replace("\\", "\\\\").Replace("'", "\\'").Replace("\r", "").Replace("\n", "");
+        }
+
+        /// <summary>
+        /// 删除消息块（或时间块）
+        /// </summary>
+        public void RemoveElement(string uuid)
+        {
+            string jsStr = GetTopElement(uuid, "removeDiv");
+            jsStr += "if(removeDiv && removeDiv.parentNode){removeDiv.parentNode.removeChild(removeDiv);}";
+            EvaluateScriptDelegate evaluateScriptDelegate = new EvaluateScriptDelegate(EvaluateScriptMethod);
+            Application.Current.Dispatcher.BeginInvoke(evaluateScriptDelegate, jsStr);
+        }
+
+        /// <summary>
+        /// 删除该消息之后的所有内容（保留该消息），以便重新加载其后的消息
+        /// </summary>
+        public void ClearAfterNode(string uuid)
+        {
+            string jsStr = GetTopElement(uuid, "lastDiv");
+            jsStr += "if(lastDiv && lastDiv.parentNode){while(lastDiv.nextSibling){lastDiv.parentNode.removeChild(lastDiv.nextSibling);}}";
+            EvaluateScriptDelegate evaluateScriptDelegate = new EvaluateScriptDelegate(EvaluateScriptMethod);
+            Application.Current.Dispatcher.BeginInvoke(evaluateScriptDelegate, jsStr);
+        }
+
+        /// <summary>
+        /// 取消页面中的选中
+        /// </summary>
+        public void ClearSelect()
+        {
+            EvaluateScriptDelegate evaluateScriptDelegate = new EvaluateScriptDelegate(EvaluateScriptMethod);
+            Application.Current.Dispatcher.BeginInvoke(evaluateScriptDelegate, "window.getSelection().removeAllRanges();");
+        }
+
+        /// <summary>
+        /// 多选时勾选的消息id
+        /// </summary>
+        public string[] GetCheckMessageIDs()
+        {
+            string jsStr = "(function(){var ids=[];var checks=document.getElementsByClassName('chat_check');";
+            jsStr += "for(var i=0;i<checks.length;i++){if(checks[i].checked){ids.push(checks[i].value);}}return ids.join(',');})();";
+            EvaluateScriptWithRetDelegate evaluateScriptDelegate = new EvaluateScriptWithRetDelegate(EvaluateScriptWithRetMethod);
+            string ids = (string)(JSValue)Application.Current.Dispatcher.Invoke(evaluateScriptDelegate, jsStr);
+            return string.IsNullOrEmpty(ids) ? new string[0] : ids.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+        }
+
+        /// <summary>
+        /// 消息被撤回：整块换成撤回提示，自己撤回的文字消息带“重新编辑”
+        /// </summary>
+        public void WithDrawElement(string uuid, string notice, bool isTextMsgWithdraw)
+        {
+            string htmlStr = isTextMsgWithdraw ? HtmlTextHelper.GetContentForWithdrawAndEditNotice(uuid, notice) : HtmlTextHelper.GetContentForNotice(uuid, notice);
+            this.ReplaceWholeElement(uuid, htmlStr, HrefType.NoHref, false);
+        }
+
+        /// <summary>
+        /// 更换头像：type为0时换自己的头像，为1时换对方的头像
+        /// </summary>
+        public void RefreshUserHeader(string header, int type)
+        {
+            string className = type == 0 ? "chat_content_avatar_self" : "chat_content_avatar";
+            string jsStr = string.Format("var headers=document.getElementsByClassName('{0}');for(var i=0;i<headers.length;i++){{headers[i].src='{1}';}}", className, JsString(header));
+            EvaluateScriptDelegate evaluateScriptDelegate = new EvaluateScriptDelegate(EvaluateScriptMethod);
+            Application.Current.Dispatcher.BeginInvoke(evaluateScriptDelegate, jsStr);
+        }
+
+        /// <summary>
+        /// 群成员换了头像：把旧头像换成新头像
+        /// </summary>
+        public void RefreshGroupFriendHeader(string newHeader, string oldHeader)
+        {
+            string jsStr = string.Format("var headers=document.getElementsByClassName('chat_content_avatar');for(var i=0;i<headers.length;i++){{if(headers[i].getAttribute('src')=='{1}'){{headers[i].src='{0}';}}}}", JsString(newHeader), JsString(oldHeader));
+            EvaluateScriptDelegate evaluateScriptDelegate = new EvaluateScriptDelegate(EvaluateScriptMethod);
+            Application.Current.Dispatcher.BeginInvoke(evaluateScriptDelegate, jsStr);
+        }
+
+        /// <summary>
+        /// 群消息的未读人数；isShowReaded为true时0人显示“全部已读”，否则不显示
+        /// </summary>
+        public void UpdateGroupdMsgUnreadCount(string uuid, int unreadCount, bool isShowReaded)
+        {
+            string text = unreadCount > 0 || isShowReaded ? HtmlTextHelper.GetUnreadCountText(unreadCount.ToString()) : "";
+            this.ReviseElement(uuid + "_UnreadCount", text, HrefType.NoHref);
+        }
+
+        /// <summary>
+        /// 页面把当前滚动位置经 jsobject.notify('ScrollPos_位置') 回传
+        /// </summary>
+        public void SaveScrollPosition()
+        {
+            EvaluateScriptDelegate evaluateScriptDelegate = new EvaluateScriptDelegate(EvaluateScriptMethod);
+            Application.Current.Dispatcher.Invoke(evaluateScriptDelegate, "jsobject.notify('ScrollPos_' + document.body.scrollTop);");
+        }
+
+        /// <summary>
+        /// 滚动到保存的位置
+        /// </summary>
+        public void SetScrollPosition(string position)
+        {
+            int top;
+            int.TryParse(position, out top);
+            EvaluateScriptDelegate evaluateScriptDelegate = new EvaluateScriptDelegate(EvaluateScriptMethod);
+            Application.Current.Dispatcher.BeginInvoke(evaluateScriptDelegate, JSTextHelper.ScrollView("0", top.ToString()) + ";");
+        }
+
+        public void ScrollToTop()
+        {
+            EvaluateScriptDelegate evaluateScriptDelegate = new EvaluateScriptDelegate(EvaluateScriptMethod);
+            Application.Current.Dispatcher.BeginInvoke(evaluateScriptDelegate, JSTextHelper.ScrollView("0", "0") + ";");
+        }
+
         public void ScrollViewToElement(HrefType hrefType)
         {
             string jsStr = "";
@@ -209,6 +382,9 @@ namespace WebChartLibrary
                     jsStr += JSTextHelper.LocationElement("ok");
                     break;
                 case HrefType.NoHref:
+                    break;
+                case HrefType.end:
+                    jsStr += JSTextHelper.ScrollView("0", "document.body.scrollHeight") + ";";
                     break;
             }
             jsStr += JSTextHelper.RemoveElement("ok");
@@ -328,7 +504,7 @@ namespace WebChartLibrary
         /// <summary>
         /// 检查浏览器垂直滚动条距离最下方的距离
         /// </summary>
-        public bool CheckScrool(double threshold)
+        public bool CheckScrool(double threshold = 650)
         {
             try
             {
@@ -726,6 +902,28 @@ namespace WebChartLibrary
             }
         }
 
+        /// <summary>
+        /// 上传失败，文件块里显示失败原因（errorMsg为空时同两参的显示）
+        /// </summary>
+        public void UploadFileFailed(string uuid, int optiontype, string errorMsg)
+        {
+            this.UploadFileFailed(uuid, optiontype);
+            if (optiontype != 1 && !string.IsNullOrEmpty(errorMsg))
+            {
+                this.ReviseElement(uuid + "_stateTip", System.Net.WebUtility.HtmlEncode(errorMsg), HrefType.NoHref);
+            }
+        }
+
+        /// <summary>
+        /// 更新文件消息块（离线、直传、网盘分享文件，按收发方）
+        /// </summary>
+        public void ReviseOfflineFileElement(string uuid, string filename, string fileLenght, bool isDirectory, FileState fileState, bool isSend, bool isOffline, bool isSkydrive)
+        {
+            string innerTypeURL = new Uri(HtmlTextHelper.GetFileTypeURL(filename, !isDirectory)).ToString();
+            string innerStr = HtmlTextHelper.GetContentForOfflineFileLoad(uuid, innerTypeURL, fileLenght, filename, isDirectory, fileState, isSend, isOffline, isSkydrive);
+            this.ReviseElement(uuid + "_Content", innerStr, HrefType.NoHref);
+        }
+
         public void UploadFileFailedForGroup(string uuid, string filename, string fileLenght)
         {
             string innerTypeURL = HtmlTextHelper.GetFileTypeURL(filename, true);
@@ -743,6 +941,15 @@ namespace WebChartLibrary
             timeStr = HtmlTextHelper.GetDateTimeFormat(time);
             string innerStr = HtmlTextHelper.GetContentForTime(uuid, timeStr);
             return "<div>" + innerStr.Replace("\r\n", "") + "</div>";
+        }
+
+        /// <summary>
+        /// 导出记录中的时间：完整的日期与时间
+        /// </summary>
+        public string GetReceiveTimeMsgStringForExport(string uuid, DateTime time)
+        {
+            string innerStr = HtmlTextHelper.GetContentForTime(uuid, time.ToString("yyyy-MM-dd HH:mm:ss"));
+            return "<div>" + innerStr + "</div>";
         }
 
         public string GetReceiveNoticeString(string uuid, string noticeText)

@@ -23,6 +23,15 @@ namespace WebChartLibrary.Template
         public static string HtmlTemplatePath = "";
         public static string ExportHtmlTemplatePath = "";
         public static string CssStylePath = "";
+        /// <summary>
+        /// 导出聊天记录时内嵌的样式表：与聊天窗口同一份
+        /// </summary>
+        public static string ExporrtCssStylePath = "";
+
+        /// <summary>
+        /// 导出的聊天记录页面里的脚本：导出页没有宿主对象，页面上的回调都不做事
+        /// </summary>
+        public static string JavaScriptString = "<script type=\"text/javascript\">var jsobject={notify:function(){}};function imageRightClick(){return false;}function imageRightClickNoShowMenu(){return false;}function clearSelect(){}function toggle(){}function toggle1(){}</script>";
 
         static bool IsShowSaveToSkyAction = false;
 
@@ -32,6 +41,7 @@ namespace WebChartLibrary.Template
             HtmlTemplatePath = System.Windows.Forms.Application.StartupPath + "\\Template\\webcharttemplate.html";
             ExportHtmlTemplatePath = System.Windows.Forms.Application.StartupPath + "\\Template\\exportwebcharttemplate.html";
             CssStylePath = System.Windows.Forms.Application.StartupPath + "\\Template\\WebChartStyles.css";
+            ExporrtCssStylePath = CssStylePath;
         }
 
         public static void Init(bool isShowSaveToSkyAction)
@@ -65,6 +75,84 @@ namespace WebChartLibrary.Template
                 userHeader, content, uuid, uuid + "_Content", uuid + "_LoadState", loadState);
             sbSendDiv.Replace("\\", "\\\\");
             return sbSendDiv.ToString();
+        }
+
+        /// <summary>
+        /// 聊天窗口中发送的消息块：多选框、右键菜单（{uuid}_Menu）、群消息未读人数（点击查看未读成员，{uuid}_WhoMissed）
+        /// </summary>
+        public static string MyGetSendedDiv(string userHeader, string content, string uuid, string loadState, string type, string unreadCount)
+        {
+            StringBuilder sbSendDiv = new StringBuilder();
+            sbSendDiv.AppendFormat("<div class=\"chat_content_group_self\" id=\"{2}\" msgtype=\"{6}\"><input type=\"checkbox\" class=\"chat_check\" value=\"{2}\" style=\"display:none\"/><img class=\"chat_content_avatar_self\" src=\"{0}\" width=\"40px\" height=\"40px\" oncontextmenu=\"imageRightClickNoShowMenu()\"/><div class=\"chart_load_state\" id=\"{4}\">{5}</div><div class=\"chat_content_border_self\" oncontextmenu=\"imageRightClick('{2}_Menu')\"{8}><div id=\"{3}\" contentType=\"msg\">{1}</div><div class=\"arrow_self\"></div><div class=\"arrowChild_self\"></div><div class=\"arrowChild_self1\"></div></div><div class=\"chart_unread_count\" id=\"{2}_UnreadCount\" onclick=\"jsobject.notify('{2}_WhoMissed')\" style=\"cursor:pointer\">{7}</div></div><div class=\"clear\"></div><a id=\"ok\"></a>",
+                userHeader, content, uuid, uuid + "_Content", uuid + "_LoadState", loadState, HtmlText(type), GetUnreadCountText(unreadCount), GetContentClick(uuid, type));
+            sbSendDiv.Replace("\\", "\\\\");
+            return sbSendDiv.ToString();
+        }
+
+        /// <summary>
+        /// 聊天窗口中收到的消息块：多选框、右键菜单（{uuid}_Menu）、点击头像与他聊天（{uuid}_CharWith）、右键头像（{uuid}_Header_名字）
+        /// </summary>
+        public static string MyGetReceivedDiv(string userText, string userHeader, string content, string uuid, string loadState, string type)
+        {
+            StringBuilder sbReceivedDiv = new StringBuilder();
+            sbReceivedDiv.AppendFormat("<div class=\"chat_content_group\" id=\"{2}\" msgtype=\"{8}\"><input type=\"checkbox\" class=\"chat_check\" value=\"{2}\" style=\"display:none\"/><img class=\"chat_content_avatar\" src=\"{0}\" width=\"40px\" height=\"40px\" onclick=\"jsobject.notify('{2}_CharWith')\" oncontextmenu=\"imageRightClick('{2}_Header_{7}')\" style=\"cursor:pointer\"/><div><div class=\"chat_user_title\">{6}</div><div class=\"chat_content_border\" oncontextmenu=\"imageRightClick('{2}_Menu')\"{9}><div id=\"{3}\" contentType=\"msg\">{1}</div><div class=\"arrow_buddy\"></div><div class=\"arrowChild_buddy\"></div><div class=\"arrowChild_buddy1\"></div></div><div  class=\"chart_load_state\" id=\"{4}\">{5}</div></div></div><div class=\"clear\"></div><a id=\"ok\"></a>",
+                HtmlText(userHeader), content, uuid, uuid + "_Content", uuid + "_LoadState", loadState, HtmlText(userText), JsAttributeText(userText), HtmlText(type), GetContentClick(uuid, type));
+            sbReceivedDiv.Replace("\\", "\\\\");
+            return sbReceivedDiv.ToString();
+        }
+
+        /// <summary>
+        /// 合并转发记录里的一条消息：发送者、发送时间与内容
+        /// </summary>
+        public static string GetPacketForwardDiv(string userText, string userHeader, string content, string uuid, string loadState, string type, string dateTime)
+        {
+            StringBuilder sbForwardDiv = new StringBuilder();
+            sbForwardDiv.AppendFormat("<div class=\"chat_content_group\" id=\"{2}\" msgtype=\"{7}\"><img class=\"chat_content_avatar\" src=\"{0}\" width=\"40px\" height=\"40px\" oncontextmenu=\"imageRightClickNoShowMenu()\"/><div><div class=\"chat_user_title\">{6}&nbsp;&nbsp;{8}</div><div class=\"chat_content_border\"{9}><div id=\"{3}\" contentType=\"msg\">{1}</div><div class=\"arrow_buddy\"></div><div class=\"arrowChild_buddy\"></div><div class=\"arrowChild_buddy1\"></div></div><div  class=\"chart_load_state\" id=\"{4}\">{5}</div></div></div><div class=\"clear\"></div><a id=\"ok\"></a>",
+                HtmlText(userHeader), content, uuid, uuid + "_Content", uuid + "_LoadState", loadState, HtmlText(userText), HtmlText(type), HtmlText(dateTime), GetContentClick(uuid, type));
+            sbForwardDiv.Replace("\\", "\\\\");
+            return sbForwardDiv.ToString();
+        }
+
+        /// <summary>
+        /// 搜索结果中发送的消息块，带“查看前后消息”（{uuid}_BeforeAfter）
+        /// </summary>
+        public static string GetBeforeAfterSendedDiv(string userHeader, string content, string uuid, string loadState, bool isSend)
+        {
+            return GetSendedDiv(userHeader, content, uuid, loadState) + GetBeforeAfterLink(uuid, isSend);
+        }
+
+        /// <summary>
+        /// 搜索结果中收到的消息块，带“查看前后消息”（{uuid}_BeforeAfter）
+        /// </summary>
+        public static string GetBeforeAfterReceivedDiv(string userText, string userHeader, string content, string uuid, string loadState, bool isgroup, bool isSend)
+        {
+            return GetReceivedDiv(userText, userHeader, content, uuid, loadState, isgroup) + GetBeforeAfterLink(uuid, isSend);
+        }
+
+        private static string GetBeforeAfterLink(string uuid, bool isSend)
+        {
+            return string.Format("<div class=\"{1}\" onclick=\"jsobject.notify('{0}_BeforeAfter')\" style=\"cursor:pointer\">查看前后消息</div><div class=\"clear\"></div>", uuid, isSend ? "before_after_self" : "before_after");
+        }
+
+        /// <summary>
+        /// 自身不带点击的内容（合并转发）点气泡打开：{uuid}_Click
+        /// </summary>
+        private static string GetContentClick(string uuid, string type)
+        {
+            return type == "PacketForward" ? string.Format(" onclick=\"jsobject.notify('{0}_Click')\" style=\"cursor:pointer\"", uuid) : "";
+        }
+
+        /// <summary>
+        /// 群消息未读人数的显示文字：大于0为“N人未读”，0为“全部已读”，不是数字不显示
+        /// </summary>
+        internal static string GetUnreadCountText(string unreadCount)
+        {
+            int count;
+            if (!int.TryParse(unreadCount, out count))
+            {
+                return "";
+            }
+            return count > 0 ? count + "人未读" : "全部已读";
         }
 
         #endregion
@@ -320,6 +408,58 @@ namespace WebChartLibrary.Template
             return returnString.ToString();
         }
 
+        /// <summary>
+        /// 文件消息（离线、直传、网盘分享）：进行中显示进度与取消（网盘分享无取消），完成后打开，收到而未在本地的可下载，
+        /// 离线与网盘文件在服务器上，才有“更多”（转存、转发）
+        /// </summary>
+        public static string GetContentForOfflineFileLoad(string uuid, string fileUrl, string fileLenght, string fileName, bool isDirect, FileState fileState, bool isSend, bool isOffline, bool isSkydrive)
+        {
+            string stateString = GetFileState(fileState);
+            string fileSizeString = GetFileSize(long.Parse(fileLenght));
+            string fileNameString = HtmlText(GetString(fileName, 18, 8));
+            fileName = HtmlText(fileName);
+            string downloadHtml = string.Format("<font class=\"optionname\" id='{0}_downloadfile' onclick=\"jsobject.notify('{0}_downloadfile')\" style=\"cursor:pointer\">下载</font>", uuid);
+            string barHtml = "";
+            string optionHtml = "";
+            switch (fileState)
+            {
+                case FileState.Uploading:
+                case FileState.Downloading:
+                case FileState.DealWith:
+                    barHtml = string.Format("<div class=\"progressbar\"><div class=\"bar\" id=\"{0}_bar\"></div></div>", uuid);
+                    if (!isSkydrive)
+                    {
+                        optionHtml = string.Format("<font class=\"optionname\" onclick=\"jsobject.notify('{0}_cancel')\" style=\"cursor:pointer\">取消</font>", uuid);
+                    }
+                    break;
+                case FileState.UploadComplate:
+                case FileState.DownLoadComplate:
+                    optionHtml = string.Format("<font class=\"optionname\" onclick=\"jsobject.notify('{0}_opfile')\" style=\"cursor:pointer\">打开</font>", uuid);
+                    if (!isDirect)
+                    {
+                        optionHtml += string.Format("&nbsp;&nbsp;<font class=\"optionname\" onclick=\"jsobject.notify('{0}_opfolder')\" style=\"cursor:pointer\">打开文件夹</font>", uuid);
+                    }
+                    if (isOffline || isSkydrive)
+                    {
+                        optionHtml += GetMoreActionDiv(uuid);
+                    }
+                    break;
+                case FileState.DownloadFailed:
+                    optionHtml = downloadHtml;
+                    break;
+                case FileState.None:
+                case FileState.UploadCancel:
+                    if (!isSend)
+                    {
+                        stateString = "";
+                        optionHtml = downloadHtml;
+                    }
+                    break;
+            }
+            return string.Format("<div class=\"file_panel_sender1\" id=\"{0}_panel\"><img class=\"file_type_img\" src=\"{1}\" oncontextmenu=\"imageRightClickNoShowMenu()\"/><div class=\"file_info_text\"><font class=\"filename\" title=\"{5}\">{2}</font><font class=\"filetip\">({3})</font><br id=\"fileBr\"/><font class=\"filetip\" id=\"{0}_stateTip\">{4}</font></div><div class=\"clear\"></div>{6}<div class=\"file_option_text\" id=\"{0}_option\">{7}</div><div class=\"clear\"></div></div>",
+                uuid, fileUrl, fileNameString, fileSizeString, stateString, fileName, barHtml, optionHtml);
+        }
+
         public static string GetMoreActionDiv(string uuid)
         {
             StringBuilder returnValue = new StringBuilder();
@@ -334,6 +474,37 @@ namespace WebChartLibrary.Template
             return returnValue.ToString();
         }
 
+
+        /// <summary>
+        /// 链接消息的内容：标题、图标（无则用iconUrl）与描述，点击打开（{uuid}_Click）；isHighLight时标出标题中的keyText
+        /// </summary>
+        public static string CreateLinkHtml(string uuid, string title, string icon, string description, string iconUrl, bool isHighLight, string keyText)
+        {
+            string titleHtml = HtmlText(title);
+            if (isHighLight && !string.IsNullOrEmpty(keyText) && titleHtml != null)
+            {
+                titleHtml = titleHtml.Replace(HtmlText(keyText), "<font class=\"keyText\">" + HtmlText(keyText) + "</font>");
+            }
+            return string.Format("<div class=\"chat_content_link\" onclick=\"jsobject.notify('{0}_Click')\" style=\"cursor:pointer\"><div class=\"link_title\">{1}</div><div class=\"link_body\"><img class=\"link_icon\" src=\"{2}\" width=\"40px\" height=\"40px\"/><div class=\"link_desc\">{3}</div></div></div>",
+                uuid, titleHtml, HtmlText(string.IsNullOrWhiteSpace(icon) ? iconUrl : icon), HtmlText(description));
+        }
+
+        /// <summary>
+        /// 合并转发消息的内容：标题（无则为“聊天记录”）与描述
+        /// </summary>
+        public static string CreatePacketForwardHtml(string title, string description)
+        {
+            return string.Format("<div class=\"chat_content_packet\"><div class=\"packet_title\">{0}</div><div class=\"packet_desc\">{1}</div></div>",
+                HtmlText(string.IsNullOrEmpty(title) ? "聊天记录" : title), HtmlText(description));
+        }
+
+        /// <summary>
+        /// 撤回提示，带“重新编辑”（{uuid}_WithDrawAndEdit）
+        /// </summary>
+        public static string GetContentForWithdrawAndEditNotice(string uuid, string notice)
+        {
+            return string.Format("<div class=\"noticeDiv\" id=\"{0}\">{1}&nbsp;<font class=\"optionname\" onclick=\"jsobject.notify('{0}_WithDrawAndEdit')\" style=\"cursor:pointer\">重新编辑</font></div><a id=\"ok\"></a>", uuid, notice);
+        }
 
         public static string GetContentForTime(string uuid, string time)
         {
@@ -502,6 +673,9 @@ namespace WebChartLibrary.Template
                 case FileState.UploadComplate:
                     stateString = "";
                     break;
+                case FileState.文件已被移除:
+                    stateString = "文件已被移除!";
+                    break;
                 case FileState.None:
                     stateString = "";
                     break;
@@ -572,6 +746,15 @@ namespace WebChartLibrary.Template
             }
             return imgUrl;
         }
+        /// <summary>
+        /// 文件类型图标；fileTypeDir不为空时取该目录下的同名图标（如导出记录的./FileType）
+        /// </summary>
+        public static string GetFileTypeURL(string Name, bool isFile, string fileTypeDir)
+        {
+            string imgUrl = GetFileTypeURL(Name, isFile);
+            return string.IsNullOrEmpty(fileTypeDir) ? imgUrl : fileTypeDir + "/" + imgUrl.Substring(imgUrl.LastIndexOf('\\') + 1);
+        }
+
         public static string GetFileTypeDescribe(string Name, bool isFile)
         {
             string describeString = null;
@@ -680,6 +863,46 @@ namespace WebChartLibrary.Template
                 image.Dispose();
             }
             GetScaleWidthHeight(imgWidth, imgHeight, scaleWidth, scaleHeight, out newWidth, out newHeight);
+        }
+
+        /// <summary>
+        /// 图片的缩略图路径：同目录下的“名字_scale.扩展名”
+        /// </summary>
+        public static void SourceToScaleUrl(string source, ref string scaleUrl)
+        {
+            if (string.IsNullOrEmpty(source) || source.LastIndexOf('.') <= source.LastIndexOf('\\'))
+            {
+                return;
+            }
+            scaleUrl = source.Insert(source.LastIndexOf('.'), "_scale");
+        }
+
+        /// <summary>
+        /// 图片大于maxWidth×maxHeight时按比例缩小存到scaleUrl，返回是否生成了缩略图；width、height为缩小后的尺寸
+        /// </summary>
+        public static bool ScaleBitmap(string source, string scaleUrl, double maxWidth, double maxHeight, ref double width, ref double height)
+        {
+            try
+            {
+                using (FileStream filestream = new FileStream(source, FileMode.Open, FileAccess.Read))
+                using (var image = System.Drawing.Image.FromStream(filestream))
+                {
+                    GetScaleWidthHeight(image.Width, image.Height, maxWidth, maxHeight, out width, out height);
+                    if ((int)width >= image.Width || (int)width <= 0 || (int)height <= 0)
+                    {
+                        return false;
+                    }
+                    using (var bitmap = new System.Drawing.Bitmap(image, (int)width, (int)height))
+                    {
+                        bitmap.Save(scaleUrl, image.RawFormat);
+                    }
+                }
+                return true;
+            }
+            catch
+            {
+                return false;
+            }
         }
 
         public static string GetDateTimeFormat(DateTime time)

@@ -27,8 +27,53 @@ namespace DrariBex.Core.Helpers
     /// </summary>
     public partial class WebChartBrowser : UserControl
     {
-        public event Action DocumentComplete;
+        public Action DocumentComplete;
         public event Action<string> ForwardMethod;
+
+        #region 页面回调（SetJsHandle 后由 jsobject.notify 分发，参数为消息id）
+
+        /// <summary>
+        /// 右键消息：显示该消息的菜单
+        /// </summary>
+        public Action<string> ShowMenu;
+        /// <summary>
+        /// 右键选中的内容：只显示复制
+        /// </summary>
+        public Action ShowMultipleMenu;
+        /// <summary>
+        /// 点击消息内容（图片、语音、链接、合并转发）
+        /// </summary>
+        public Action<string> Message_Click;
+        public Action<string> FileReUpload;
+        public Action<string> ImageReDownload;
+        public Action<string> DownloadFile;
+        public Action<string> OpenSkyDrive;
+        public Action<string> OpenFile;
+        public Action<string> OpenFolder;
+        public Action<string> CancleDownload;
+        /// <summary>
+        /// 点击文字中的网址，参数为网址
+        /// </summary>
+        public Action<string> UrlClick;
+        /// <summary>
+        /// 点击“查看更多消息”
+        /// </summary>
+        public Action<string> GetMoreMessage;
+        public Action<string> WithDrawAndEdit;
+        public Action<string> ScrollToRead;
+        public Action<string> MsgReSend;
+        public Action<string> CharWith;
+        public Action<string> ShowHeaderMenu;
+        public Action<string> ShowWhoMissedMsg;
+        public Action<string> His_BeforeAfter;
+        /// <summary>
+        /// 页面回传的滚动位置
+        /// </summary>
+        public Action<string> His_ScrollPos;
+
+        private UserJSObject jsHandle;
+
+        #endregion
 
         public WebChartBrowser()
         {
@@ -59,6 +104,10 @@ namespace DrariBex.Core.Helpers
             if (DocumentComplete != null && browser.IsDocumentReady)
             {
                 browser.ExecuteJavascript("scrollAddHidden();");
+                if (jsHandle != null)
+                {
+                    LoadJs(jsHandle);
+                }
                 DocumentComplete();
                 DocumentComplete = null;
 
@@ -362,6 +411,14 @@ namespace DrariBex.Core.Helpers
                 }
             }
             catch { return; }
+            if (ShowMultipleMenu != null)
+            {
+                if (itemCopy.Visibility == Visibility.Visible)
+                {
+                    ShowMultipleMenu();
+                }
+                return;
+            }
             browser.ContextMenu.IsOpen = true;
         }
 
@@ -713,6 +770,112 @@ namespace DrariBex.Core.Helpers
             }
         }
        
+        /// <summary>
+        /// 页面回调交给本控件分发：文档就绪时绑定 jsobject
+        /// </summary>
+        public void SetJsHandle()
+        {
+            jsHandle = new UserJSObject();
+            jsHandle.JsNotify += JsHandle_Notify;
+            if (browser != null && browser.IsDocumentReady)
+            {
+                LoadJs(jsHandle);
+            }
+        }
+
+        /// <summary>
+        /// 页面的 jsobject.notify：“消息id_动作”，按动作交给对应的回调
+        /// </summary>
+        private void JsHandle_Notify(string obj)
+        {
+            if (string.IsNullOrEmpty(obj))
+            {
+                return;
+            }
+            if (obj == "moreMessage")
+            {
+                CallBack(GetMoreMessage, obj);
+                return;
+            }
+            if (obj == "scrollToRead")
+            {
+                CallBack(ScrollToRead, obj);
+                return;
+            }
+            if (obj.StartsWith("ScrollPos_"))
+            {
+                CallBack(His_ScrollPos, obj.Substring("ScrollPos_".Length));
+                return;
+            }
+            int index = obj.IndexOf("_Url_");
+            if (index > 0)
+            {
+                CallBack(UrlClick, obj.Substring(index + "_Url_".Length));
+                return;
+            }
+            index = obj.IndexOf("_Header_");
+            if (index > 0)
+            {
+                CallBack(ShowHeaderMenu, obj.Substring(0, index));
+                return;
+            }
+            var handles = new KeyValuePair<string, Action<string>>[]
+            {
+                new KeyValuePair<string, Action<string>>("_Image_Timeout", ImageReDownload),
+                new KeyValuePair<string, Action<string>>("_RightImage", ShowMenu),
+                new KeyValuePair<string, Action<string>>("_Menu", ShowMenu),
+                new KeyValuePair<string, Action<string>>("_Image", Message_Click),
+                new KeyValuePair<string, Action<string>>("_sound", Message_Click),
+                new KeyValuePair<string, Action<string>>("_Click", Message_Click),
+                new KeyValuePair<string, Action<string>>("_Timeout", MsgReSend),
+                new KeyValuePair<string, Action<string>>("_UploadFileFail", FileReUpload),
+                new KeyValuePair<string, Action<string>>("_downloadfile", DownloadFile),
+                new KeyValuePair<string, Action<string>>("_opfile", OpenFile),
+                new KeyValuePair<string, Action<string>>("_opfolder", OpenFolder),
+                new KeyValuePair<string, Action<string>>("_cancel", CancleDownload),
+                new KeyValuePair<string, Action<string>>("_savetoSkyDrive", OpenSkyDrive),
+                new KeyValuePair<string, Action<string>>("_WithDrawAndEdit", WithDrawAndEdit),
+                new KeyValuePair<string, Action<string>>("_CharWith", CharWith),
+                new KeyValuePair<string, Action<string>>("_WhoMissed", ShowWhoMissedMsg),
+                new KeyValuePair<string, Action<string>>("_BeforeAfter", His_BeforeAfter)
+            };
+            foreach (var handle in handles)
+            {
+                if (obj.EndsWith(handle.Key))
+                {
+                    CallBack(handle.Value, obj.Substring(0, obj.Length - handle.Key.Length));
+                    return;
+                }
+            }
+        }
+
+        private static void CallBack(Action<string> action, string value)
+        {
+            if (action != null)
+            {
+                action(value);
+            }
+        }
+
+        /// <summary>
+        /// 多选：显示或隐藏每条消息前的勾选框（隐藏时取消勾选）
+        /// </summary>
+        public void SetCheckBoxVisible(bool isVisible)
+        {
+            if (browser != null && browser.IsDocumentReady)
+            {
+                browser.ExecuteJavascript(string.Format("var checks=document.getElementsByClassName('chat_check');for(var i=0;i<checks.length;i++){{checks[i].style.display='{0}';checks[i].checked=false;}}", isVisible ? "inline" : "none"));
+            }
+        }
+
+        /// <summary>
+        /// 复制页面中选中的内容
+        /// </summary>
+        public void CopySelectContent()
+        {
+            itemCopy_Click(itemCopy, null);
+        }
+
         private void UserControl_Unloaded(object sender, RoutedEventArgs e)
         {
             if (browser != null)
