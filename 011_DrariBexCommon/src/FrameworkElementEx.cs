@@ -33,7 +33,7 @@ namespace DrariBex.Common
         /// <summary>
         /// 显示宿主窗口，并记下它以便统一关闭
         /// </summary>
-        public static void ShowHost(HostPopup hostPopup)
+        public static void ShowHost(this HostPopup hostPopup)
         {
             childWindows.Add(hostPopup);
             hostPopup.Closed += (s, e) => childWindows.Remove(hostPopup);

@@ -12,7 +12,7 @@ namespace DrariBex.Common.Helper
             return JsonConvert.SerializeObject(obj);
         }
 
-        public static T FromJson<T>(string json)
+        public static T FromJson<T>(this string json)
         {
             return JsonConvert.DeserializeObject<T>(json);
         }

@@ -21,6 +21,7 @@ namespace DrariBex.Common.Helper
         None = 0,
         Alt = 1,
         Control = 2,
+        Ctrl = Control,
         Shift = 4,
         Windows = 8
     }
