@@ -1,7 +1,5 @@
-using Aliyun.OSS.Common.Communication;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using DrariBex.Common.Extensions;
 using DrariBex.Core.Data;
 using DrariBex.Core.Helpers;
 using DrariBex.Core.GardaVia;

@@ -35,7 +35,11 @@ namespace DrariBex.Core
 
 		RefreshChar,
 
-		AddIdentifyMessage
+		AddIdentifyMessage,
+
+		FriendSystem,
+
+		ModifyMessageRead
     }
 
     /// <summary>

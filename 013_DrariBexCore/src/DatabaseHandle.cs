@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using SQLiteHelper;
-using DrariBex.Common.Utils;
 
 namespace DrariBex.Core
 {

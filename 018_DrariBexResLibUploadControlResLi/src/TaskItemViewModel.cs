@@ -12,7 +12,7 @@ using GalaSoft.MvvmLight;
 using DrariBex.Common;
 using DrariBex.Common.TipWindow;
 using DrariBex.Core.Data;
-using DrariBex.Core.GardaVia.GardaViaUserManager;
+using static DrariBex.Core.GardaVia.GardaViaUserManager;
 using DrariBex.Core.FensaVio.Proxy;
 using DrariBex.CustomizationReourses;
 
@@ -683,6 +683,7 @@ namespace DrariBex.ResLibUploadControl.ResLib
                 if (UploadState == UploadState.Stop)
                 {
                     CurrentSize -= currentpos;
+                    uploadfile.CurrentSize -= currentpos;
                     uploadfile.UploadState = UploadState.Stop;
                     if (client.Connected)
                     {

@@ -724,7 +724,7 @@ namespace DrariBex.ScreenShot
         /// </summary>
         private void cavs_MouseRightButtonDown(object sender, MouseButtonEventArgs e)
         {
-            thumb.SetCursor(DrariBex.CustomizationReourses.ElementType.None, 4);
+            thumb.SetCursor(ElementType.None, 4);
         }
 
         #endregion 函数

@@ -7,7 +7,7 @@ using DrariBex.Core.GardaVia;
 
 namespace DrariBex.Core.Chart
 {
-    public abstract class  ChartModel : ViewModelBase
+    public partial class ChartModel : ViewModelBase
     {
         //这个id如果是好友的话就是用户id，如果是组群的话就是群id
         public string Id { get;protected set; }

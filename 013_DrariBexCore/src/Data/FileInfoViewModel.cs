@@ -5,7 +5,6 @@ using System.Threading;
 
 using GalaSoft.MvvmLight;
 using System.IO;
-using DrariBex.Client.UIEntity;
 using DrariBex.Core;
 using DrariBex.Common.Helper;
 using DrariBex.Core.XMessage;

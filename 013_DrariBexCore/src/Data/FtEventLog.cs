@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using DrariBex.Core.Helpers;
 using DrariBex.Core.FensaVio.Proxy;
-using DrariBex.Common.Model.Events;
 using DrariBex.CustomizationReourses;
 
 namespace DrariBex.Core.Data

@@ -1,6 +1,5 @@
 using DrariBex.Core;
 using DrariBex.CustomizationReourses;
-using agsXMPP.protocol.iq.filetransfer;
 
 namespace DrariBex.Core.Data
 {

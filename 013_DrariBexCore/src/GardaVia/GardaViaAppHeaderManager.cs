@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using System.IO;
-using DrariBex.Core.UpDownLoad;
 using System.Drawing;
 using System.Net;
 using DrariBex.Core.FensaVio.Proxy;

@@ -1,5 +1,4 @@
 using System.Windows;
-using DrariBex.Core.Base;
 using DrariBex.Core.Config;
 using DrariBex.Core.GardaVia;
 

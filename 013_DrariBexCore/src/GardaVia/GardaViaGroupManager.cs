@@ -1,13 +1,9 @@
 using System.Collections.Generic;
 using DrariBex.Common.Helper;
-using DrariBex.Common.Service;
-using DrariBex.Core.ViewModel.UIChat;
 using GalaSoft.MvvmLight.Messaging;
 using DrariBex.Core.ViewModel;
 using DrariBex.Core.Helpers;
 using DrariBex.Core.FensaVio.Proxy;
-using DrariBex.Core.FensaVio.Bean;
-using DrariBex.Core.AfxCode;
 using DrariBex.Common;
 
 

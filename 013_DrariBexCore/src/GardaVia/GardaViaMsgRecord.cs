@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Windows;
-using DrariBex.Core.Base;
 using DrariBex.Core.Config;
 using DrariBex.Core.GardaVia;
 

@@ -8,8 +8,6 @@ using DrariBex.Common.Helper;
 using System.Drawing.Imaging;
 using System.Threading.Tasks;
 using DrariBex.Core.FensaVio.Proxy;
-using DrariBex.Core.UpDownLoad;
-using DrariBex.Core.XMessage.Model;
 using DrariBex.Core.XMessage;
 using System.Windows;
 

@@ -3,7 +3,6 @@ using DrariBex.Common.Helper;
 using System.IO;
 using Aliyun_OSS_SDK;
 using Aliyun.OSS;
-using DrariBex.Common.Service;
 using DrariBex.Core.ViewModel;
 using DrariBex.Core.Helpers;
 using DrariBex.Core.FensaVio.Proxy;
@@ -50,7 +49,7 @@ namespace DrariBex.Core.GardaVia
                         try
                         {
                             //可能是有 网络，也可能没有 网络，先尝试从网络中进行请求，请求不到的话，则从自己的数据库中进行获取
-                            if (!IMServer_SDK.IMService.GetConfigs(GardaViaUserManager.GardaViaMnger.GardaViaLoginInfo.imUserId, ref getConfigResponse))
+                            if (!IMServer_SDK.IMService.GetConfigs(GardaViaUserManager.GardaViaMnger.GardaViaLoginInfo.imUserId, out getConfigResponse))
                             {
                                 string imConfig = DataBaseManager.GetSettingByKey("IMCONFIG");
                                 if (!string.IsNullOrWhiteSpace(imConfig))

@@ -1,6 +1,5 @@
 using System;
 using DrariBex.Core.XMessage;
-using DrariBex.Util;
 
 namespace DrariBex.Core.ViewModel
 {

@@ -4,7 +4,6 @@ using System.Windows;
 using System.IO;
 using DrariBex.Core.Data;
 using DrariBex.Core.FensaVio.Config;
-using DrariBex.Util;
 using DrariBex.Core.GardaVia;
 
 namespace DrariBex.Core.ViewModel

@@ -4,7 +4,6 @@ using GalaSoft.MvvmLight.Messaging;
 using DrariBex.Core.Data;
 using DrariBex.Core.Node;
 using DrariBex.Core.ViewModel;
-using DrariBex.Core.ViewModel.ChartItem;
 using System.Drawing;
 using DrariBex.Core.GardaVia;
 using System.Timers;
@@ -282,13 +281,13 @@ namespace DrariBex.Core.XMessage
         /// </summary>
         public void SendMsg_SendGroupNotice(GardaViaGroupNoticeRecord record)
         {
-            if (IMSelector.Instance.isIM == IM.IM_XMPP)
+            if (IMSelector.Instance.isIM == IMPassway.Tigase)
             {
                 XSend(record, XMessageType.SendGroupNotice);
             }
         }
 
-        public void SendMsg_ShowFriendNotice(object[] obj)
+        public void SendMsg_ShowFriendNotice(params object[] obj)
         {
             XSend<object[]>(obj, XMessageType.ShowFriendNotice);
         }
@@ -461,7 +460,7 @@ namespace DrariBex.Core.XMessage
         }
         public void SendMsg_SyncGetOrg()
         {
-            XSend<string>(null, XMessageType.SyncGetOrg);
+            XSend<bool>(true, XMessageType.SyncGetOrg);
         }
 
         public void SendMsg_FreshChartMsg()

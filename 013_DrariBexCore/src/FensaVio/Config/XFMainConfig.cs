@@ -1,6 +1,6 @@
 using DrariBex.CustomizationReourses;
 using DrariBex.Common.Helper;
-using DrariBex.Core.GardaVia.GardaViaUserManager;
+using static DrariBex.Core.GardaVia.GardaViaUserManager;
 using agsXMPP;
 using System;
 using System.Collections.Generic;
@@ -85,6 +85,13 @@ namespace DrariBex.Core.FensaVio.Config
             get { return string.Format("{0}/services/lexin/login", basest.FensaVioServer); }
         }
         #endregion
+        /// <summary>
+        /// 访问事件统计上报
+        /// </summary>
+        public static string UploadEventUrl
+        {
+            get { return string.Format("{0}/services/lexin/event/upload", basest.FensaVioServer); }
+        }
         #region Application
         public static string GetLastSyncDatelineUrl(String schoolId)
         {

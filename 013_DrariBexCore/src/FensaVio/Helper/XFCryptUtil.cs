@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
-using DrariBex.CustomizationReourses.Helpers;
 
 namespace DrariBex.Core.FensaVio.Helper
 {

@@ -10,7 +10,6 @@ using DrariBex.Core.Data;
 using DrariBex.Core.FensaVio.Config;
 using DrariBex.Core.GardaVia;
 using DrariBex.Common.Helper;
-using DrariBex.Core.GardaVia.GardaViaUserManager;
 using DrariBex.Common;
 using DrariBex.Common.TipWindow;
 using DrariBex.Core.GardaViaGroup.Data;

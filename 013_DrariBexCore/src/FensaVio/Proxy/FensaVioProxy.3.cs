@@ -7,7 +7,7 @@ using DrariBex.Common.Helper;
 using DrariBex.Core.Data;
 using DrariBex.Core.Helpers;
 using DrariBex.Core.GardaVia;
-using DrariBex.Core.GardaVia.GardaViaUserManager;
+using static DrariBex.Core.GardaVia.GardaViaUserManager;
 using DrariBex.Core.GardaViaGroup.Data;
 using DrariBex.Core.FensaVio.Config;
 

@@ -11,7 +11,7 @@ using DrariBex.Common.Helper;
 using DrariBex.Core.Helpers;
 using System.Web;
 using DrariBex.CustomizationReourses;
-using DrariBex.Core.GardaVia.GardaViaUserManager;
+using static DrariBex.Core.GardaVia.GardaViaUserManager;
 namespace DrariBex.Core.FensaVio.Proxy
 {
     public partial class FensaVioProxy

@@ -8,29 +8,16 @@ using DrariBex.Common.Helper;
 using DrariBex.Core.Data;
 using System.Linq;
 using DrariBex.Core.GardaVia;
-using DrariBex.CustomizationReourses.Helpers;
-using LoggerHelper;
-using DrariBex.Core.XiaomengInfo.Config;
 using System.Windows.Forms;
-using DrariBex.Core.Properties;
 using DrariBex.Core.FensaVio.Helper;
 using DrariBex.Core.FensaVio.Data;
-using DrariBex.Core.CloudLibrary;
 using DrariBex.Core.FensaVio.Config;
 
 namespace DrariBex.Core.FensaVio.Proxy
 {
-    public class FensaVioProxy
+    public partial class FensaVioProxy
     {
-        public static HttpItem ZenreRenHttpItem = new HttpItem();
         public static HttpItem NorrolixHttpItem = new HttpItem();
-        #region 属性
-
-        public HttpItem HttpItem
-        {
-            get { return ZenreRenHttpItem; }
-        }
-        #endregion
 
         #region 上传验证
 
@@ -70,7 +57,7 @@ namespace DrariBex.Core.FensaVio.Proxy
             }
             catch (Exception ex)
             {
-                LoggerHelper.DrariBex_Core_Log.WriteLog(ex, "UploadValidate方法执行失败, 原因如下：");
+                DrariBex_Core_Log.WriteLog(ex, "UploadValidate方法执行失败, 原因如下：");
                 return false;
             }
 
@@ -108,7 +95,7 @@ namespace DrariBex.Core.FensaVio.Proxy
             }
             catch (Exception ex)
             {
-                LoggerHelper.DrariBex_Core_Log.WriteLog(ex, "CreateReslibFolder方法执行失败, 原因如下：");
+                DrariBex_Core_Log.WriteLog(ex, "CreateReslibFolder方法执行失败, 原因如下：");
                 return false;
             }
 
@@ -141,7 +128,7 @@ namespace DrariBex.Core.FensaVio.Proxy
             }
             catch (Exception ex)
             {
-                LoggerHelper.DrariBex_Core_Log.WriteLog(ex, "ReNameReslibFolder方法执行失败, 原因如下：");
+                DrariBex_Core_Log.WriteLog(ex, "ReNameReslibFolder方法执行失败, 原因如下：");
                 return false;
             }
 
@@ -173,7 +160,7 @@ namespace DrariBex.Core.FensaVio.Proxy
             }
             catch (Exception ex)
             {
-                LoggerHelper.DrariBex_Core_Log.WriteLog(ex, "CreateReslibFolder方法执行失败, 原因如下：");
+                DrariBex_Core_Log.WriteLog(ex, "CreateReslibFolder方法执行失败, 原因如下：");
                 return false;
             }
 
@@ -208,7 +195,7 @@ namespace DrariBex.Core.FensaVio.Proxy
             }
             catch (Exception ex)
             {
-                LoggerHelper.DrariBex_Core_Log.WriteLog(ex, "GetCommonUpdateFlag方法执行失败, 原因如下：");
+                DrariBex_Core_Log.WriteLog(ex, "GetCommonUpdateFlag方法执行失败, 原因如下：");
                 return false;
             }
 
@@ -246,7 +233,7 @@ namespace DrariBex.Core.FensaVio.Proxy
             }
             catch (Exception ex)
             {
-                LoggerHelper.DrariBex_Core_Log.WriteLog(ex, "GetZenrerenUpdateFlag方法执行失败, 原因如下：");
+                DrariBex_Core_Log.WriteLog(ex, "GetZenrerenUpdateFlag方法执行失败, 原因如下：");
                 return false;
             }
 
@@ -274,7 +261,7 @@ namespace DrariBex.Core.FensaVio.Proxy
             }
             catch (Exception ex)
             {
-                LoggerHelper.DrariBex_Core_Log.WriteLog(ex.ToString());
+                DrariBex_Core_Log.WriteLog(ex.ToString());
                 return false;
             }
             return false;
@@ -324,7 +311,7 @@ namespace DrariBex.Core.FensaVio.Proxy
             }
             catch (Exception ex)
             {
-                LoggerHelper.DrariBex_Core_Log.WriteLog(ex, "GetLoginKey方法执行失败, 原因如下：");
+                DrariBex_Core_Log.WriteLog(ex, "GetLoginKey方法执行失败, 原因如下：");
             }
             return true;
         }
@@ -357,7 +344,7 @@ namespace DrariBex.Core.FensaVio.Proxy
             }
             catch (Exception ex)
             {
-                LoggerHelper.DrariBex_Core_Log.WriteLog(ex, "GetQrCodeState方法执行失败");
+                DrariBex_Core_Log.WriteLog(ex, "GetQrCodeState方法执行失败");
             }
             return false;
         }
@@ -379,7 +366,7 @@ namespace DrariBex.Core.FensaVio.Proxy
                 {
                     if (string.IsNullOrWhiteSpace(result.Html))
                     {
-                        LoggerHelper.DrariBex_Core_Log.WriteLog(null, "DownloadOfflineDirectHttp失败,HTML为空");
+                        DrariBex_Core_Log.WriteLog(null, "DownloadOfflineDirectHttp失败,HTML为空");
                         return false;
                     }
                     downloadOffPath = result.Html.FromJson<DownloadOfflineFileSitrep>();
@@ -387,7 +374,7 @@ namespace DrariBex.Core.FensaVio.Proxy
                     {
                         if (!string.IsNullOrWhiteSpace(downloadOffPath.msg) && downloadOffPath.msg != "用户取消!")
                         {
-                            LoggerHelper.DrariBex_Core_Log.WriteLog(null, "DownloadOfflineDirectHttp失败", downloadOffPath.msg);
+                            DrariBex_Core_Log.WriteLog(null, "DownloadOfflineDirectHttp失败", downloadOffPath.msg);
                         }
 
                         return false;
@@ -396,13 +383,13 @@ namespace DrariBex.Core.FensaVio.Proxy
                 }
                 else
                 {
-                    LoggerHelper.DrariBex_Core_Log.WriteLog(null, "DownloadOfflineDirectHttp失败", " 文件id：" + fileId);
+                    DrariBex_Core_Log.WriteLog(null, "DownloadOfflineDirectHttp失败", " 文件id：" + fileId);
                 }
                 return false;
             }
             catch (Exception ex)
             {
-                LoggerHelper.DrariBex_Core_Log.WriteLog(ex, "DownloadOfflineDirectHttp失败, 原因如下：");
+                DrariBex_Core_Log.WriteLog(ex, "DownloadOfflineDirectHttp失败, 原因如下：");
                 return false;
             }
         }
@@ -431,7 +418,7 @@ namespace DrariBex.Core.FensaVio.Proxy
             }
             catch (Exception ex)
             {
-                LoggerHelper.DrariBex_Core_Log.WriteLog(ex, "GetIdentitiesList失败, 原因如下：");
+                DrariBex_Core_Log.WriteLog(ex, "GetIdentitiesList失败, 原因如下：");
                 return true;
             }
 
@@ -464,7 +451,7 @@ namespace DrariBex.Core.FensaVio.Proxy
             }
             catch (Exception ex)
             {
-                LoggerHelper.DrariBex_Core_Log.WriteLog(ex, "GetSchoolSetting失败, 原因如下：");
+                DrariBex_Core_Log.WriteLog(ex, "GetSchoolSetting失败, 原因如下：");
                 return true;
             }
 
@@ -494,7 +481,7 @@ namespace DrariBex.Core.FensaVio.Proxy
             }
             catch (Exception ex)
             {
-                LoggerHelper.DrariBex_Core_Log.WriteLog(ex, "GetOtherIdentities失败, 原因如下：");
+                DrariBex_Core_Log.WriteLog(ex, "GetOtherIdentities失败, 原因如下：");
                 return true;
             }
 
@@ -525,7 +512,7 @@ namespace DrariBex.Core.FensaVio.Proxy
             }
             catch (Exception ex)
             {
-                LoggerHelper.DrariBex_Core_Log.WriteLog(ex, "GetGroupIdentity失败, 原因如下：");
+                DrariBex_Core_Log.WriteLog(ex, "GetGroupIdentity失败, 原因如下：");
                 return true;
             }
 
@@ -548,7 +535,7 @@ namespace DrariBex.Core.FensaVio.Proxy
                 {
                     if (string.IsNullOrWhiteSpace(result.Html))
                     {
-                        LoggerHelper.DrariBex_Core_Log.WriteLog(null, "DownloadOfflineDirectHttp失败,HTML为空");
+                        DrariBex_Core_Log.WriteLog(null, "DownloadOfflineDirectHttp失败,HTML为空");
                         return false;
                     }
                     downloadOffPath = result.Html.FromJson<DownloadOfflineFileSitrep>();
@@ -556,7 +543,7 @@ namespace DrariBex.Core.FensaVio.Proxy
                     {
                         if (!string.IsNullOrWhiteSpace(downloadOffPath.msg) && downloadOffPath.msg != "用户取消!")
                         {
-                            LoggerHelper.DrariBex_Core_Log.WriteLog(null, "DownloadNormalDirectHttp失败", downloadOffPath.msg);
+                            DrariBex_Core_Log.WriteLog(null, "DownloadNormalDirectHttp失败", downloadOffPath.msg);
                         }
 
                         return false;
@@ -565,13 +552,13 @@ namespace DrariBex.Core.FensaVio.Proxy
                 }
                 else
                 {
-                    LoggerHelper.DrariBex_Core_Log.WriteLog(null, "DownloadNormalDirectHttp失败", "文件路径：" + sycmi.Source);
+                    DrariBex_Core_Log.WriteLog(null, "DownloadNormalDirectHttp失败", "文件路径：" + sycmi.Source);
                 }
                 return false;
             }
             catch (Exception ex)
             {
-                LoggerHelper.DrariBex_Core_Log.WriteLog(ex, "DownloadNormalDirectHttp失败, 原因如下：");
+                DrariBex_Core_Log.WriteLog(ex, "DownloadNormalDirectHttp失败, 原因如下：");
                 return false;
             }
         }

@@ -5,17 +5,16 @@ using System.Linq;
 using System.Text;
 using System.Net;
 using System.Collections;
+using DrariBex.Core.Data;
 using DrariBex.Core.FensaVio.Data;
 using DrariBex.Core.FensaVio.Config;
 using DrariBex.Core.FensaVio.Helper;
 using DrariBex.Core.GardaVia;
 using DrariBex.Common.Helper;
-using DrariBex.Core.GardaVia.LocalProtocol;
 using DrariBex.Core.XMessage;
-using DrariBex.Core.GardaVia.NewMsgPush;
 namespace DrariBex.Core.FensaVio.Proxy
 {
-    public class FensaVioProxy
+    public partial class FensaVioProxy
     {
 
         /// <summary>
@@ -58,6 +57,13 @@ namespace DrariBex.Core.FensaVio.Proxy
         public HttpItem HttpItem
         {
             get { return _httpitem; }
+        }
+
+        /// <summary>
+        /// 构造函数（使用默认请求头）
+        /// </summary>
+        public FensaVioProxy() : this(null)
+        {
         }
 
         /// <summary>
@@ -818,5 +824,38 @@ namespace DrariBex.Core.FensaVio.Proxy
         }
 
         #endregion 四叶草
+
+        #region 事件统计
+
+        /// <summary>
+        /// 上传访问事件（登录、点消息、点应用）
+        /// </summary>
+        public bool UploadEvent(FtEventData data, bool isDebug)
+        {
+            try
+            {
+                Hashtable parameters = new Hashtable();
+                parameters.Add("appId", data.appId);
+                parameters.Add("userId", data.userId);
+                parameters.Add("sessionId", data.sessionId);
+                parameters.Add("sourceType", data.sourceType);
+                parameters.Add("visitType", data.visitType);
+                parameters.Add("clientType", FtEventLog.client_type);
+                HttpHelper http = new HttpHelper();
+                HttpResult http_result = http.PostHtml(XFMainConfig.UploadEventUrl, HttpItem, parameters, true);
+                if (isDebug)
+                {
+                    DrariBex_Core_Log.WriteInfo("UploadEvent " + data.appId + " " + data.visitType + "：" + http_result.StatusCode + " " + http_result.Html);
+                }
+                return http_result.StatusCode == HttpStatusCode.OK;
+            }
+            catch (Exception ex)
+            {
+                DrariBex_Core_Log.WriteLog(ex, "UploadEvent失败, 原因如下：", "", false);
+                return false;
+            }
+        }
+
+        #endregion 事件统计
     }
 }

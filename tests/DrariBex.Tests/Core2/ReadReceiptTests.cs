@@ -1,0 +1,43 @@
+using System.Collections.Generic;
+using System.Text;
+using System.Xml.Linq;
+using agsXMPP.net;
+using DrariBex.Common.Helper;
+using DrariBex.Core;
+using DrariBex.Core.Chart;
+using DrariBex.Core.FensaVio.Data;
+using DrariBex.Core.GardaVia;
+using Xunit;
+
+namespace DrariBex.Tests.Core2
+{
+    // GardaViaReturnReceiptManager 有 DispatcherTimer 字段，单例构造要用 Application.Current，Mono 下不能加载；
+    // 这里测接收方的已读回执：它发出的 sys=2 记录正是该管理器按 msg 里的 UUID 标记“已读”的那种
+    [Collection("Core")]
+    public class ReadReceiptTests
+    {
+        [Fact]
+        public void ReadingAnIncomingMessageSendsOneReceiptToItsSender()
+        {
+            GardaViaUserManager.GardaViaMnger.GardaViaLoginInfo = new GardaViaLoginData { userName = "张三" };
+            IMSelector.Instance.isIM = IMPassway.Tigase;
+            List<string> written = new List<string>();
+            OnSocketDataHandler onWrite = (s, data, count) => written.Add(Encoding.UTF8.GetString(data, 0, count));
+            GardaViaXMPPClient.Client.AgsXmpp.OnWriteSocketData += onWrite;
+            ChartModel chart = new ChartModel("im2", false);
+            GardaViaMessageItemViewModel incoming = new GardaViaMessageItemViewModel { UUID = "u1", UserBare = "im2@im.test" };
+
+            chart.SendsReadedMsg(incoming, "");
+            chart.SendsReadedMsg(incoming, "");
+            GardaViaXMPPClient.Client.AgsXmpp.OnWriteSocketData -= onWrite;
+
+            XElement stanza = XElement.Parse(Assert.Single(written));
+            Assert.Equal("im2@im.test", (string)stanza.Attribute("to"));
+            GardaViaMsgRecord receipt = JsonHelper.FromJson<GardaViaMsgRecord>(stanza.Element(XName.Get("body", "jabber:client")).Value);
+            Assert.Equal(2, receipt.sys);
+            Assert.Equal("u1", receipt.msg);
+            Assert.Equal("张三", receipt.userName);
+            Assert.Equal(0, incoming.R);
+        }
+    }
+}
