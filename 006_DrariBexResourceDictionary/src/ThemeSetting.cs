@@ -1,9 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Media;
-using GalaSoft.MvvmLight.Messaging;
 using Telerik.Windows.Controls;
-using DrariBex.Core;
 
 
 namespace DrariBex.ResourceDictionary

@@ -546,7 +546,7 @@ namespace DrariBex.History
             {
                 if (his.record != null && his.record.Count != 0) 
                 {
-                    XmlSerializerHelper<XMLHistory>.Serialize(this.MessgeFile, new XMLHistory());
+                    XmlSerializerHelper<XMLHistory>.Serialize(this.MessgeFile, his);
                 }
             }
         }

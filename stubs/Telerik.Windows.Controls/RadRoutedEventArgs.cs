@@ -17,3 +17,13 @@ namespace Telerik.Windows.Controls
         }
     }
 }
+
+namespace Telerik.Windows.Controls
+{
+    /// <summary>
+    /// Telerik 分页控件的页码改变事件参数
+    /// </summary>
+    public class PageIndexChangedEventArgs : System.EventArgs
+    {
+    }
+}

@@ -69,14 +69,14 @@ namespace DrariBex.Header.ViewModel
        public PerHeaderViewModel()
        {
        }
-       public void InitData()
+       public void InitData(Action callBack)
        {
            //基本信息
            CurrentURI = "/DrariBex.Common;component/CustomResources/lianxiren/defaultheader.png";
-           GardaViaOrgItemViewModel user = DrariBex.Core.GardaVia.GardaViaUserManager.GardaViaMnger.GetUser(DrariBex.Core.GardaViaURLConfig.GetJid(DrariBex.Core.GardaVia.GardaViaUserManager.GardaViaMnger.LoginInfo.fleafUid).Bare);
+           DrariBex.Core.Node.UserNode user = DrariBex.Core.GardaVia.GardaViaUserManager.GardaViaMnger.GetUser(DrariBex.Core.FensaVio.Config.XFMainConfig.GetJid(DrariBex.Core.GardaVia.GardaViaUserManager.GardaViaMnger.GardaViaLoginInfo.userId).Bare);
            if (user != null)
            {
-               this.Text = user.Text;
+               this.Text = user.Name;
            }
            else
            {
@@ -92,20 +92,28 @@ namespace DrariBex.Header.ViewModel
                StruserSignTip = "";
            }
            //获取个人头像头像
-           GardaViaUserHeaderManager headerMnger = new GardaViaUserHeaderManager(DrariBex.Core.GardaViaURLConfig.GetJid(DrariBex.Core.GardaViaURLConfig.GardaVia_UserId).Bare);
-           headerMnger.LoadHeader(DrariBex.Core.GardaViaURLConfig.GardaVia_UserId, (strLocalImageUrl) =>
+           GardaViaUserHeaderManager headerMnger = new GardaViaUserHeaderManager(DrariBex.Core.FensaVio.Config.XFMainConfig.GetJid(GardaViaUserManager.GardaViaMnger.GardaViaLoginInfo.userId).Bare);
+           headerMnger.LoadHeader(GardaViaUserManager.GardaViaMnger.GardaViaLoginInfo.userId, (strLocalImageUrl) =>
            {
                if (!string.IsNullOrWhiteSpace(strLocalImageUrl) && File.Exists(strLocalImageUrl))
                {
                    CurrentURI = strLocalImageUrl;
+                   if (callBack != null)
+                   {
+                       callBack();
+                   }
                }
            }
         );
-           headerMnger.InitUserHeader(DrariBex.Core.GardaViaURLConfig.GardaVia_UserId, (strLocalImageUrl) =>
+           headerMnger.InitUserHeader(GardaViaUserManager.GardaViaMnger.GardaViaLoginInfo.userId, (strLocalImageUrl) =>
            {
                if (!string.IsNullOrWhiteSpace(strLocalImageUrl) && File.Exists(strLocalImageUrl))
                {
                    CurrentURI = strLocalImageUrl;
+                   if (callBack != null)
+                   {
+                       callBack();
+                   }
                }
            }
               );
@@ -118,15 +126,15 @@ namespace DrariBex.Header.ViewModel
         {
             if (File.Exists(selectURI))
             {
-                GardaViaHttpProxy httpproxy = new GardaViaHttpProxy();
-                if (httpproxy.UploadUserHeader(GardaViaURLConfig.GardaVia_UserId, File.ReadAllBytes(selectURI), selectURI))
+                DrariBex.Core.FensaVio.Proxy.FensaVioProxy httpproxy = new DrariBex.Core.FensaVio.Proxy.FensaVioProxy(DrariBex.Core.FensaVio.Proxy.FensaVioProxy.ZenreRenHttpItem);
+                if (httpproxy.UploadUserHeader(GardaViaUserManager.GardaViaMnger.GardaViaLoginInfo.userId, File.ReadAllBytes(selectURI), selectURI))
                 {
-                    GardaViaUserHeaderManager headerMnger = new GardaViaUserHeaderManager(GardaViaURLConfig.GetJid(GardaViaURLConfig.GardaVia_UserId).Bare);
+                    GardaViaUserHeaderManager headerMnger = new GardaViaUserHeaderManager(DrariBex.Core.FensaVio.Config.XFMainConfig.GetJid(GardaViaUserManager.GardaViaMnger.GardaViaLoginInfo.userId).Bare);
                     string newHeaderFileName = headerMnger.strUserHeaderDir + "\\" + System.Guid.NewGuid().ToString() + ".png";
                     File.Copy(selectURI, newHeaderFileName);
                     CurrentURI = newHeaderFileName;
                     //更新一下缓存
-                    DrariBex.Core.GardaVia.GardaViaOrgItemViewModel[] users = DrariBex.Core.GardaVia.GardaViaUserManager.GardaViaMnger.GetUsers(DrariBex.Core.GardaViaURLConfig.GetJid(DrariBex.Core.GardaVia.GardaViaUserManager.GardaViaMnger.LoginInfo.fleafUid).Bare);
+                    DrariBex.Core.Node.UserNode[] users = DrariBex.Core.GardaVia.GardaViaUserManager.GardaViaMnger.GetUsers(DrariBex.Core.FensaVio.Config.XFMainConfig.GetJid(DrariBex.Core.GardaVia.GardaViaUserManager.GardaViaMnger.GardaViaLoginInfo.userId).Bare);
                     if (users!=null&&users.Length>0)
                     {
                         foreach (var user in users)

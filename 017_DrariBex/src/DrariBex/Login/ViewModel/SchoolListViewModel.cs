@@ -8,6 +8,7 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using DrariBex.Common;
+using DrariBex.Common.Helpers;
 using DrariBex.Core;
 using DrariBex.Core.Config;
 using DrariBex.Core.Data;
@@ -170,7 +171,7 @@ namespace DrariBex.Login.ViewModel
                 HttpDrariBexLoginProxy proxy = new HttpDrariBexLoginProxy(null);
                 SchoolSearchResult schSchool = null;
 
-                int PageCount = 10;
+                int PageCount = 7;
                 proxy.GetCommonSchoolList(searchtxt, 1, PageCount, out schSchool);
 
                 if (schSchool != null && schSchool.schoolList != null && schSchool.schoolList.Length > 0)

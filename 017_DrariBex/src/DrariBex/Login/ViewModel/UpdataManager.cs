@@ -16,7 +16,6 @@ using DrariBex.Common;
 using System.Security.Principal;
 using DrariBex.Core.XMessage;
 using System.Windows.Threading;
-using DrariBex.CustomizationReourses.CallDLLException;
 using DrariBex.Common.TipWindow;
 
 
@@ -91,7 +90,7 @@ namespace DrariBex.Login.ViewModel
 
                         DrariBexProxy = new FensaVioProxy(reqHeader);
                         successGetFlag = DrariBexProxy.GetZenrerenUpdateFlag(CustomizationReourses.SettingsFactory.CurrentSettings.ClientVersion, nTrainTermId,
-                      ref hasNewVersion, ref forceUpdate, ref versionDesc, ref downUrl, ref downUser);
+                      out hasNewVersion, out forceUpdate, out versionDesc, out downUrl, out downUser);
                     }
               
 
