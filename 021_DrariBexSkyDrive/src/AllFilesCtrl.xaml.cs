@@ -13,6 +13,8 @@ using DrariBex.SkyDrive.View;
 using DrariBex.SkyDrive.ViewModel;
 using DrariBex.CustomizationReourses;
 using DrariBex.Common.Helper;
+using SortBy = DrariBex.SkyDrive.Core.SortBy;
+using SortForward = DrariBex.SkyDrive.Core.SortForward;
 
 namespace DrariBex.SkyDrive
 {

@@ -3,7 +3,6 @@ using DrariBex.SkyDrive.View;
 using DrariBex.SkyDrive.ViewModel;
 using System.Windows.Threading;
 using DrariBex.Core;
-using DrariBex.CustomResources.CustomWindow;
 using System.Windows.Controls;
 using Xilium.CefGlue.WPF;
 

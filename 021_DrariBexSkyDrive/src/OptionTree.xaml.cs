@@ -12,7 +12,6 @@ using DrariBex.SkyDrive.ViewModel;
 using DrariBex.SkyDrive.Core;
 using DrariBex.Core.XMessage;
 using GalaSoft.MvvmLight.Threading;
-using DrariBex.Core.MvvmEx;
 
 namespace DrariBex.SkyDrive
 {

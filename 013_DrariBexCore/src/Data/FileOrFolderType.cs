@@ -4,6 +4,10 @@ namespace DrariBex.Core.Data
     {
         File,
         Folder,
-        None
+        None,
+        /// <summary>
+        /// 搜索结果中的文件夹路径（按文件夹显示）
+        /// </summary>
+        SearchFolderPath
     }
 }

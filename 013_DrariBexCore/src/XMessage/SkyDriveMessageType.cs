@@ -17,5 +17,7 @@ namespace DrariBex.Core.XMessage
 		AddItemToSkyDriveCurrentPage,
         //上传成功后弹出分享窗口
         ShowShareAfterUpload,
+        //目录树界面按当前选择的文件夹更新（与SetCurrentSelectedItem同一消息）
+        UpdateOptionTreeUI = SetCurrentSelectedItem,
 	}
 }

@@ -8,5 +8,9 @@ namespace DrariBex.SkyDrive.Core
     {
         Details,//详细信息列表(true),默认的时候使用详细信息
         Medium,//中等图标
+        /// <summary>
+        /// 平铺视图，即中等图标视图（AllFilesViewModel 用此名）
+        /// </summary>
+        TileView = Medium,
     }
 }

@@ -1,5 +1,4 @@
 using System.Windows;
-using DrariBex.SkyDrive.Helpers;
 
 namespace DrariBex.SkyDrive.UpDownLoad
 {

@@ -7,7 +7,6 @@ using DrariBex.SkyDrive.ViewModel;
 using DrariBex.SkyDrive.DataTemplateSel;
 using DrariBex.Core.Data;
 using DrariBex.Common;
-using DrariBex.ConfigeRation;
 namespace DrariBex.SkyDrive.View
 {
     /// <summary>

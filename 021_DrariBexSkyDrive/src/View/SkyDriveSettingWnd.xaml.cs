@@ -43,7 +43,7 @@ namespace DrariBex.SkyDrive.View
             isAutoCheckUpdate = XntSystemSetting.SysSetting.Useful.CheckUpdateWhenSetup;
             SetShareImage(isAutoCheckUpdate, AutoCheckUpdateSet);
             Version_TextBlock.Text = "当前版本: " + SettingsFactory.CurrentSettings.ClientVersion;
-            MessageManager.AddMessage<String>(this, XMessage.XMessageType.UpdateUserInfo, CheckUpdateMsg);
+            MessageManager.AddMessage<String>(this, DrariBex.Core.XMessage.XMessageType.UpdateUserInfo, CheckUpdateMsg);
         }
 
         private void imageShareSet_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using DrariBex.Common;
 using DrariBex.SkyDrive.Core;
+using TipWindow = DrariBex.Common.TipWindow;
 
 namespace DrariBex.SkyDrive.ViewModel
 {

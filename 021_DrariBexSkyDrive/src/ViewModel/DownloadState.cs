@@ -21,6 +21,10 @@ namespace DrariBex.SkyDrive.ViewModel
         /// <summary>
         /// 下载失败
         /// </summary>
-        DownloadFailed
+        DownloadFailed,
+        /// <summary>
+        /// 等待下载（已排队）
+        /// </summary>
+        Waiting
     }
 }

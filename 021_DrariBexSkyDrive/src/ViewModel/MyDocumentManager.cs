@@ -4,7 +4,7 @@ using DrariBex.Core.FensaVio.Proxy;
 using DrariBex.SkyDrive.Core;
 using DrariBex.Core.Data;
 using System.Threading;
-using DrariBex.Core.XMessage.XMessageManager;
+using DrariBex.Core.XMessage;
 
 
 namespace DrariBex.SkyDrive.ViewModel

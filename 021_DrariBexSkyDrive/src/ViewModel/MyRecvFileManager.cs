@@ -9,6 +9,8 @@ using DrariBex.Core.XMessage;
 using DrariBex.Core.Helpers;
 using DrariBex.Core;
 using DrariBex.Core.ViewModel;
+using SortBy = DrariBex.SkyDrive.Core.SortBy;
+using SortForward = DrariBex.SkyDrive.Core.SortForward;
 
 namespace DrariBex.SkyDrive.ViewModel
 {

@@ -10,6 +10,8 @@ using System.Windows;
 using DrariBex.Core;
 using DrariBex.Core.Helpers;
 using DrariBex.Core.ViewModel;
+using SortBy = DrariBex.SkyDrive.Core.SortBy;
+using SortForward = DrariBex.SkyDrive.Core.SortForward;
 namespace DrariBex.SkyDrive.ViewModel
 {
     public class MyShareFileManager

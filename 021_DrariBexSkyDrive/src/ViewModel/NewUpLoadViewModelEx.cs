@@ -8,9 +8,8 @@ using System.Diagnostics;
 
 using System.Threading.Tasks;
 
-using DrariBex.Core.UpDownLoad;
+using DrariBex.Core.GardaVia;
 using DrariBex.SkyDrive.UpDownLoad;
-using DrariBex.Core.Net;
 
 
 using GalaSoft.MvvmLight;

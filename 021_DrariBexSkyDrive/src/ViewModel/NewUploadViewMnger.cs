@@ -1,10 +1,9 @@
 using System.Collections.Generic;
 using System.Windows;
 using DrariBex.SkyDrive.View;
-using DrariBex.Core.Proxy.HttpSkyDriveProxy;
+using DrariBex.Core.Proxy;
 using DrariBex.Core.Data;
 using DrariBex.Core.Helpers;
-using DrariBex.ConfigeRation;
 
 namespace DrariBex.SkyDrive.ViewModel
 {

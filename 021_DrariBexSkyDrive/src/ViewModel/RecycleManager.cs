@@ -7,7 +7,8 @@ using DrariBex.Core.FensaVio.Proxy;
 using DrariBex.SkyDrive.Core;
 using System.Threading;
 using DrariBex.Core.XMessage;
-using DrariBex.Core.XMessage.Message;
+using SortBy = DrariBex.SkyDrive.Core.SortBy;
+using SortForward = DrariBex.SkyDrive.Core.SortForward;
 
 namespace DrariBex.SkyDrive.ViewModel
 {

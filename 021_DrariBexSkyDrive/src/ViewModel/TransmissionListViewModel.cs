@@ -18,7 +18,7 @@ namespace DrariBex.SkyDrive.ViewModel
 
     using DrariBex.Common.TipWindow;
     using DrariBex.Core;
-    using DrariBex.Core.UpDownLoad;
+    using DrariBex.Core.GardaVia;
     using DrariBex.SkyDrive.View;
 
     /// <summary>

@@ -1,11 +1,9 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using DrariBex.Core.ViewModel;
-using DrariBex.Core.Proxy.HttpSkyDriveProxy;
 using System.Windows;
 using DrariBex.Common.TipWindow;
 using DrariBex.Core.Data;
-using DrariBex.Core.Config.UserInfoConfig;
 
 
 namespace DrariBex.SkyDrive.ViewModel

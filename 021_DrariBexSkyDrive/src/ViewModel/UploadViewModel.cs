@@ -9,12 +9,11 @@ using DrariBex.Core.ViewModel;
 using DrariBex.Common.Helper;
 using DrariBex.Common.TipWindow;
 using DrariBex.Common;
-using DrariBex.SkyDrive.Helpers;
 using DrariBex.SkyDrive.View;
-using DrariBex.Core.Proxy.HttpSkyDriveProxy;
 using System.Threading;
 using DrariBex.Core.Data;
 using DrariBex.Core.Helpers;
+using TipWindow = DrariBex.Common.TipWindow;
 
 namespace DrariBex.SkyDrive.ViewModel
 {

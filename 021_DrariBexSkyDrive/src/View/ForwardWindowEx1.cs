@@ -1,0 +1,13 @@
+namespace DrariBex.SkyDrive.View
+{
+    /// <summary>
+    /// 上传后分享：只有校内分享（选择人员）的分享窗口
+    /// </summary>
+    public class ForwardWindowEx1 : ForwardWindowEx2
+    {
+        public ForwardWindowEx1()
+        {
+            SetMode(true);
+        }
+    }
+}
