@@ -43,6 +43,16 @@ namespace DrariBex.SkyDrive
         {
             Open();
         }
+
+        /// <summary>
+        /// 在当前文件夹下新建文件夹
+        /// </summary>
+        private void btnCreteNew_Click(object sender, RoutedEventArgs e)
+        {
+            MainViewModel mainVM = this.DataContext as MainViewModel;
+            if (null != mainVM)
+                mainVM.CreateFolder(mainVM.OptHeaderVM.CurrentFolder);
+        }
         public event Action<object> OpenFolderClick;
         private void Open()
         {

@@ -50,6 +50,9 @@ namespace DrariBex.SkyDrive.ViewModel
             this.DeleteCMD = new RelayCommand<ItemModel>(Delete);
             this.ShareCMD = new RelayCommand(Share);
             this.CancelShareCMD = new RelayCommand(CancelShare);
+            this.TransferCMD = new RelayCommand(Transfer);
+            this.ClearRecycleCMD = new RelayCommand(ClearRecycle);
+            this.RestoreRecycleCMD = new RelayCommand(RestoreRecycle);
 
             //导航到文件夹、粘贴完成后刷新列表
             this.OptHeaderVM.NavigateComplate += folder => RefreshFiles();
@@ -128,6 +131,12 @@ namespace DrariBex.SkyDrive.ViewModel
         public ICommand ShareCMD { get; private set; }
 
         public ICommand CancelShareCMD { get; private set; }
+
+        public ICommand TransferCMD { get; private set; }
+
+        public ICommand ClearRecycleCMD { get; private set; }
+
+        public ICommand RestoreRecycleCMD { get; private set; }
 
         #endregion
 
@@ -404,6 +413,68 @@ namespace DrariBex.SkyDrive.ViewModel
             new Thread(() =>
             {
                 new FensaVioProxy(FensaVioProxy.NorrolixHttpItem).CancelSharedFiles(fileIds, folderIds, false);
+                RefreshFiles();
+            }) { IsBackground = true }.Start();
+        }
+
+        /// <summary>
+        /// 把选中的收到的文件(夹)转入我的网盘根目录
+        /// </summary>
+        private void Transfer()
+        {
+            List<ItemModel> items = GetSelectedItems();
+            if (items.Count == 0)
+            {
+                return;
+            }
+            List<string> fileIds = items.Where(item => item.FileOrFolderType == FileOrFolderType.File).Select(item => item.Id).ToList();
+            List<string> folderIds = items.Where(item => item.FileOrFolderType == FileOrFolderType.Folder).Select(item => item.Id).ToList();
+            new Thread(() =>
+            {
+                HttpResult result = null;
+                HttpResultRecord1 data = null;
+                if (new FensaVioProxy(FensaVioProxy.NorrolixHttpItem).TransferToSkyDirve(fileIds, folderIds, "document", out result, out data) && folderIds.Count != 0)
+                {
+                    FolderTreeManager.Mnger.RefreshRoot();
+                }
+                RefreshFiles();
+            }) { IsBackground = true }.Start();
+        }
+
+        /// <summary>
+        /// 清空回收站
+        /// </summary>
+        private void ClearRecycle()
+        {
+            if (MessageBox.Show(owner ?? Application.Current.MainWindow, "确定要清空回收站吗?", "清空回收站", MessageBoxButton.YesNo) != MessageBoxResult.Yes)
+            {
+                return;
+            }
+            new Thread(() =>
+            {
+                new FensaVioProxy(FensaVioProxy.NorrolixHttpItem).ClearRecycle();
+                RefreshFiles();
+            }) { IsBackground = true }.Start();
+        }
+
+        /// <summary>
+        /// 从回收站恢复选中的文件(夹)
+        /// </summary>
+        private void RestoreRecycle()
+        {
+            List<ItemModel> items = GetSelectedItems();
+            if (items.Count == 0)
+            {
+                return;
+            }
+            List<string> ids = items.Select(item => item.Id).ToList();
+            bool hasFolder = items.Any(item => item.FileOrFolderType == FileOrFolderType.Folder);
+            new Thread(() =>
+            {
+                if (new FensaVioProxy(FensaVioProxy.NorrolixHttpItem).RestoreRecycle(ids) && hasFolder)
+                {
+                    FolderTreeManager.Mnger.RefreshRoot();
+                }
                 RefreshFiles();
             }) { IsBackground = true }.Start();
         }
