@@ -10,27 +10,20 @@ using System.Linq;
 using System.Text;
 using System.Windows;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.ColorPicker;
 using WebChartLibrary;
 using WebChartLibrary.Template;
 using DrariBex.Common;
 using DrariBex.Common.Helper;
-using DrariBex.Common.PopupControl;
 using DrariBex.Common.TipWindow;
-using DrariBex.Common.XCommon;
 using DrariBex.Contacts.ChatMessageHandle;
 using DrariBex.Contacts.ViewModel;
 using DrariBex.Core;
-using DrariBex.Core.Awesomium;
-using DrariBex.Core.Command;
 using DrariBex.Core.Data;
 using DrariBex.Core.Helpers;
 using DrariBex.Core.Node;
 using DrariBex.Core.GardaVia;
 using DrariBex.Core.FensaVio.Proxy;
-using DrariBex.Core.FensaVio.WebServices;
 using LoggerHelper;
-using DrariBex.Contacts.eWorld;
 using DrariBex.Core.FensaVio.Data;
 using DrariBex.Core.XMessage;
 using DrariBex.Core.FensaVio.Config;
@@ -86,7 +79,7 @@ namespace DrariBex.Contacts
             }
             else
             {
-                ImUser imUser = GardaViaUserManager.GardaViaMnger.GetImUser(otherUserBare, "");
+                UserNode imUser = GardaViaUserManager.GardaViaMnger.GetImUser(otherUserBare, "");
                 if (imUser == null)
                 {
                    TipAlert tipAlertWindow =
@@ -110,7 +103,7 @@ namespace DrariBex.Contacts
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
 
-            if (IMSelector.Instance.isIM == DrariBex.Core.IMPassway.HttpIM)
+            if (IMSelector.Instance.isIM == DrariBex.Core.IMPassway.IM)
             {
                 btnSyncMessage.Visibility = Visibility.Visible;
             }
@@ -599,7 +592,7 @@ namespace DrariBex.Contacts
                         explainId = explainId.Split(':')[0];//当前用户可能教室和班级两个群          
                     }
                     GroupIdentifyReturnData groupIdentify = null;
-                    if (syncProxy.GetGroupIdentity(GardaViaUserManager.GardaViaMnger.GardaViaLoginInfo.imUserId, explainId, groupNode.FieldId.ToString(), ref groupIdentify))
+                    if (syncProxy.GetGroupIdentity(GardaViaUserManager.GardaViaMnger.GardaViaLoginInfo.imUserId, explainId, groupNode.FieldId.ToString(), out groupIdentify))
                     {
                         if (groupIdentify != null && groupIdentify.Identity != null)
                         {
@@ -626,7 +619,7 @@ namespace DrariBex.Contacts
             if (!BNeedShowUnRead()) //未阅读人数需求 - 需要角色是老师
                 return;
 
-            if (IMSelector.Instance.isIM == DrariBex.Core.IMPassway.GardaViaIM2012)
+            if (IMSelector.Instance.isIM == DrariBex.Core.IMPassway.Tigase)
             {
 
                 List<GardaViaGroupReceiptRecord> groupInfo = DrariBex.Core.DataBaseManager.GetReceiptInfoByGroupID(groupNode.Id);
@@ -699,7 +692,7 @@ namespace DrariBex.Contacts
                                 {
                                     this.Dispatcher.Invoke(new Action(() =>
                                     {
-                                        bool bIsIm = DrariBex.Core.IMSelector.Instance.isIM == DrariBex.Core.IMPassway.HttpIM;
+                                        bool bIsIm = DrariBex.Core.IMSelector.Instance.isIM == DrariBex.Core.IMPassway.IM;
                                         chartHelper.UpdateGroupdMsgUnreadCount(item.messageId, item.unReadCount, !bIsIm);
                                     }));
 
@@ -735,7 +728,7 @@ namespace DrariBex.Contacts
                 return;
             }
             GardaViaGroupReceiptRecord groupReceipt = null;
-            if (IMSelector.Instance.isIM == DrariBex.Core.IMPassway.HttpIM)
+            if (IMSelector.Instance.isIM == DrariBex.Core.IMPassway.IM)
             {
                 UpdateGroupReadedMethod();
 
@@ -784,7 +777,7 @@ namespace DrariBex.Contacts
                     this.Dispatcher.Invoke(new Action(() =>
                     {
                         //直接传回未读的数据
-                        bool bIsIm = DrariBex.Core.IMSelector.Instance.isIM == DrariBex.Core.IMPassway.HttpIM;
+                        bool bIsIm = DrariBex.Core.IMSelector.Instance.isIM == DrariBex.Core.IMPassway.IM;
                         chartHelper.UpdateGroupdMsgUnreadCount(uuid, unReadCount,!bIsIm);
                     }));
                 }

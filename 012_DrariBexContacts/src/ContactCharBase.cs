@@ -9,7 +9,6 @@ using System.Windows;
 using System.Windows.Controls;
 using DrariBex.Common;
 using DrariBex.Common.Helper;
-using DrariBex.Common.LogHelper;
 using DrariBex.Common.TipWindow;
 using DrariBex.Contacts.ChatMessageHandle;
 using DrariBex.Contacts.ConnectState;
@@ -21,11 +20,8 @@ using DrariBex.Core.Node;
 using DrariBex.Core.GardaVia;
 using DrariBex.Core.FensaVio.Config;
 using DrariBex.Core.XMessage;
-using DrariBex.Core.XMessage.XMessageArgs;
-using DrariBex.Core.XMessage.XMessageInterface;
 using DrariBex.History;
 using shell = IMServer_SDK.IMService;
-using Timer = DrariBex.Core.ServerTimer.Timer;
 
 namespace DrariBex.Contacts
 {
@@ -134,13 +130,13 @@ namespace DrariBex.Contacts
 
                 chartHelper?.ScrollToEnd();
 
-                if (!isHasUnreadMessage || IMSelector.Instance.isIM == IMPassway.IMSDK)
+                if (!isHasUnreadMessage || IMSelector.Instance.isIM == IMPassway.IM)
                 {
                     SyncLast7DaysChartRecordMethod();
                 }
 
                 vmContactNode.ChartVM.MsgCount = 0;
-                if(IMSelector.Instance.isIM == IMPassway.IMSDK && isGroup)
+                if(IMSelector.Instance.isIM == IMPassway.IM && isGroup)
                 {
 
                     if (vmContactNode !=null && vmContactNode.ChartVM !=null)
@@ -322,7 +318,7 @@ namespace DrariBex.Contacts
                     return;
                 }
 
-                if (IMSelector.Instance.isIM == IMPassway.IMSDK)
+                if (IMSelector.Instance.isIM == IMPassway.IM)
                 {
                     var sycmItem = CreatePacketForwardMessageItem(listVm);
                     if (sycmItem != null && sycmItem.MessageJson !=null && sycmItem.MessageJson.Length >= 5000)
@@ -382,7 +378,7 @@ namespace DrariBex.Contacts
             sycm.r = -1;
             sycm.userName = GardaViaUserManager.GardaViaMnger.GardaViaLoginInfo.userName;
 
-            string tempnow = DateTimeConverterHelper.DtWithMillSecs(Timer.CurrentTime);
+            string tempnow = DateTimeConverterHelper.DtWithMillSecs(ServerTimer.Timer.CurrentTime);
             GardaViaMessageItemViewModel nowGardaViaMessageItemViewModel = new GardaViaMessageItemViewModel()
             {
                 Type = sycm.extras.type,
@@ -494,7 +490,7 @@ namespace DrariBex.Contacts
                 }
             }
 
-            if(IMSelector.Instance.isIM == IMPassway.IMSDK)
+            if(IMSelector.Instance.isIM == IMPassway.IM)
             {
                 RefreshUnreadCount(vmContactNode.ChartVM.Messagelist);
             }
@@ -514,7 +510,7 @@ namespace DrariBex.Contacts
 
         public void RefreshUnreadCount(string userId)
         {
-            if(userId == vmContactNode.Id && IMSelector.Instance.isIM == IMPassway.IMSDK)
+            if(userId == vmContactNode.Id && IMSelector.Instance.isIM == IMPassway.IM)
             {
                 RefreshUnreadCount(vmContactNode.ChartVM.Messagelist);
             }
@@ -611,7 +607,7 @@ namespace DrariBex.Contacts
 
         public void SendReadRecepit()
         {
-            if((IMSelector.Instance.isIM == IMPassway.IMSDK && isGroup) || IMSelector.Instance.isIM == IMPassway.IMSAAS)
+            if((IMSelector.Instance.isIM == IMPassway.IM && isGroup) || IMSelector.Instance.isIM == IMPassway.Tigase)
             {
                 if (vmContactNode != null)
                 {
@@ -619,7 +615,7 @@ namespace DrariBex.Contacts
                     
                     if (vmContactNode.ChartVM.Messagelist.Count > 0)
                     {
-                        if (IMSelector.Instance.isIM == IMPassway.IMSAAS && ConnectStateViewModel.ConnectState.IsConnected)
+                        if (IMSelector.Instance.isIM == IMPassway.Tigase && ConnectStateViewModel.ConnectState.IsConnected)
                         {
                             for (int i = vmContactNode.ChartVM.Messagelist.Count - 1; i >= 0; i--)
                             {
@@ -637,7 +633,7 @@ namespace DrariBex.Contacts
                             thsendRecepit.Start();
                         }
                         
-                        if(IMSelector.Instance.isIM == IMPassway.IMSDK)
+                        if(IMSelector.Instance.isIM == IMPassway.IM)
                         {
                             for (int i = vmContactNode.ChartVM.Messagelist.Count - 1; i >= 0; i--)
                             {
@@ -654,7 +650,7 @@ namespace DrariBex.Contacts
                 }
             }
 
-            if (IMSelector.Instance.isIM == IMPassway.IMSDK)
+            if (IMSelector.Instance.isIM == IMPassway.IM)
             {
                 int type = 1;
                 if (isGroup)
@@ -1040,7 +1036,7 @@ namespace DrariBex.Contacts
 
                     recipt.IsTimeOut = false;
                     recipt.ShowMessage.R = -1;
-                    recipt.SendTime = Timer.CurrentTime;
+                    recipt.SendTime = ServerTimer.Timer.CurrentTime;
 
                     IMSelector.Instance.SendMessage(recipt.SendMessage, uuid, recipt.ShowMessage.IsGroupMsg, GardaViaMsgTypeHelper.GetPushDesc(recipt.ShowMessage));
                 }

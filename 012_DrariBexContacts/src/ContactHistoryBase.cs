@@ -11,13 +11,10 @@ using DrariBex.Core;
 using DrariBex.Core.Data;
 using DrariBex.Core.Node;
 using DrariBex.Core.Helpers;
-using DrariBex.Core.DataContract;
 using DrariBex.Core.FensaVio.Config;
 using DrariBex.Core.GardaVia;
 using DrariBex.Common.Helper;
 using DrariBex.Contacts.ChatMessageHandle;
-using DrariBex.Core.XMessage.XMessageManager;
-using DrariBex.Core.XMessage.XMessagePacket;
 using DrariBex.Contacts.ViewModel;
 using DrariBex.Common.TipWindow;
 

@@ -18,7 +18,7 @@ using DrariBex.Core.Helpers;
 using DrariBex.Core.Node;
 using DrariBex.Core.GardaVia;
 using DrariBex.Core.FensaVio.Config;
-using DrariBex.Core.XMessage.XMessageManager;
+using static DrariBex.Core.XMessage.XMessageManager;
 using DrariBex.CustomizationReourses;
 using System.Threading;
 using DrariBex.Core.Data;
@@ -478,7 +478,7 @@ namespace DrariBex.Contacts
             {
                 //返回数据添加新消息
                 GardaViaMessageItemViewModel start = vmContactNode.ChartVM.Messagelist.FirstOrDefault(p => p.Type != "moreMessage"); //求解开始位置
-                if (IMSelector.Instance.isIM == IMPassway.NewIm)
+                if (IMSelector.Instance.isIM == IMPassway.IM)
                 {
                     if (start == null)
                     {
@@ -673,7 +673,7 @@ namespace DrariBex.Contacts
         {
             MessageHandleBase messageHandle = ChatMessageFactory.GetChatMessageHandle(item, chartHelper, null, null);
             messageHandle.SetgroupBody(((NodeBase)vmContactNode)?.GetGroupBody(), (vmContactNode != null ? (((NodeBase)vmContactNode).GetGroupFieldId()) : -1));
-            messageHandle.SetHandle(isGroup, false);
+            messageHandle.SetHandle(isGroup, false, false, false);
             return messageHandle;
         }
 
@@ -961,7 +961,7 @@ namespace DrariBex.Contacts
                 GardaViaMessageItemViewModel sycmi = obj as GardaViaMessageItemViewModel;
                 string strFailReason = "";
                 bool canWithdraw = false;
-                if (IMSelector.Instance.isIM == IMPassway.NewIm)
+                if (IMSelector.Instance.isIM == IMPassway.IM)
                 {
                     if (IsManager())//是管理员不限时间
                     {

@@ -136,6 +136,55 @@ namespace DrariBex.Contacts
         }
 
         /// <summary>
+        /// 把思页草格式的文字（转义的文字、表情代码、换行）拆成可放回文本框的内容：文字、表情图片、换行
+        /// </summary>
+        /// <param name="msg">思页草格式的文字</param>
+        /// <returns></returns>
+        public static List<DrariBexRichContent> GetRichContents(string msg)
+        {
+            List<DrariBexRichContent> contents = new List<DrariBexRichContent>();
+            if (string.IsNullOrEmpty(msg))
+            {
+                return contents;
+            }
+            string[] lines = msg.Replace("\r\n", "\n").Split('\n');
+            for (int i = 0; i < lines.Length; i++)
+            {
+                if (i > 0)
+                {
+                    contents.Add(new DrariBexRichContent() { ContentType = RichType.lineBreak });
+                }
+                int index = 0;
+                foreach (System.Text.RegularExpressions.Match m in System.Text.RegularExpressions.Regex.Matches(lines[i], @"\[[^\[\]]{1,8}\]"))
+                {
+                    string path = null;
+                    if (!GardaViaNewFaceDictionary.DicFace1.TryGetValue(m.Value, out path))
+                    {
+                        continue;
+                    }
+                    AddTextContent(contents, lines[i].Substring(index, m.Index - index));
+                    contents.Add(new DrariBexRichContent()
+                    {
+                        Content = m.Value,
+                        ImageContent = new System.Windows.Media.Imaging.BitmapImage(new Uri(path, UriKind.RelativeOrAbsolute)),
+                        ContentType = RichType.image
+                    });
+                    index = m.Index + m.Length;
+                }
+                AddTextContent(contents, lines[i].Substring(index));
+            }
+            return contents;
+        }
+
+        private static void AddTextContent(List<DrariBexRichContent> contents, string text)
+        {
+            if (!string.IsNullOrEmpty(text))
+            {
+                contents.Add(new DrariBexRichContent() { Content = System.Net.WebUtility.HtmlDecode(text).Replace('\u00A0', ' '), ContentType = RichType.txt });
+            }
+        }
+
+        /// <summary>
         /// 创建加上思页草标识的表情
         /// </summary>
         /// <param name="src"></param>

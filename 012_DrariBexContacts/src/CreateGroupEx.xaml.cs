@@ -7,17 +7,13 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Telerik.Windows.Controls;
-using DrariBex.Common.PixelDrawer;
 using DrariBex.Common.TipWindow;
-using DrariBex.Contacts.Resources;
 using DrariBex.Contacts.ViewModel;
 using DrariBex.Core;
-using DrariBex.Core.ImageService.Server;
 using DrariBex.Core.GardaVia;
 using DrariBex.Header.ViewModel;
 using DrariBex.Header;
 using DrariBex.ResourceDictionary;
-using DrariBex.Core.SearchService.Server;
 
 namespace DrariBex.Contacts
 {

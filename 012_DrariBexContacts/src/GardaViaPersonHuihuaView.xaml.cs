@@ -13,24 +13,17 @@ using DrariBex.Core;
 using DrariBex.Core.Node;
 using DrariBex.Contacts.ViewModel;
 using DrariBex.Core.GardaVia;
-using DrariBex.Core.XXControl;
 using DrariBex.Core.Helpers;
 using DrariBex.Contacts.Info;
 using DrariBex.DrariBexRemoteControl;
-using DrariBex.DrariBexRemoteControl.Node;
-using DrariBex.DrariBexRemoteControl.Data;
 using DrariBex.DrariBexRemoteUserControl;
-using DrariBex.DrariBexRemoteUserControl.Node;
 using DrariBex.CustomizationReourses;
 
 using agsXMPP;
-using LoggerHelper.BigDataLogger;
 using LoggerHelper;
 using DrariBex.Common;
 using DrariBex.Core.XMessage;
 using Awesomium.Core;
-using DrariBex.DrariBexRemoteUserControl.Helpers;
-using DrariBex.DrariBexRemoteUserControl.Common;
 using System.Collections;
 using DrariBex.Core.FensaVio.Config;
 
@@ -64,7 +57,7 @@ namespace DrariBex.Contacts
             }
             if (state.userid != vm.ImUserId) return;
             //
-            if (IMSelector.Instance.isIM == IMPassway.gardaVia)
+            if (IMSelector.Instance.isIM == IMPassway.Tigase)
             {
                 IEnumerable<GardaViaMessageItemViewModel> obs = from item in vm.ChartVM.Messagelist
                                                                where item.UUID == state.uuid
@@ -73,7 +66,7 @@ namespace DrariBex.Contacts
                 {
                     obs.ElementAt(0).R = (int)state.state;
 
-                    if (state.state == ReturnReceiptState.OK)
+                    if (state.state == ReturnReceiptState.Sended)
                     {
                         GardaViaMessageItemViewModel model = obs.ElementAt(0);
                         if (model != null && this.vmContactNode != null)
@@ -93,7 +86,7 @@ namespace DrariBex.Contacts
             }
             else
             {
-                if (state.state == ReturnReceiptState.OK)
+                if (state.state == ReturnReceiptState.Sended)
                 {
                     foreach (var item in vm.ChartVM.Messagelist)
                     {
@@ -115,7 +108,7 @@ namespace DrariBex.Contacts
                     {
                         obs.ElementAt(0).R = (int)state.state;
 
-                        if (state.state == ReturnReceiptState.OK)
+                        if (state.state == ReturnReceiptState.Sended)
                         {
                             GardaViaMessageItemViewModel model = obs.ElementAt(0);
                             if (model != null && this.vmContactNode != null)
@@ -187,7 +180,7 @@ namespace DrariBex.Contacts
                 brRemote.Visibility = Visibility.Collapsed;
             }
 
-            if (IMSelector.Instance.isIM == IMPassway.tencent)
+            if (IMSelector.Instance.isIM == IMPassway.IM)
             {
                 bdRemote.Visibility = Visibility.Collapsed;
                 brRemote.Visibility = Visibility.Collapsed;
@@ -229,6 +222,7 @@ namespace DrariBex.Contacts
                 this.InitBrowser();
 
                 MessageManager.AddMessage<string>(this, XMessageType.SessionStarted, this.InitRemoteHandle);
+                MessageManager.AddMessage<System.Drawing.Bitmap>(this, XMessageType.GetImageCapture, this.InsertImageToEditBox);
                 
                 //bigData 埋点
                 if (BigDataLogger.LoggerInstance.CheckIfNeedLog(EventIds.OpenChart))

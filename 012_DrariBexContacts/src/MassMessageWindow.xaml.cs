@@ -12,7 +12,6 @@ using LoggerHelper;
 using DrariBex.Core.GardaVia;
 using System.Collections.Concurrent;
 using System.Threading;
-using DrariBex.Core.ServerTimer;
 using DrariBex.Core.ViewModel;
 using DrariBex.Common.TipWindow;
 using DrariBex.Core.FensaVio.Config;

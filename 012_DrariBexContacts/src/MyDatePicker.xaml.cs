@@ -8,7 +8,6 @@ using System.Windows.Documents;
 using System.Windows.Media;
 using Telerik.Windows.Controls;
 using DrariBex.Core;
-using DrariBex.Core.Contact;
 using DrariBex.Core.Data;
 using DrariBex.Core.XMessage;
 using DrariBex.Core.FensaVio.Config;
@@ -79,7 +78,7 @@ namespace DrariBex.Contacts
             _curYear = Convert.ToInt32(_curTime.ToString("yyyy"));
             _curMonth = Convert.ToInt32(_curTime.ToString("MM"));
             
-            if (DrariBex.Core.IMSelector.Instance.isIM == IMPassway.ZenreRen)
+            if (DrariBex.Core.IMSelector.Instance.isIM == IMPassway.IM)
             {
                 Int64 startTime = DateTimeConverterHelper.GetDateTimeTicks(fristDay);
                 Int64 endTime = DateTimeConverterHelper.GetDateTimeTicks(ExtremeDay);

@@ -24,6 +24,7 @@ namespace DrariBex.Contacts
 
         private void CheckMsgUserControl_Loaded(object sender, RoutedEventArgs e)
         {
+            this.DataContext = OtherIdentifyViewModel.OtherIdentifyVM;
         }
 
         private void CheckMsgUserControl_Unloaded(object sender, RoutedEventArgs e)

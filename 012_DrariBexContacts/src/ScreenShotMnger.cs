@@ -10,7 +10,6 @@ using DrariBex.ScreenShot;
 using DrariBex.DrariBexRemoteControl.Models;
 using WCF = System.Windows.Forms;
 using DrariBex.Core.SystemSetting;
-using DrariBex.Core.EmotionTuring;
 using DrariBex.Core.XMessage;
 using DrariBex.Core.Node;
 using DrariBex.Core.FensaVio.Config;
@@ -191,7 +190,7 @@ namespace DrariBex.Contacts
                     foreach (ViewModel.CheckeMsgModel item in ViewModel.CurrentContactViewModel.CurrentContactVM.CurrentContacts)
                     {
                         NodeBase node = null;
-                        if (item.MsgType == ViewModel.ContactType.User)
+                        if (item.MsgType == ViewModel.ContactType.GardaViaPerson)
                         {
                             node = GardaViaUserManager.GardaViaMnger.GetUser(XFMainConfig.GetJid(item.Id).Bare);
                         }

@@ -62,6 +62,20 @@ namespace DrariBex.Contacts
             dataCtx.ClickNotifyLink(model);
         }
 
+        /// <summary>
+        /// 按今天、昨天、前天筛选通知
+        /// </summary>
+        private void ChangeNoticeDate(NoticeDateType type)
+        {
+            noticeDateType = type;
+            var dataCtx = this.DataContext as WorkNoticeViewModel;
+            if (dataCtx != null)
+            {
+                dataCtx.SearchDate = type == NoticeDateType.Today ? "今天" : (type == NoticeDateType.Yesterday ? "昨天" : "前天");
+                dataCtx.RefreshData();
+            }
+        }
+
         private void setColorAndBrush()
         {
             txtMouseEnterColor = (Color)ColorConverter.ConvertFromString("#FF519DFB");
@@ -129,6 +143,7 @@ namespace DrariBex.Contacts
         }
         private void bdNoticeOfToday_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
+            ChangeNoticeDate(NoticeDateType.Today);
             bdNoticeOfToday.Background = bdClickColorBrush;
             bdNoticeOfYesterday.Background = bdNormalColorBrush;
             bdNoticeOfDayBeforeYesterday.Background = bdNormalColorBrush;
@@ -138,6 +153,7 @@ namespace DrariBex.Contacts
         }
         private void bdNoticeOfYesterday_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
+            ChangeNoticeDate(NoticeDateType.Yesterday);
             bdNoticeOfToday.Background = bdNormalColorBrush;
             bdNoticeOfYesterday.Background = bdClickColorBrush;
             bdNoticeOfDayBeforeYesterday.Background = bdNormalColorBrush;
@@ -147,6 +163,7 @@ namespace DrariBex.Contacts
         }
         private void bdNoticeOfDayBeforeYesterday_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
+            ChangeNoticeDate(NoticeDateType.TheDayBeforeYesterday);
             bdNoticeOfToday.Background = bdNormalColorBrush;
             bdNoticeOfYesterday.Background = bdNormalColorBrush;
             bdNoticeOfDayBeforeYesterday.Background = bdClickColorBrush;

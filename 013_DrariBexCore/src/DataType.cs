@@ -48,7 +48,13 @@ namespace DrariBex.Core
     public enum IMPassway
     {
         Tigase,
-        IM
+        IM,
+        // 调用处的其他写法（XMPP 通道）
+        Gardavia = Tigase,
+        GardaVia = Tigase,
+        // 调用处的其他写法（腾讯IM通道）
+        Tencent = IM,
+        BaiDu = IM
     }
 
     /// <summary>

@@ -1,9 +1,7 @@
 using System;
 using DrariBex.Core.GardaVia;
 using WebChartLibrary.Template;
-using DrariBex.Core.FileTransfer;
 using DrariBex.Core;
-using DrariBex.Core.OfflineFileService;
 using DrariBex.Common.Helper;
 using WebChartLibrary;
 

@@ -8,7 +8,7 @@ using DrariBex.Common.TipWindow;
 using DrariBex.Core.GardaVia;
 using DrariBex.Core.FensaVio.Proxy;
 using DrariBex.Core.FensaVio.Config;
-using DrariBex.Core.XMessage.XMessageManager;
+using DrariBex.Core.XMessage;
 
 namespace DrariBex.Contacts.GroupExt
 {

@@ -470,7 +470,7 @@ namespace DrariBex.Contacts.GroupExt
 
             if (model != null)
             {
-                if (model.State != GroupPicState.Normal)
+                if (model.State != 1)
                 {
                     return;
                 }

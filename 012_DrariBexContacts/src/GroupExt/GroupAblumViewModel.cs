@@ -12,9 +12,7 @@ using System.Windows.Threading;
 using DrariBex.Common;
 using DrariBex.Core;
 using DrariBex.Core.Node;
-using DrariBex.Core.Service;
 using DrariBex.Core.GardaVia;
-using DrariBex.Core.XFTcpState;
 using DrariBex.Core.FensaVio.Proxy;
 using DrariBex.Header;
 
@@ -85,7 +83,7 @@ namespace DrariBex.Contacts.GroupExt
         public GroupAblumViewModel(string realUserId)
         {
             this.realUserId = realUserId;
-            this.MessageManager.AddMessage<string>(this, XMessage.XMessageType.GroupAblumListUpdateMessage, new Action<string>(GetMsgForRefreshAblum));
+            this.MessageManager.AddMessage<string>(this, DrariBex.Core.XMessage.XMessageType.GroupAblumListUpdateMessage, new Action<string>(GetMsgForRefreshAblum));
         }
         public void InitData(string groupId, int ifieldId, int iMemberType)
         {

@@ -283,7 +283,7 @@ namespace DrariBex.Contacts.GroupExt
             this.ResName = record.resName + "." + record.suffix;
             this.Upper = record.name;
             this.DateLine = DateTimeConverterHelper.GroupNoticeDtFormat(((long)record.dateline * (long)1000).ToString());
-            this.Size = FileSizeConverterHelper.GetFileSize(record.size);
+            this.Size = WebChartLibrary.Template.HtmlTextHelper.GetFileSize(record.size);
             this.ImgURL = FileTypeUrlHelper.GetFileTypeURL(this.ResName, true);
         }
 

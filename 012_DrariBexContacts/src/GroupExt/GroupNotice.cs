@@ -18,12 +18,9 @@ using System.Security.AccessControl;
 using DrariBex.Core;
 using DrariBex.Core.Node;
 using DrariBex.Core.XMessage;
-using DrariBex.Core.GardaVia.LogModel;
 using DrariBex.History.Data;
-using DrariBex.Core.GardaVia.LogModel.Enum;
 using System.Windows.Forms;
 using System.Threading;
-using DrariBex.Header.UserHeader;
 using DrariBex.History;
 
 namespace DrariBex.Contacts.GroupExt

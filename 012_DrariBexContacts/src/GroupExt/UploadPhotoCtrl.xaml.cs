@@ -5,7 +5,6 @@ using Telerik.Windows.Controls;
 using System.Windows.Documents;
 using DrariBex.Core.GardaVia;
 using DrariBex.Core.GardaViaGroup.Data;
-using DrariBex.Core.GardaViaGroupAblum;
 
 using System.Windows.Controls;
 using Microsoft.Win32;

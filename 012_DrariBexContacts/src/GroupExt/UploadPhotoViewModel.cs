@@ -9,7 +9,6 @@ using System.Windows;
 using DrariBex.Core;
 using DrariBex.Common;
 using System.Net;
-using DrariBex.Core.Charts;
 using DrariBex.Common.TipWindow;
 using System.Windows.Controls;
 using DrariBex.Core.FensaVio.Config;
@@ -19,7 +18,7 @@ using Aliyun.OSS;
 using System.Diagnostics;
 using DrariBex.Core.GardaVia;
 using DrariBex.Core.Node;
-using DrariBex.Core.XMessage.XMessageManager;
+using static DrariBex.Core.XMessage.XMessageManager;
 
 namespace DrariBex.Contacts.GroupExt
 {
@@ -251,7 +250,7 @@ namespace DrariBex.Contacts.GroupExt
                                         record.groupName = currentNode != null ? currentNode.Name : "null";
                                         record.sysType = "newGroupAlbum";
                                         record.msg = string.Format("您上传了{0}张照片到[{1}]相册", uploadSuccess.Count, selAblum.AblumName);
-                                        record.sys = GardaViaGroupNoticeRecord.SIGROUPNOTICETYPE.SGT_SYSNOTICE;
+                                        record.sys = 1;
                                         record.fromUid = DrariBex.Core.GardaVia.GardaViaUserManager.GardaViaMnger.GardaViaLoginInfo.imUserId;
                                         MessageMnger.SendMsg_SendGroupNotice(record);
                                         Application.Current.Dispatcher.BeginInvoke(new Action(() =>

@@ -1,10 +1,6 @@
 using DrariBex.Common;
-using DrariBex.Model;
-using DrariBex.Auxiliary;
 using DrariBex.Core;
 using System.Windows;
-using DrariBex.Core.Runtime;
-using DrariBex.Core.CommunicationService;
 using DrariBex.Common.TipWindow;
 using GalaSoft.MvvmLight;
 using DrariBex.Contacts.SearchFriendAndGroup.ViewModel;

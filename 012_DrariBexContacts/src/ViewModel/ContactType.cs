@@ -1,10 +1,8 @@
 using GalaSoft.MvvmLight;
 using DrariBex.Header.ViewModel;
-using IMServerInterface;
 using System.Windows.Controls;
 using System.Windows;
 using DrariBex.Core.Node;
-using DrariBex.Core.Message;
 using DrariBex.History;
 
 namespace DrariBex.Contacts.ViewModel

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Threading;
 using GalaSoft.MvvmLight;
+using DrariBex.Core;
 using DrariBex.Core.ViewModel;
 using DrariBex.Core.FensaVio.Proxy;
 using DrariBex.Core.Helpers;
@@ -122,7 +123,7 @@ namespace DrariBex.Contacts.ViewModel
                 DateTime nowTime = DateTime.Now;
                 string time = string.Format("{0}/{1}/{2} {3}:{4}:{5}", nowTime.Year, nowTime.Month, nowTime.Day, nowTime.Hour, nowTime.Minute, nowTime.Second);
 
-                folderlist = new FolderModel(folder.id, folder.folderName, 0.0, "文件夹", time);
+                folderlist = new FolderModel(folder.id, folder.folderName, 0.0, "文件夹", time, false);
 
                 if (folder.children != null && folder.children.Length > 0)
                 {//有子文件夹

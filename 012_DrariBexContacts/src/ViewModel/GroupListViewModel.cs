@@ -7,7 +7,6 @@ using System.Windows;
 using DrariBex.Core.Node;
 using DrariBex.Core.GardaVia;
 using DrariBex.Core.FensaVio.Proxy;
-using DrariBex.Core.FensaVioPlugIn;
 using DrariBex.Core.XMessage;
 using DrariBex.Common;
 using DrariBex.Core;

@@ -37,7 +37,7 @@ namespace DrariBex.Contacts.ViewModel
         private string imageSource = null;
         private double _fileSize = 0;
         private RecvFileType _fileRecvType;
-        private SendFileType _fileSendState = SendFileType.SendSuccess;
+        private SendFileType _fileSendState = SendFileType.SendComplate;
         #endregion
 
         public DateTime Datetime
@@ -226,8 +226,8 @@ namespace DrariBex.Contacts.ViewModel
            
             try
             {
-                this.FileRecvState = RecvFileType.RecvSuccess;
-                this.FileSendState = SendFileType.SendSuccess;
+                this.FileRecvState = RecvFileType.DownloadComplate;
+                this.FileSendState = SendFileType.SendComplate;
                 if (row.Msg.Contains("*r*e*c*v*f*i*l*e*"))
                 {
                     SendFileMessageRecord refilemsg = null;

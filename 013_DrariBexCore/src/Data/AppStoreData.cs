@@ -49,6 +49,32 @@ namespace DrariBex.Core.Data
     /// </summary>
     public class SchoolNoticeInfo
     {
+        /// <summary>
+        /// 总条数（isNeedTotal=1）
+        /// </summary>
+        public int total;
+        /// <summary>
+        /// 本页通知
+        /// </summary>
+        public SchoolNoticeItem[] data;
+    }
+
+    /// <summary>
+    /// 一条学校通知
+    /// </summary>
+    public class SchoolNoticeItem
+    {
+        public string id;
+        public string title;
+        /// <summary>
+        /// 通知页面地址
+        /// </summary>
+        public string url;
+        /// <summary>
+        /// 发布时间（毫秒）
+        /// </summary>
+        public long dateline;
+        public bool isRead;
     }
 
     /// <summary>

@@ -7,6 +7,9 @@ namespace DrariBex.Core.Search
     public enum SearchItemItemType
     {
         Org, Friend, Group, App,
-        NoSearch
+        NoSearch,
+        // 主界面与搜索模板选择器中的写法（与上面同值）
+        JyUser = Org, ContactUser = Friend, Norecord = NoSearch,
+        user = Org, user_exact = Friend, forum = Group, app = App, nosearch = NoSearch
     }
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using GalaSoft.MvvmLight;
 using System.Windows;
-using DrariBex.Common.Toolkit.Controls;
 using DrariBex.Common;
 using System.Windows.Controls;
 using DrariBex.Core.FensaVio.Proxy;

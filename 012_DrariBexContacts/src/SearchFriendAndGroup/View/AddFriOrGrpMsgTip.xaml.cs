@@ -8,8 +8,6 @@ namespace DrariBex.Contacts.SearchFriendAndGroup.View
     using DrariBex.Core;
     using DrariBex.Core.ViewModel;
     using DrariBex.Core.FensaVio.Proxy;
-    using DrariBex.Core.DataItem;
-    using DrariBex.Core.FriendsInfo;
     using System.Windows.Threading;
     using DrariBex.Core.XMessage;
     using DrariBex.Core.Data;

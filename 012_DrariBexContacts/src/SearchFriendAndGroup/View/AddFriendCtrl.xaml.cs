@@ -47,7 +47,7 @@ namespace DrariBex.Contacts.SearchFriendAndGroup.View
                 #endregion
 
             }
-            MessageManager.AddMessage<object>(this, XMessage.XMessageType.ChangedUser, On_ChangedUser);
+            MessageManager.AddMessage<object>(this, DrariBex.Core.XMessage.XMessageType.ChangedUser, On_ChangedUser);
         }
 
         /// <summary>

@@ -11,9 +11,6 @@ namespace DrariBex.Contacts.SearchFriendAndGroup.View
     using DrariBex.Core.ViewModel;
     using System.Threading;
     using DrariBex.Core.FensaVio.Proxy;
-    using DrariBex.Core.DataItem;
-    using DrariBex.Core.FriendsInfo;
-    using DrariBex.Common.CustomWindow.Rounded;
     using System.Windows.Threading;
     using DrariBex.Core.XMessage;
     using DrariBex.Core.Data;
@@ -48,7 +45,7 @@ namespace DrariBex.Contacts.SearchFriendAndGroup.View
             addFriendsToGroup.searchItem = searchItem;
 
             addFriendsToGroup.WindowState = WindowState.Normal;
-            if ((item.MsgType) == MsgTypes.C_MSG_UNKNOWN)
+            if ((item.MsgType) == CheckDataType.None)
             {
                 addFriendsToGroup.txtAdditionalMsg.Visibility = Visibility.Visible;
             }

@@ -12,9 +12,7 @@ using DrariBex.Core.FensaVio.Proxy;
 using DrariBex.Core.Node;
 using DrariBex.Core.Data;
 using System.Collections.ObjectModel;
-using DrariBex.Core.FriendsInfo;
-using DrariBex.Core.DataItem;
-using DrariBex.Core.GardaVia.GardaViaUserManager;
+using static DrariBex.Core.GardaVia.GardaViaUserManager;
 
 namespace DrariBex.Contacts.SearchFriendAndGroup.ViewModel
 {

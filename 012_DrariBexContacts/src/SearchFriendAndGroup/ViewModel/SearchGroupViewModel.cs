@@ -12,8 +12,6 @@ using DrariBex.Core.GardaVia;
 using DrariBex.Contacts.SearchFriendAndGroup.Model;
 using DrariBex.Common;
 using DrariBex.Contacts.SearchFriendAndGroup.View;
-using IMServer_SDK.NPC;
-using IMServer_SDK.BLL;
 
 namespace DrariBex.Contacts.SearchFriendAndGroup.ViewModel
 {
@@ -256,7 +254,7 @@ namespace DrariBex.Contacts.SearchFriendAndGroup.ViewModel
                     GroupSearchModel tmp = o as GroupSearchModel;
                     FensaVioProxy proxy = new FensaVioProxy(FensaVioProxy.ZenreRenHttpItem);
                     CommonResult pResult = null;
-                    bool bRet = proxy.ApplyAddGroup(tmp.Id, strextmsg, ref pResult);
+                    bool bRet = proxy.ApplyAddGroup(tmp.Id, strextmsg, out pResult);
                     if (!bRet)
                     {
                         string errorMsg = "申请加入群失败, 接口未响应!";
