@@ -26,6 +26,7 @@ using agsXMPP.protocol.client;
 using DrariBex.Common.Helper;
 using DrariBex.Common;
 using DrariBex.Core.Helpers;
+using IM = DrariBex.Core.IM;
 
 #endregion using
 
@@ -96,7 +97,7 @@ namespace DrariBex.ChartFriends
                 GardaViaXMPPClient.Client.AgsXmpp.OnMessage += new agsXMPP.protocol.client.MessageHandler(AgsXmpp_OnMessage);
             }
 
-            MessageManager.AddMessage(this, XMessageType.AddFriendNoOriganization, AddFriendNoOriganization);
+            MessageManager.AddMessage<object>(this, XMessageType.AddFriendNoOriganization, AddFriendNoOriganization);
         }
 
         private void Rectangle_Loaded(object sender, RoutedEventArgs e)
@@ -311,7 +312,7 @@ namespace DrariBex.ChartFriends
                                 }
 
                                 //删除当前聊天列表中的指定聊天信息
-                                CurrentContactViewModel.CurrentContactVM.RemoveCurrentContacts(XFMainConfig.GetJid(fMsg.Extras.Uid).Bare, ContactType.Chat, true);
+                                CurrentContactViewModel.CurrentContactVM.RemoveCurrentContacts(XFMainConfig.GetJid(fMsg.Extras.Uid).Bare, ContactType.GardaViaPerson, true);
                             }
                         }
                     }
@@ -347,7 +348,7 @@ namespace DrariBex.ChartFriends
                 }
                 else if (menuString == "查看历史")
                 {
-                    ChartHistroyFactoryForGardaVia.OpenChartHistory(GardaViaUserManager.GardaViaMnger.GardaViaLoginInfo.userName, XFMainConfig.GetJid(friend.Id).Bare);
+                    ChartHistroyFactoryForGardaVia.OpenChartHistory(GardaViaUserManager.GardaViaMnger.GardaViaLoginInfo.userName, XFMainConfig.GetJid(friend.Id).Bare, false);
                 }
                 else if(menuString=="删除好友")
                 {
@@ -399,7 +400,7 @@ namespace DrariBex.ChartFriends
                                     }
 
                                     //删除当前聊天列表中的指定聊天信息
-                                    CurrentContactViewModel.CurrentContactVM.RemoveCurrentContacts(XFMainConfig.GetJid(friendl.Id).Bare, ContactType.Chat, true);
+                                    CurrentContactViewModel.CurrentContactVM.RemoveCurrentContacts(XFMainConfig.GetJid(friendl.Id).Bare, ContactType.GardaViaPerson, true);
 
                                     Window t = new TipAlert(MessageBoxState.WaringState, "删除成功", Application.Current.MainWindow);
                                     t.ShowDialog();
@@ -515,7 +516,7 @@ namespace DrariBex.ChartFriends
             GardaViaOrgChartRecordMT orgInfo = null;
             HttpResult res = null;
             var proxy = new FensaVioProxy(FensaVioProxy.ZenreRenHttpItem);
-            if (proxy.GetGardaViaOrgChartMT(ref res, ref orgInfo) && orgInfo != null)
+            if (proxy.GetGardaViaOrgChartMT(out res, out orgInfo) && orgInfo != null)
             {
                 GardaViaUserManager.GardaViaMnger.InitFriendTreeMT(orgInfo.friend);
                 ZenreRenFriendViewModel.FriendsViewModel.InitData();

@@ -6,11 +6,9 @@ using System.Windows.Input;
 using System.Windows.Media.Animation;
 using System.Timers;
 using System.Windows.Threading;
-using DrariBex.Core.DataStructs;
 using DrariBex.SysMenu.ViewModel;
 using System.Diagnostics;
 using DrariBex.Core.SystemSetting;
-using DrariBex.Core.XMessage.XMessageManager;
 
 
 namespace DrariBex.SysMenu
@@ -169,7 +167,7 @@ namespace DrariBex.SysMenu
             string NotifyAuthorId = "44ebc2c78f6f4d2f9cfa7dc09624dbd4";//820父账号
             if (NotifyAuthorId == item.SysMsgMenuId || item.SysMsgMenuId == "4;" + NotifyAuthorId || item.SysMsgMenuId == "5;" + NotifyAuthorId)
             {
-                DrariBex.Core.SkyDriveMnger.SendMsgToSkyDrive(DrariBex.Core.GardaVia.GardaViaUserManager.GardaViaMnger.LoginInfo.accountId, DrariBex.Core.GardaVia.GardaViaUserManager.GardaViaMnger.LoginInfo.password, null, null);
+                DrariBex.Core.SkyDriveMnger.SendMsgToSkyDrive(DrariBex.Core.GardaVia.GardaViaUserManager.GardaViaMnger.LoginInfo.accountId, DrariBex.Core.GardaVia.GardaViaUserManager.GardaViaMnger.LoginInfo.password, null, null, false, false, false);
                 return;
             }
            

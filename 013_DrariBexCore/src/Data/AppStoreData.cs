@@ -5,6 +5,13 @@ namespace DrariBex.Core.Data
     /// </summary>
     public class AppStoreItem
     {
+        public string Id { get; set; }
+        public string Name { get; set; }
+        /// <summary>
+        /// 应用地址
+        /// </summary>
+        public string Url { get; set; }
+        public string Icon { get; set; }
     }
 
     /// <summary>

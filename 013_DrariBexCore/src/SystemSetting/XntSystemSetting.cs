@@ -121,6 +121,7 @@ namespace DrariBex.Core.SystemSetting
                 {
                     key.SetValue(RunValueName, "\"" + System.Windows.Forms.Application.ExecutablePath + "\"");
                 }
+                Useful.AutoSetup = true;
             }
             catch (Exception ex)
             {
@@ -142,6 +143,7 @@ namespace DrariBex.Core.SystemSetting
                         key.DeleteValue(RunValueName);
                     }
                 }
+                Useful.AutoSetup = false;
             }
             catch (Exception ex)
             {

@@ -94,9 +94,10 @@ namespace DrariBex.Core.XMessage
             }
         }
 
-        public void SendMsg_XNTHttpLoginOK()
+        /// <param name="strNorrolixUrl">登录得到的云平台地址（MainViewModel 据此保存学校基础配置）</param>
+        public void SendMsg_XNTHttpLoginOK(string strNorrolixUrl = "")
         {
-            XSend(new NotificationMessage(""), XMessageType.XNTHTTPLOGINOK);
+            XSend(new NotificationMessage(strNorrolixUrl), XMessageType.XNTHTTPLOGINOK);
         }
 
         public void SendMsg_GetOrgChartFailed(string strMsg)

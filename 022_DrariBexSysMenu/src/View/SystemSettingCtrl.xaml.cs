@@ -1,5 +1,3 @@
-using Hardcodet.Wpf.TaskbarNotification;
-
 namespace DrariBex.SysMenu.View
 {
     using System;
@@ -200,7 +198,7 @@ namespace DrariBex.SysMenu.View
 
             #region 关于
 
-            string headerpath = new GardaViaUserHeaderManager(FensaVio.Config.XFMainConfig.GetJid(GardaViaUserManager.GardaViaMnger.GardaViaLoginInfo.userId).Bare, false).GetLocalUserHeader();
+            string headerpath = new GardaViaUserHeaderManager(Core.FensaVio.Config.XFMainConfig.GetJid(GardaViaUserManager.GardaViaMnger.GardaViaLoginInfo.userId).Bare, false).GetLocalUserHeader();
 
             if (string.IsNullOrWhiteSpace(headerpath))
             {

@@ -1,7 +1,6 @@
 using System;
 using GalaSoft.MvvmLight;
 using DrariBex.Core;
-using DrariBex.ApplicationPermission;
 
 namespace DrariBex.SysMenu.ViewModel
 {

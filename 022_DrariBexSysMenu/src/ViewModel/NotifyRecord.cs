@@ -6,7 +6,7 @@ using System.Diagnostics;
 using System.Windows;
 using System.IO;
 using System.Windows.Forms;
-using DrariBex.Core.GardaVia.GardaViaUserManager;
+using static DrariBex.Core.GardaVia.GardaViaUserManager;
 
 namespace DrariBex.SysMenu.ViewModel
 {
