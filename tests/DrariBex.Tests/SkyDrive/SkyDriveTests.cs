@@ -46,9 +46,10 @@ namespace DrariBex.Tests.SkyDrive
 
         static void WriteUtf(NetworkStream s, string text)
         {
+            //长度与内容一次写出：客户端每次只读一块
             byte[] data = Encoding.UTF8.GetBytes(text);
-            s.Write(new byte[] { (byte)(data.Length >> 8), (byte)data.Length }, 0, 2);
-            s.Write(data, 0, data.Length);
+            byte[] block = new byte[] { (byte)(data.Length >> 8), (byte)data.Length }.Concat(data).ToArray();
+            s.Write(block, 0, block.Length);
         }
 
         static string ReadUtf(NetworkStream s)
