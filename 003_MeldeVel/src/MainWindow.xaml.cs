@@ -18,31 +18,24 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Resources;
 using DrariBex.Core;
-using DrariBex.Core.IntegratedPlatform;
-using DrariBex.Core.IntegratedPlatform.Message;
 using MessageBox = System.Windows.MessageBox;
 using DrariBex.Core.Config;
-using DrariBex.Common.Sound;
 using DrariBex.Core.XMessage;
-using DrariBex.Core.XMessage.MessageManager;
 using DrariBex.ResourceDictionary;
 using DrariBex.Login.UserControls;
 using MeldeVel.ViewModel;
+using ControlPages = MeldeVel.ViewModel.MainViewModel.ControlPageType;
 using DrariBex.Core.SystemSetting;
 using MeldeVel.Work;
 using DrariBex.CustomizationReourses;
-using DrariBex.Common.Controls;
 using DrariBex.ResLibUploadControl.ResLib;
-using DrariBex.RemoteControl;
 using DrariBex.Common.TipWindow;
-using DrariBex.Common.TipWindow.TipView;
 using DrariBex.SysMenu.ViewModel;
 using DrariBex.QuickLink.ViewModel;
 using DrariBex.Common;
 using System.Xml.Serialization;
 using LoggerHelper;
 using DrariBex.Core.FensaVio.Config;
-using IMServer_SDK.Model;
 
 namespace MeldeVel
 {

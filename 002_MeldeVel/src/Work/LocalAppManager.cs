@@ -9,10 +9,9 @@ namespace MeldeVel.Work
     using DrariBex.Core.GardaVia;
     using System.Windows.Interop;
     using System.Windows;
-    using DrariBex.Core.Log;
+    using DrariBex.Common.Helpers;
     using GalaSoft.MvvmLight.Messaging;
     using DrariBex.Common;
-    using DrariBex.ResourceDictionary.Model;
 
     public class LocalAppManager
     {
@@ -35,7 +34,7 @@ namespace MeldeVel.Work
 
         public void InitData()
         {
-            this.LocalAppConfigPath = ApplicationDataCacheDir.MyAppListConfigDir + "\\" + GardaViaUserManager.GardaViaMnger.LoginInfo.accountId + "@" + GardaViaUserManager.GardaViaMnger.LoginInfo.fleafXmppServer + "_AppList.xml";
+            this.LocalAppConfigPath = ApplicationDataCacheDir.MyAppListConfigDir + "\\" + GardaViaUserManager.GardaViaMnger.GardaViaLoginInfo.accountId + "@" + GardaViaUserManager.GardaViaMnger.GardaViaLoginInfo.configs.fleafXmppServer + "_AppList.xml";
             XMLAppConfig t = null;
             XmlSerializerHelper<XMLAppConfig>.DeSerialize(this.LocalAppConfigPath, out t);
             if (t != null && !string.IsNullOrWhiteSpace(t.AppDownloadDir))
@@ -134,6 +133,7 @@ namespace MeldeVel.Work
             this.AppTypeName = strapptypename;
         }
     }
+#if !XMLAPPITEM_IN_MOREAPPCTRL // 链入 MeldeVel（003）时不编此类，用 003 Work/MoreAppCtrl.xaml.cs 中的同名类
     [Serializable]
     public class XMLAppItem
     {
@@ -172,4 +172,5 @@ namespace MeldeVel.Work
             this.AppUrl = appUrl;
         }
     }
+#endif
 }

@@ -36,7 +36,7 @@ namespace MeldeVel.ComLogin
         {
             this.MessageManageger.
                 AddMessage<bool>(
-                this,XMessage.XMessageType.TUICOreLoginResultEvent,
+                this,DrariBex.Core.XMessage.XMessageType.TUICOreLoginResultEvent,
                 this.ChangeView);
             
         }

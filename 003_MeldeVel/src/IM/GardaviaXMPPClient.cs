@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using agsXMPP;
 using agsXMPP.protocol.client;
-using agsXMPP.protocol.extensions.offline;
 using MeldeVel.ViewModel;
 using DrariBex.CustomizationReourses;
 using DrariBex.Core;

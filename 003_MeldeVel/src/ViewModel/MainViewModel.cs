@@ -25,7 +25,6 @@ using DrariBex.Core.Search;
 using DrariBex.Core.GardaVia;
 using DrariBex.Core.FensaVio.Config;
 using DrariBex.Core.FensaVio.Data;
-using DrariBex.Core.FensaVio.Msg;
 using DrariBex.Core.FensaVio.Proxy;
 using DrariBex.Core.XMessage;
 using DrariBex.CustomizationReourses;
@@ -37,7 +36,6 @@ using DrariBex.ResourceDictionary;
 using DrariBex.GardaVia;
 using DrariBex.SysMenu;
 using DrariBex.SysMenu.ViewModel;
-using DrariBex.SysMenu.Views;
 
 
 namespace MeldeVel.ViewModel
@@ -304,7 +302,7 @@ namespace MeldeVel.ViewModel
                         //这行代码千万不能使用IM中的字段，因为用在了临时身份获取上
                         string passWord = "000000";
 
-                        if (unloginProxy.GetSchoolSetting(model.UserId, ref info))
+                        if (unloginProxy.GetSchoolSetting(model.UserId, out info))
                         {
                             #region 获取学校加载服务器地址
                             if (!string.IsNullOrWhiteSpace(info.configs.pcXxConfig))
@@ -404,7 +402,7 @@ namespace MeldeVel.ViewModel
                     if (isOk)
                     {
                         #region 切换身份成功，刷新UI
-                        PerHeaderViewModel.UserHeader.Text = model.UserName;
+                        PerHeaderViewModel.UserHeader.Text = model.Name;
 
                         info.schoolId = model.SchoolId;
                         info.userId = model.UserId;
@@ -878,6 +876,8 @@ namespace MeldeVel.ViewModel
                     //最大文件设置
                     SettingsFactory.CurrentSettings.MaxFileSize = 5368709120;
                 }
+                //登录得到的云平台地址：保存学校基础配置
+                SetBaseSetting(notifymsg.Notification);
                 new Thread(new ThreadStart(() =>
                     {
                         InitData();

@@ -102,7 +102,7 @@ namespace MeldeVel.Work
             else
             {
                 grdMyApp.ChangeTemplate(false);
-
+                MoreAppViewModel.MoreApp.SaveMyAppList();
             }
         }
 

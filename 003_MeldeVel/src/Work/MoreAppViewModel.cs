@@ -9,7 +9,6 @@
   using DrariBex.Common.TipWindow;
   using DrariBex.Core;
   using DrariBex.Core.GardaVia;
-  using DrariBex.Core.FensaVio.Command;
   using DrariBex.Core.FensaVio.Data;
   using DrariBex.Core.FensaVio.Proxy;
   using System.IO;
@@ -21,6 +20,7 @@
   using System.Windows.Controls;
   using System.Runtime.InteropServices;
   using LoggerHelper;
+  using App = MeldeVel.WpfApp;
 
   namespace MeldeVel.Work
   {
@@ -830,6 +830,7 @@
 
       public void SaveMyAppList()
       {
+          LocalAppManager.Mnger.InitData();
           LocalAppManager.Mnger.Save(MyAppTypeItems.ToList());
       }
 

@@ -12,8 +12,15 @@ namespace DrariBex.Common.Helper
             return JsonConvert.SerializeObject(obj);
         }
 
+        /// <summary>
+        /// 没有 JSON 文本（null 或空）时为 null
+        /// </summary>
         public static T FromJson<T>(this string json)
         {
+            if (json == null)
+            {
+                return default(T);
+            }
             return JsonConvert.DeserializeObject<T>(json);
         }
     }

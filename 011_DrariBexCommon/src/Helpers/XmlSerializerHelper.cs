@@ -25,10 +25,15 @@ namespace DrariBex.Common.Helpers
         }
 
         /// <summary>
-        /// 从文件读出对象
+        /// 从文件读出对象（文件不存在时为 null）
         /// </summary>
         public static void DeSerialize(string filePath, out T obj)
         {
+            obj = default(T);
+            if (!File.Exists(filePath))
+            {
+                return;
+            }
             using (FileStream stream = new FileStream(filePath, FileMode.Open, FileAccess.Read))
             {
                 obj = (T)new XmlSerializer(typeof(T)).Deserialize(stream);

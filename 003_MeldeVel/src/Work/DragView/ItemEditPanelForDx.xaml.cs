@@ -9,7 +9,6 @@ using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using DrariBex.Common.TipWindow;
 using DrariBex.Core;
-using DrariBex.Core.ThreadTaskEx;
 using DrariBex.Core.FensaVio.Data;
 using DrariBex.Core.FensaVio.Proxy;
 using DrariBex.Common;

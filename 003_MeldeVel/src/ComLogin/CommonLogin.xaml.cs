@@ -1,0 +1,39 @@
+using System;
+using System.Windows;
+using DrariBex.CustomizationReourses;
+using DrariBex.Login.ViewModel;
+
+namespace MeldeVel.ComLogin
+{
+    /// <summary>
+    /// 登录窗口：用户名密码登录（含选择学校）与扫码登录
+    /// </summary>
+    public partial class CommonLogin : Window
+    {
+        /// <summary>
+        /// 窗口是否已关闭
+        /// </summary>
+        public bool IsClosed { get; private set; }
+
+        public CommonLogin()
+        {
+            InitializeComponent();
+            this.Title = SettingsFactory.CurrentSettings.AppName;
+            qrCodeView.loginVM = LoginUsrCtrlViewModel.LoginVM;
+            loginCtrl.QrCodeLoginClick += qrCodeView.StartQrCodeLogin;
+        }
+
+        /// <summary>
+        /// 读取保存的账号与学校（设置了自动登录则登录）
+        /// </summary>
+        public void InitData()
+        {
+            loginCtrl.InitData();
+        }
+
+        private void Window_Closed(object sender, EventArgs e)
+        {
+            IsClosed = true;
+        }
+    }
+}
