@@ -99,6 +99,16 @@ namespace MeldeVel
         {
             this.WindowState = WindowState.Minimized;
         }
+
+        /// <summary>
+        /// 打开系统设置（设置、检查更新、切换用户、退出）
+        /// </summary>
+        private void btnSetting_Click(object sender, RoutedEventArgs e)
+        {
+            HostPopup hostPopup = new HostPopup();
+            hostPopup.InitChild(new DrariBex.SysMenu.View.SystemSettingCtrl());
+            hostPopup.ShowHost();
+        }
       
         /// <summary>
         /// 隐藏窗口

@@ -11,6 +11,7 @@ using DrariBex.Core.FensaVio.Config;
 using DrariBex.Core.GardaVia;
 using DrariBex.Core.IM;
 using DrariBex.Core.XMessage;
+using DrariBex.GardaVia;
 using DrariBex.SysMenu.ViewModel;
 
 namespace MeldeVel.IM
@@ -145,7 +146,7 @@ namespace MeldeVel.IM
             try
             {
                 List<TIMClientApi.TIMMessage> msgs = JsonConvert.DeserializeObject<List<TIMClientApi.TIMMessage>>(json_msg_array);
-                if (msgs == null || OnMessage == null)
+                if (msgs == null)
                 {
                     return;
                 }
@@ -160,7 +161,12 @@ namespace MeldeVel.IM
                         raw.Body = elem.custom_elem_data;
                         raw.GetTime = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(msg.message_server_time).ToLocalTime();
                         raw.HasDelay = !msg.message_is_online_msg;
-                        OnMessage(raw);
+                        //与XMPP通道相同：先交给消息工厂处理，再交给好友列表
+                        GardaviaOrgChartViewModel.OrgChart.IM_OnMessage(raw);
+                        if (OnMessage != null)
+                        {
+                            OnMessage(raw);
+                        }
                     }
                 }
             }

@@ -849,6 +849,7 @@ namespace MeldeVel.ViewModel
             }
 
             setting.LastLoginSchoolId = GardaViaUserManager.GardaViaMnger.NorrolixLoginInfo.schoolId;
+            setting.LastLoginGardaViaSchoolId = GardaViaUserManager.GardaViaMnger.GardaViaLoginInfo.schoolId;
             setting.SchoolNorrolixUrl = GardaViaUserManager.GardaViaMnger.NorrolixLoginInfo.schoolNorrolixUrl;
             if (string.IsNullOrWhiteSpace(setting.HttpServerIP))
             {
