@@ -18,7 +18,7 @@ namespace DrariBex.Tests.Core2
             sender.Listen(0);
             receiver.Listen(0);
 
-            UDPPacket packet = new UDPPacket { type = 235, LastPos = 5000000000L, RemoteIP = IPAddress.Parse("10.1.2.3"), Port = 3344, Block = new byte[] { 1, 2, 3 } };
+            UDPPacket packet = new UDPPacket { type = 235, LastPos = 5000000000L, RemoteIP = IPAddress.Parse("127.0.0.9"), Port = 3344, Block = new byte[] { 1, 2, 3 } };
             sender.Send(new IPEndPoint(IPAddress.Loopback, receiver.ListenPort), packet.ToBytes());
             bool got = arrived.WaitOne(5000);
             sender.CloseSock();
@@ -27,7 +27,7 @@ namespace DrariBex.Tests.Core2
             Assert.True(got);
             Assert.Equal(235, received.type);
             Assert.Equal(5000000000L, received.LastPos);
-            Assert.Equal("10.1.2.3", received.RemoteIP.ToString());
+            Assert.Equal("127.0.0.9", received.RemoteIP.ToString());
             Assert.Equal(3344, received.Port);
             Assert.Equal(new byte[] { 1, 2, 3 }, received.Block);
         }
