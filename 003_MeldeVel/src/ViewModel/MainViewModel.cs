@@ -156,7 +156,110 @@ namespace MeldeVel.ViewModel
             MessageManager.AddMessage<int>(this, XMessageType.ChangedMainView, ChangedMainView);
             MessageManager.AddMessage<string>(this, XMessageType.GoToLogin, GoToLogin);
             MessageManager.AddMessage<object>(this, XMessageType.Close_ReconnectTimer,Close_ReconnectTimer);
+            //聊天记录存入本地数据库、同步服务器上的聊天记录
+            MessageManager.AddMessage<GardaViaMessageItemViewModel>(this, XMessageType.SaveGardaViaHistoryMsg, SaveGardaViaHistory);
+            MessageManager.AddMessage<GardaViaMessageItemViewModel>(this, XMessageType.SaveGardaViaWithdrawHistoryMsg, SaveGardaViaHistory);
+            MessageManager.AddMessage<object>(this, XMessageType.SyncChartSevenRecord, SyncChartSevenRecord);
+            MessageManager.AddMessage<string>(this, XMessageType.SyncIMMessage, SyncIMMessage);
+            MessageManager.AddMessage<object>(this, XMessageType.RemoveRecentlyContact, RemoveRecentlyContact);
             #endregion
+        }
+
+        /// <summary>
+        /// 消息（发出的、状态改变的、撤回的）存入本地聊天记录，以对方（或群）地址为会话
+        /// </summary>
+        /// <param name="item"></param>
+        private void SaveGardaViaHistory(GardaViaMessageItemViewModel item)
+        {
+            DT_MessageHistoryRecord dt = new DT_MessageHistoryRecord();
+            dt.UUID = item.UUID;
+            dt.UserBare = item.UserBare;
+            dt.ToUserBare = item.IsGroupMsg && !string.IsNullOrEmpty(item.GroupBare) ? item.GroupBare : item.UserBare;
+            dt.GroupId = item.IsGroupMsg ? dt.ToUserBare : null;
+            dt.IsSend = item.IsSend;
+            dt.IsDirectory = item.IsDirectory;
+            dt.LocalPath = item.LocalFilePath;
+            dt.Message = item.Message;
+            dt.MessageType = item.Type;
+            dt.Msg = item.MessageJson;
+            dt.OfflineFile = item.OfflineFileId;
+            dt.R = item.R;
+            dt.ReceivedTimestamp = DateTimeConverterHelper.DateStringConvert(item.DateTime);
+            dt.ShareResult = item.ShareResult;
+            dt.WithdrawMsg = item.WithdrawMsg;
+            DataBaseManager.AddHistoryRecordToQueue(DataType.AddToNormalMessage, dt);
+        }
+
+        /// <summary>
+        /// 同步与某人（或群）最近7天的聊天记录
+        /// </summary>
+        /// <param name="obj">ChartRecordItem</param>
+        private void SyncChartSevenRecord(object obj)
+        {
+            ChartRecordItem item = obj as ChartRecordItem;
+            if (item != null)
+            {
+                SyncLast7DaysRecord(item.msg_id, item.isGroup);
+            }
+        }
+
+        /// <summary>
+        /// 聊天记录窗口的立即同步
+        /// </summary>
+        /// <param name="param">“id,类型”，类型1为人，2为群</param>
+        private void SyncIMMessage(string param)
+        {
+            string[] args = param.Split(',');
+            SyncLast7DaysRecord(args[0], args.Length > 1 && args[1] == "2");
+        }
+
+        /// <summary>
+        /// 取服务器上最近7天（上次同步之后）的聊天记录写入本地数据库，撤回的删除
+        /// </summary>
+        private void SyncLast7DaysRecord(string toId, bool isGroup)
+        {
+            string bare = XFMainConfig.GetJid(toId).Bare;
+            GroupNode group = isGroup ? GardaViaUserManager.GardaViaMnger.GetGroup(bare) : null;
+            string uid = group != null ? group.GetRealUserId() : GardaViaUserManager.GardaViaMnger.GardaViaLoginInfo.userId;
+            long syncTime;
+            long.TryParse(DataBaseManager.GetSettingByKey("UpdateTime_" + bare), out syncTime);
+            long updateTime = DateTimeConverterHelper.GetDateTimeTicks(ServerTimer.Timer.CurrentTime);
+            SyncChartRecordMsg data;
+            if (!new FensaVioProxy(FensaVioProxy.ZenreRenHttpItem).SyncRecentRecord(uid, toId, isGroup ? "group" : "friend", "", syncTime, out data) || data == null || data.list == null)
+            {
+                return;
+            }
+            List<DT_MessageHistoryRecord> addList = new List<DT_MessageHistoryRecord>();
+            List<DT_MessageHistoryRecord> deleteList = new List<DT_MessageHistoryRecord>();
+            foreach (SyncChartRecordItem history_record in data.list)
+            {
+                //群消息json后面附带额外字串
+                string recordJson = isGroup && history_record.msg.Contains("[$#") ? history_record.msg.Substring(0, history_record.msg.LastIndexOf("[$#")) : history_record.msg;
+                GardaViaMsgRecord record = JsonHelper.FromJson<GardaViaMsgRecord>(recordJson);
+                string scrq = DateTimeConverterHelper.DataBaseTimeFormate(new DateTime(1970, 1, 1).AddSeconds(history_record.scrq).AddHours(8));
+                bool isSelfMsg = history_record.fid.ToString() == GardaViaUserManager.GardaViaMnger.GardaViaLoginInfo.imUserId;
+                string myJid = isGroup ? XFMainConfig.GetJid(history_record.fid.ToString()).Bare : bare;
+                DT_MessageHistoryRecord dt = DrariBex.Core.Helpers.RecordConvertHelper.SycmrToDTRecord(record, scrq, isSelfMsg, myJid, history_record.name, history_record.msg_id, isGroup, bare, recordJson, null);
+                if (dt != null)
+                {
+                    bool isWithdraw = record.sys == 1 && record.extras != null && record.extras.sysType == GardaViaSysType.Withdraw;
+                    (isWithdraw ? deleteList : addList).Add(dt);
+                }
+            }
+            DataBaseManager.BatchInsertOrUpdateMessageHistory(addList, deleteList, bare, updateTime.ToString());
+        }
+
+        /// <summary>
+        /// 删除好友、退出或解散群后从最近联系人中移除
+        /// </summary>
+        /// <param name="obj">联系人（或群）</param>
+        private void RemoveRecentlyContact(object obj)
+        {
+            NodeBase node = obj as NodeBase;
+            if (node != null)
+            {
+                CurrentContactViewModel.CurrentContactVM.RemoveCurrentContacts(XFMainConfig.GetJid(node.ImUserId).Bare, node is GroupNode ? ContactType.GardaViaGroup : ContactType.GardaViaPerson, true);
+            }
         }
 
         /// <summary>
