@@ -162,7 +162,39 @@ namespace MeldeVel.ViewModel
             MessageManager.AddMessage<object>(this, XMessageType.SyncChartSevenRecord, SyncChartSevenRecord);
             MessageManager.AddMessage<string>(this, XMessageType.SyncIMMessage, SyncIMMessage);
             MessageManager.AddMessage<object>(this, XMessageType.RemoveRecentlyContact, RemoveRecentlyContact);
+            //打开与联系人（或群）的聊天窗口
+            MessageManager.AddMessage<object>(this, XMessageType.JudgeIfMySelf, JudgeIfMySelf);
             #endregion
+        }
+
+        /// <summary>
+        /// 打开的聊天窗口（以联系人或群地址为键）
+        /// </summary>
+        private readonly Dictionary<string, Window> chartWindows = new Dictionary<string, Window>();
+
+        /// <summary>
+        /// 判断是否是自己：是自己不打开聊天；否则打开与该联系人（或群）的聊天窗口，已打开的移到最前
+        /// </summary>
+        /// <param name="obj">联系人（UserNode）或群（GroupNode）</param>
+        private void JudgeIfMySelf(object obj)
+        {
+            ContactNodeBase node = obj as ContactNodeBase;
+            if (node == null || (node is UserNode && node.Id == GardaViaUserManager.GardaViaMnger.GardaViaLoginInfo.userId))
+            {
+                return;
+            }
+            string bare = XFMainConfig.GetJid(node.ImUserId).Bare;
+            Window window;
+            if (!chartWindows.TryGetValue(bare, out window))
+            {
+                ContactCharBase view = node is GroupNode ? (ContactCharBase)new GardaViaGroupHuihuaView() : new GardaViaPersonHuihuaView();
+                view.DataContext = node;
+                window = new Window { Title = node.Name, Content = view, Width = 800, Height = 600 };
+                window.Closed += (s, e) => chartWindows.Remove(bare);
+                chartWindows.Add(bare, window);
+                window.Show();
+            }
+            window.Activate();
         }
 
         /// <summary>
@@ -338,6 +370,10 @@ namespace MeldeVel.ViewModel
             Application.Current.Dispatcher.BeginInvoke(new Action(() =>
             {
                 FrameworkElementEx.CloseChildWindow();
+                foreach (Window window in chartWindows.Values.ToList())
+                {
+                    window.Close();
+                }
                 //停止下载应用的下载
                 if (MoreAppViewModel.MoreApp.DownLoadAppList != null && MoreAppViewModel.MoreApp.DownLoadAppList.Count > 0)
                 {

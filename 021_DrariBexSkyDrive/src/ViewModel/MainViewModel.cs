@@ -7,11 +7,13 @@ using System.Windows;
 using System.Windows.Input;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.Messaging;
 using DrariBex.Common;
 using DrariBex.Core.Data;
 using DrariBex.Core.FensaVio.Proxy;
 using DrariBex.Core.GardaVia;
 using DrariBex.Core.Helpers;
+using DrariBex.Core.XMessage;
 using DrariBex.SkyDrive.Core;
 using DrariBex.SkyDrive.View;
 using FileOrFolderType = DrariBex.SkyDrive.Core.FileOrFolderType;
@@ -70,6 +72,9 @@ namespace DrariBex.SkyDrive.ViewModel
             MyShareFileManager.Mnger.AddNewItemsToList += AddToList;
             RecycleManager.Mnger.RefreshList += SetList;
             RecycleManager.Mnger.AddNewItemsToList += AddToList;
+
+            //加载列表、粘贴等操作时显示忙碌
+            XMessageManager.MessageMnger.SkyDriveRegister<NotificationMessage>(this, SkyDriveMessageType.SetSkydirveBusy, msg => IsBusy = bool.Parse(msg.Notification));
         }
 
         #region 属性
@@ -110,6 +115,20 @@ namespace DrariBex.SkyDrive.ViewModel
             {
                 strCurrentSelectedText = value;
                 RaisePropertyChanged("CurrentSelectedText");
+            }
+        }
+
+        private bool isBusy;
+        /// <summary>
+        /// 是否忙碌（主窗口显示忙碌提示）
+        /// </summary>
+        public bool IsBusy
+        {
+            get { return isBusy; }
+            set
+            {
+                isBusy = value;
+                RaisePropertyChanged("IsBusy");
             }
         }
 
