@@ -23,13 +23,18 @@ namespace DrariBex.Tests.Contacts
                 listener.Start();
                 new Thread(() =>
                 {
-                    HttpListenerContext ctx = listener.GetContext();
-                    byte[] body = Encoding.UTF8.GetBytes("<html><head><title>校园通知</title><meta name=\"description\" content=\"明天&amp;后天放假\">"
-                        + "<link rel=\"shortcut icon\" href=\"/fav.ico\"></head><body><img src=\"a.png\">正文</body></html>");
-                    ctx.Response.ContentType = "text/html; charset=utf-8";
-                    ctx.Response.OutputStream.Write(body, 0, body.Length);
-                    ctx.Response.Close();
+                    for (int i = 0; i < 2; i++)
+                    {
+                        HttpListenerContext ctx = listener.GetContext();
+                        byte[] body = Encoding.UTF8.GetBytes("<html><head><title>校园通知</title><meta name=\"description\" content=\"明天&amp;后天放假\">"
+                            + "<link rel=\"shortcut icon\" href=\"/fav.ico\"></head><body><img src=\"a.png\">正文</body></html>");
+                        ctx.Response.ContentType = "text/html; charset=utf-8";
+                        ctx.Response.OutputStream.Write(body, 0, body.Length);
+                        ctx.Response.Close();
+                    }
                 }) { IsBackground = true }.Start();
+                //先取一次：解析限时2秒，首个请求在繁忙的机器上可能超时
+                new WebClient().DownloadData(url);
 
                 ParseResult result = HtmlParse.ParseHtml(url);
 
