@@ -22,6 +22,7 @@ namespace DrariBex.Tests.ResLib
     /// <summary>
     /// 资源库上传：先经 HTTP 验证，再以 TCP 把文件发到资源服务器（ResServerContextPath 的主机）的 2524 端口
     /// </summary>
+    [Collection("Core")]
     public class ResLibUploadTests
     {
         public ResLibUploadTests()

@@ -20,6 +20,7 @@ using Xunit;
 
 namespace DrariBex.Tests.SkyDrive
 {
+    [Collection("Core")]
     public class SkyDriveTests
     {
         /// <summary>
