@@ -171,6 +171,16 @@ namespace DrariBex.Login.ViewModel
                                 File.Copy(sUpdateFWorkf2, dUpdateFWorkf2);
                             }
 
+                            //SharpCompress 所依赖的程序集及升级程序的配置（绑定重定向）也放到升级程序旁
+                            foreach (string strDepend in new string[] { "System.Memory.dll", "System.Buffers.dll", "System.Numerics.Vectors.dll", "System.Runtime.CompilerServices.Unsafe.dll",
+                                "System.Text.Encoding.CodePages.dll", "System.Threading.Tasks.Extensions.dll", "Microsoft.Bcl.AsyncInterfaces.dll", "ZstdSharp.dll", "DrariBex.CusUpdate.exe.config" })
+                            {
+                                if (!File.Exists(ApplicationDataCacheDir.AppDataUpDate + "\\" + strDepend))
+                                {
+                                    File.Copy(System.Windows.Forms.Application.StartupPath + "\\" + strDepend, ApplicationDataCacheDir.AppDataUpDate + "\\" + strDepend);
+                                }
+                            }
+
                             try
                             {
                                 if (!File.Exists(dCppLibFilePath))
