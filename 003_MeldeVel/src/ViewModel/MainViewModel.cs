@@ -164,6 +164,8 @@ namespace MeldeVel.ViewModel
             MessageManager.AddMessage<object>(this, XMessageType.RemoveRecentlyContact, RemoveRecentlyContact);
             //打开与联系人（或群）的聊天窗口
             MessageManager.AddMessage<object>(this, XMessageType.JudgeIfMySelf, JudgeIfMySelf);
+            //查看联系人资料
+            MessageManager.AddMessage<NodeBase>(this, XMessageType.OpenInfoView, OpenInfoView);
             #endregion
         }
 
@@ -171,6 +173,23 @@ namespace MeldeVel.ViewModel
         /// 打开的聊天窗口（以联系人或群地址为键）
         /// </summary>
         private readonly Dictionary<string, Window> chartWindows = new Dictionary<string, Window>();
+
+        /// <summary>
+        /// 在弹出层中显示联系人资料
+        /// </summary>
+        private void OpenInfoView(NodeBase node)
+        {
+            UserNode user = node as UserNode;
+            if (user == null)
+            {
+                return;
+            }
+            HostPopup hostPopup = new HostPopup();
+            DrariBex.Contacts.Info.UserInfo userinfo = new DrariBex.Contacts.Info.UserInfo();
+            userinfo.InitData(user, false);
+            hostPopup.InitChild(userinfo);
+            hostPopup.ShowHost();
+        }
 
         /// <summary>
         /// 判断是否是自己：是自己不打开聊天；否则打开与该联系人（或群）的聊天窗口，已打开的移到最前
