@@ -338,7 +338,7 @@ namespace DrariBex.Contacts
             }
         }
 
-        private GardaViaMessageItemViewModel CreatePacketForwardMessageItem(List<GardaViaMessageItemViewModel> sycmVMList)
+        internal static GardaViaMessageItemViewModel CreatePacketForwardMessageItem(List<GardaViaMessageItemViewModel> sycmVMList)
         {
             List<ExtrasMsgList> el = new List<ExtrasMsgList>();
             foreach (GardaViaMessageItemViewModel item in sycmVMList)

@@ -140,44 +140,9 @@ namespace DrariBex.Contacts
         /// </summary>
         private GardaViaMsgRecord CreatePacketForwardRecord()
         {
-            List<ExtrasMsgList> el = new List<ExtrasMsgList>();
-            foreach (GardaViaMessageItemViewModel item in messages.OrderBy(p => p.DateTime))
-            {
-                ExtrasMsgList ext = new ExtrasMsgList()
-                {
-                    msg = JsonHelper.FromJson<GardaViaMsgRecord>(item.MessageJson),
-                    name = item.UserName,
-                    uuid = item.UUID,
-                    uid = XFMainConfig.GetId(item.UserBare),
-                    sendTime = item.DateTime,
-                };
-                if (item.Type == "2")
-                {
-                    ext.msg = new GardaViaMsgRecord() { t = 0, msg = "[语音]" };
-                }
-                if (item.IsSend)
-                {
-                    ext.uid = GardaViaUserManager.GardaViaMnger.GardaViaLoginInfo.imUserId;
-                }
-                DateTime dt;
-                if (DateTime.TryParse(item.DateTime, out dt))
-                {
-                    ext.sendTime = dt.ToString("yyyy-MM-dd HH:mm:ss.fff");
-                }
-                el.Add(ext);
-            }
-            GardaViaMsgRecord sycm = new GardaViaMsgRecord()
-            {
-                t = 0,
-                sys = 0,
-                extras = new GardaViaSysMsgExtras(),
-            };
-            sycm.extras.type = "mergeForward";
+            GardaViaMessageItemViewModel item = ContactCharBase.CreatePacketForwardMessageItem(messages.OrderBy(p => p.DateTime).ToList());
+            GardaViaMsgRecord sycm = JsonHelper.FromJson<GardaViaMsgRecord>(item.MessageJson);
             sycm.extras.title = isGroup ? "群聊的聊天记录" : contactName + "和" + GardaViaUserManager.GardaViaMnger.GardaViaLoginInfo.userName + "的聊天记录";
-            sycm.extras.msgList = JsonHelper.ToJson(el.ToArray());
-            sycm.msg = "当前版本不支持此消息";
-            sycm.r = -1;
-            sycm.userName = GardaViaUserManager.GardaViaMnger.GardaViaLoginInfo.userName;
             return sycm;
         }
     }

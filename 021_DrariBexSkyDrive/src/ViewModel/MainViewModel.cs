@@ -346,8 +346,8 @@ namespace DrariBex.SkyDrive.ViewModel
             {
                 return;
             }
-            List<string> fileIds = items.Where(item => item.FileOrFolderType == FileOrFolderType.File).Select(item => item.Id).ToList();
-            List<string> folderIds = items.Where(item => item.FileOrFolderType == FileOrFolderType.Folder).Select(item => item.Id).ToList();
+            List<string> fileIds = IdsOf(items, FileOrFolderType.File);
+            List<string> folderIds = IdsOf(items, FileOrFolderType.Folder);
             string text = this.CurrentSelectedText;
             new Thread(() =>
             {
@@ -406,8 +406,8 @@ namespace DrariBex.SkyDrive.ViewModel
             {
                 return;
             }
-            List<string> fileIds = items.Where(item => item.FileOrFolderType == FileOrFolderType.File).Select(item => item.Id).ToList();
-            List<string> folderIds = items.Where(item => item.FileOrFolderType == FileOrFolderType.Folder).Select(item => item.Id).ToList();
+            List<string> fileIds = IdsOf(items, FileOrFolderType.File);
+            List<string> folderIds = IdsOf(items, FileOrFolderType.Folder);
             SharedUserRecord[] users = userIds.Select(id => new SharedUserRecord() { id = id, type = "user" }).ToArray();
             string memo = win.ShareMemo;
             new Thread(() =>
@@ -427,8 +427,8 @@ namespace DrariBex.SkyDrive.ViewModel
             {
                 return;
             }
-            List<string> fileIds = items.Where(item => item.FileOrFolderType == FileOrFolderType.File).Select(item => item.Id).ToList();
-            List<string> folderIds = items.Where(item => item.FileOrFolderType == FileOrFolderType.Folder).Select(item => item.Id).ToList();
+            List<string> fileIds = IdsOf(items, FileOrFolderType.File);
+            List<string> folderIds = IdsOf(items, FileOrFolderType.Folder);
             new Thread(() =>
             {
                 new FensaVioProxy(FensaVioProxy.NorrolixHttpItem).CancelSharedFiles(fileIds, folderIds, false);
@@ -446,8 +446,8 @@ namespace DrariBex.SkyDrive.ViewModel
             {
                 return;
             }
-            List<string> fileIds = items.Where(item => item.FileOrFolderType == FileOrFolderType.File).Select(item => item.Id).ToList();
-            List<string> folderIds = items.Where(item => item.FileOrFolderType == FileOrFolderType.Folder).Select(item => item.Id).ToList();
+            List<string> fileIds = IdsOf(items, FileOrFolderType.File);
+            List<string> folderIds = IdsOf(items, FileOrFolderType.Folder);
             new Thread(() =>
             {
                 HttpResult result = null;
@@ -638,6 +638,14 @@ namespace DrariBex.SkyDrive.ViewModel
                 items.AddRange(files);
             }
             return items;
+        }
+
+        /// <summary>
+        /// 其中文件（或文件夹）的Id
+        /// </summary>
+        private static List<string> IdsOf(List<ItemModel> items, FileOrFolderType type)
+        {
+            return items.Where(item => item.FileOrFolderType == type).Select(item => item.Id).ToList();
         }
 
         /// <summary>
