@@ -357,6 +357,8 @@ namespace MeldeVel
                 this.imgAppDownload.Source = bitmap;
             }
             this.listbox.ItemsSource = CustomThemeSettings.ThemeEx.SkinVM.URILst;
+            //主界面打开后检查一次更新（按“启动时检查更新”设置，强制更新总会进行）
+            DrariBex.Login.ViewModel.UpdataManager.StartUpUpdateApp(false, false);
         }
 
         /// <summary>

@@ -82,6 +82,7 @@ namespace MeldeVel
                             //已在手机端扫码，等待在手机端确认
                             vm.TipMessage = "扫码成功，等待用户确认登录";
                             vm.TipVisibility = Visibility.Visible;
+                            syncTimer.Enabled = true;
                         }
                         else if (token.data.status == "2")
                         {

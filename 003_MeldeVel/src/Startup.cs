@@ -12,6 +12,13 @@ namespace MeldeVel
     public class WpfApp:Application
     {
         public static System.Threading.Mutex mutex = null;
+
+        /// <summary>
+        /// 登录与主界面切换（消息只弱引用它，须由此持有）
+        /// </summary>
+        private gardavex.GardavexViewMnger gardavexMnger;
+        private ComLogin.CommonLoginViewModel commonLoginVM;
+
         protected override void OnStartup(StartupEventArgs e)
         {
             try
@@ -31,14 +38,14 @@ namespace MeldeVel
                 if (DrariBex.CustomizationReourses.SettingsFactory.CurrentSettings.SchoolNo == "dx" || DrariBex.CustomizationReourses.SettingsFactory.CurrentSettings.SchoolNo=="hdsyex")
                 {
                     MainViewModel tmpMain = MainViewModel.MainVM;
-                    gardavex.GardavexViewMnger mvm = new gardavex.GardavexViewMnger();
-                    mvm.ShowLogin();
+                    gardavexMnger = new gardavex.GardavexViewMnger();
+                    gardavexMnger.ShowLogin();
                 }
                 else
                 {
                     MainViewModel tmpMain1 = MainViewModel.MainVM;
-                    ComLogin.CommonLoginViewModel mvm = new ComLogin.CommonLoginViewModel();
-                    mvm.ShowLogin();
+                    commonLoginVM = new ComLogin.CommonLoginViewModel();
+                    commonLoginVM.ShowLogin();
                 }
             }
             catch (Exception excep)

@@ -59,6 +59,7 @@ namespace MeldeVel.ComLogin
             if (this.main != null)
             {
                 this.main.mainContent.Content = null;
+                this.main.Tag = "True";
                 this.main.Close();
                 this.main.DisposeNotifyIcon();
                 this.main.DataContext = null;

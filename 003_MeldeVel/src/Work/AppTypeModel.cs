@@ -56,7 +56,7 @@ namespace MeldeVel.Work
             }
         }
 
-        private ObservableCollection<AppItemModel> appItems;
+        private ObservableCollection<AppItemModel> appItems = new ObservableCollection<AppItemModel>();
         public ObservableCollection<AppItemModel> AppItems
         {
             get { return appItems; }

@@ -137,7 +137,7 @@ namespace MeldeVel.Work
                 return;
             }
 
-            var myType = from findType in appitem.ParentVM.ParentVM.MyAppTypeItems where findType.IsSysApp == appitem.IsSysApp select findType;
+            var myType = from findType in appitem.ParentVM.ParentVM.MyAppTypeItems where findType.IsSysApp == appitem.IsSysApp || findType.IsDefaultFolder == "1" select findType;
             if (myType != null && myType.Count() > 0)
             {
                 var OperateString = "";

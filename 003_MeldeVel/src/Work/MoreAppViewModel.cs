@@ -169,6 +169,7 @@
               try
               {
                   IsBusy = true;
+                  LocalAppManager.Mnger.InitData();
                   FensaVioProxy FensaVioProxyTemp = new FensaVioProxy(FensaVioProxy.ZenreRenHttpItem);
                   string UserName = GardaViaUserManager.GardaViaMnger.GardaViaLoginInfo.userId;
                   //获取云端应用列表
@@ -404,6 +405,7 @@
                       appmodel.AppSize = app.appSize.ToString();
                       appmodel.IsSysApp = app.sysApp;
                       appmodel.AppUrl = app.url;
+                      SetLocalAppInfo(appmodel);
 
                       InsertItemInOrder(typeTempModel, appmodel);
                       AppItemModelList.Add(appmodel);
@@ -479,6 +481,7 @@
                           tempAppItemNew.AppIcon = itemData.icon;
                           tempAppItemNew.AppId = itemData.id;
                           tempAppItemNew.AppUrl = itemData.url;
+                          SetLocalAppInfo(tempAppItemNew);
 
                           if (itemData.expire != null && itemData.expire.ToLower() == "true")
                           {
@@ -563,6 +566,28 @@
           }
       }
 
+
+      /// <summary>
+      /// 客户端应用（3、5）的版本、执行文件名和安装路径取自本地保存的应用列表
+      /// </summary>
+      private void SetLocalAppInfo(AppItemModel appmodel)
+      {
+          if (LocalAppManager.Mnger.AppConfig == null || LocalAppManager.Mnger.AppConfig.AppTypeItems == null)
+          {
+              return;
+          }
+          var saved = (from type in LocalAppManager.Mnger.AppConfig.AppTypeItems
+                       where type.AppItems != null
+                       from item in type.AppItems
+                       where item.AppId == appmodel.AppId
+                       select item).FirstOrDefault();
+          if (saved != null)
+          {
+              appmodel.AppVer = saved.AppVer;
+              appmodel.AppExeName = saved.AppExeName;
+              appmodel.AppPath = saved.AppExePath;
+          }
+      }
 
       public void InsertItemInOrder(AppTypeModel typeTempModel, AppItemModel appmodel)
       {
@@ -885,7 +910,7 @@
           }
           else
           {
-              var folders = MyAppTypeItems.Where(item => item.IsSysApp == appitem.IsSysApp);
+              var folders = MyAppTypeItems.Where(item => item.IsSysApp == appitem.IsSysApp || item.IsDefaultFolder == "1");
               if (folders != null && folders.Count() != 0)
               {
                   AppTypeModel folder = folders.ElementAt(0);

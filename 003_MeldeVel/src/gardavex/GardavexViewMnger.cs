@@ -32,6 +32,7 @@ namespace MeldeVel.gardavex
             Application.Current.MainWindow = login;
             if (main != null)
             {
+                main.Tag = "True";
                 main.Close();
                 main.DisposeNotifyIcon();
                 main.DataContext = null;
