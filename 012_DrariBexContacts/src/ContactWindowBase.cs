@@ -1107,7 +1107,8 @@ namespace DrariBex.Contacts
                     {
                         GetChatMessageHandle(sycmi).SetSendToSkyDrive();
                     }
-                    sycmi.SaveToSkyDrive(fm.Id, ref retdata);
+                    bool ok = sycmi.SaveToSkyDrive(fm.Id, ref retdata);
+                    TipAlert.ShowTipAlert(ok ? MessageBoxState.Success : MessageBoxState.error, ok ? "保存成功" : "保存失败", Application.Current.MainWindow);
                 }
             }
         }

@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading;
+using DrariBex.Common.Helper;
 using DrariBex.Core.Data;
 using DrariBex.Core.GardaVia;
 using SQLiteHelper;
@@ -141,6 +142,20 @@ namespace DrariBex.Core
                 case DataType.ModifyMessageRead:
                     o.ExecuteNonQuery("UPDATE MessageHistory SET R=0 WHERE UUID=@UUID", new Dictionary<string, object> { { "UUID", r.UUID } });
                     break;
+                case DataType.AddToGroupReceipt:
+                    //群回执：UserBare 已读了 Extral 中的消息（逗号分隔的id），未读人数起始为群成员数减去发送人
+                    object members = o.ExecuteScalar("SELECT Members FROM GroupMember WHERE GroupId=@GroupId", new Dictionary<string, object> { { "GroupId", r.GroupId } });
+                    GardaViaOrgChartRecord[] memberList = JsonHelper.FromJson<GardaViaOrgChartRecord[]>(members as string);
+                    foreach (string uuid in (r.Extral ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+                    {
+                        Dictionary<string, object> p = new Dictionary<string, object>
+                        {
+                            { "UUID", uuid.Trim() }, { "GroupId", r.GroupId }, { "Reader", r.UserBare + "," }, { "UnreadCount", memberList == null ? 0 : memberList.Length - 1 }
+                        };
+                        o.ExecuteNonQuery("INSERT OR IGNORE INTO GroupReceipt(UUID,GroupId,ReadedList,NeedUpdate,UnreadCount,MemberList) VALUES(@UUID,@GroupId,'','0',@UnreadCount,'')", p);
+                        o.ExecuteNonQuery("UPDATE GroupReceipt SET ReadedList=ReadedList||@Reader, UnreadCount=max(UnreadCount-1,0), NeedUpdate='0' WHERE UUID=@UUID AND instr(','||ReadedList,','||@Reader)=0", p);
+                    }
+                    break;
                 case DataType.RemoveContact:
                     o.ExecuteNonQuery("DELETE FROM MessageHistory WHERE ToUserBare=@ToUserBare", new Dictionary<string, object> { { "ToUserBare", r.ToUserBare } });
                     break;
@@ -154,7 +169,8 @@ namespace DrariBex.Core
         {
             Dictionary<string, object> p = ToParameters(r);
             p["DataType"] = (int)type;
-            o.ExecuteNonQuery("INSERT OR REPLACE INTO MessageHistory(" + Columns + ",DataType,cDeleted) VALUES(@" + Columns.Replace(",", ",@") + ",@DataType,0)", p);
+            //已有的记录保留其删除标记
+            o.ExecuteNonQuery("INSERT OR REPLACE INTO MessageHistory(" + Columns + ",DataType,cDeleted) VALUES(@" + Columns.Replace(",", ",@") + ",@DataType,COALESCE((SELECT cDeleted FROM MessageHistory WHERE UUID=@UUID),0))", p);
         }
 
         #endregion

@@ -22,6 +22,7 @@ using DrariBex.Core;
 using DrariBex.Core.Data;
 using DrariBex.Core.Node;
 using DrariBex.Core.Search;
+using DrariBex.Core.SystemSetting;
 using DrariBex.Core.GardaVia;
 using DrariBex.Core.FensaVio.Config;
 using DrariBex.Core.FensaVio.Data;
@@ -158,7 +159,7 @@ namespace MeldeVel.ViewModel
             MessageManager.AddMessage<object>(this, XMessageType.Close_ReconnectTimer,Close_ReconnectTimer);
             //聊天记录存入本地数据库、同步服务器上的聊天记录
             MessageManager.AddMessage<GardaViaMessageItemViewModel>(this, XMessageType.SaveGardaViaHistoryMsg, SaveGardaViaHistory);
-            MessageManager.AddMessage<GardaViaMessageItemViewModel>(this, XMessageType.SaveGardaViaWithdrawHistoryMsg, SaveGardaViaHistory);
+            MessageManager.AddMessage<GardaViaMessageItemViewModel>(this, XMessageType.SaveGardaViaWithdrawHistoryMsg, SaveGardaViaWithdrawHistory);
             MessageManager.AddMessage<object>(this, XMessageType.SyncChartSevenRecord, SyncChartSevenRecord);
             MessageManager.AddMessage<string>(this, XMessageType.SyncIMMessage, SyncIMMessage);
             MessageManager.AddMessage<object>(this, XMessageType.RemoveRecentlyContact, RemoveRecentlyContact);
@@ -242,6 +243,19 @@ namespace MeldeVel.ViewModel
         }
 
         /// <summary>
+        /// 保存撤回命令，并把被撤回的消息（extras.uuid）标为已撤回
+        /// </summary>
+        private void SaveGardaViaWithdrawHistory(GardaViaMessageItemViewModel item)
+        {
+            SaveGardaViaHistory(item);
+            bool byManager = item.extras.sysType == GardaViaSysType.ManagerWithdraw;
+            DataBaseManager.UpdateMessageistoryColumns(item.UserBare, item.extras.uuid, new Dictionary<string, object>
+            {
+                { "WithdrawMsg", byManager ? WithdrawInfo.ManagerWithdrawInfo : WithdrawInfo.withdrawInfo }
+            });
+        }
+
+        /// <summary>
         /// 同步与某人（或群）最近7天的聊天记录
         /// </summary>
         /// <param name="obj">ChartRecordItem</param>
@@ -265,7 +279,7 @@ namespace MeldeVel.ViewModel
         }
 
         /// <summary>
-        /// 取服务器上最近7天（上次同步之后）的聊天记录写入本地数据库，撤回的删除
+        /// 取服务器上最近7天（漫游设置为其他天数时按日期取这些天；都在上次同步之后）的聊天记录写入本地数据库，撤回的删除
         /// </summary>
         private void SyncLast7DaysRecord(string toId, bool isGroup)
         {
@@ -276,7 +290,11 @@ namespace MeldeVel.ViewModel
             long.TryParse(DataBaseManager.GetSettingByKey("UpdateTime_" + bare), out syncTime);
             long updateTime = DateTimeConverterHelper.GetDateTimeTicks(ServerTimer.Timer.CurrentTime);
             SyncChartRecordMsg data;
-            if (!new FensaVioProxy(FensaVioProxy.ZenreRenHttpItem).SyncRecentRecord(uid, toId, isGroup ? "group" : "friend", "", syncTime, out data) || data == null || data.list == null)
+            int days = XntSystemSetting.SysSetting.RoamingCfg.RoamingTime;
+            FensaVioProxy proxy = new FensaVioProxy(FensaVioProxy.ZenreRenHttpItem);
+            bool ok = days == 7 ? proxy.SyncRecentRecord(uid, toId, isGroup ? "group" : "friend", "", syncTime, out data)
+                : proxy.GetCharRecordsByDate(uid, toId, isGroup ? "group" : "friend", Math.Max(syncTime, DateTimeConverterHelper.GetDateTimeTicks(ServerTimer.Timer.CurrentTime.AddDays(-days))), updateTime, 1, 5000, out data);
+            if (!ok || data == null || data.list == null)
             {
                 return;
             }

@@ -13,7 +13,7 @@ namespace DrariBex.Common.Helper
         }
 
         /// <summary>
-        /// 没有 JSON 文本（null 或空）时为 null
+        /// 没有 JSON 文本（null、空或不是 JSON 的文本，如下载文件后的保存路径）时为 null
         /// </summary>
         public static T FromJson<T>(this string json)
         {
@@ -21,7 +21,14 @@ namespace DrariBex.Common.Helper
             {
                 return default(T);
             }
-            return JsonConvert.DeserializeObject<T>(json);
+            try
+            {
+                return JsonConvert.DeserializeObject<T>(json);
+            }
+            catch (JsonReaderException)
+            {
+                return default(T);
+            }
         }
     }
 }

@@ -45,6 +45,7 @@ namespace DrariBex.Contacts.Chat
         public void InitSendBox(bool isGroup)
         {
             this.isGroup = isGroup;
+            radRichTextBox2.FontSize = XntSystemSetting.SysSetting.Useful.FontSize;
             radRichTextBox2_TextChanged(null, null);
         }
 

@@ -7,6 +7,7 @@ using System.Threading;
 using GalaSoft.MvvmLight;
 using DrariBex.Common.Helper;
 using DrariBex.Core.Data;
+using DrariBex.Core.FensaVio.Config;
 using DrariBex.Core.FensaVio.Proxy;
 using DrariBex.Core.ViewModel;
 using WebChartLibrary.Template;
@@ -278,6 +279,14 @@ namespace DrariBex.Core.GardaVia
                 if (ok)
                 {
                     OfflineFileId = fileId;
+                    //对方按 offlineFileId 下载文件、按 source 下载图片
+                    GardaViaMsgRecord record = JsonHelper.FromJson<GardaViaMsgRecord>(MessageJson) ?? new GardaViaMsgRecord();
+                    record.offlineFileId = fileId;
+                    if (record.t == 1)
+                    {
+                        record.source = Source = XFMainConfig.OfflineGetHttpUrl + "id=" + fileId;
+                    }
+                    MessageJson = JsonHelper.ToJson(record);
                     FileUpDownState = FileState.UploadComplate;
                     RaiseProcess("100");
                     if (UploadFileComplate != null)
@@ -387,10 +396,6 @@ namespace DrariBex.Core.GardaVia
             bool ok = IsDirectory
                 ? proxy.OfflineSaveToSkyDrive(new List<string>(), ids, folderId, out retdata)
                 : proxy.OfflineSaveToSkyDrive(ids, new List<string>(), folderId, out retdata);
-            if (ok && UploadFileComplate != null)
-            {
-                UploadFileComplate(this);
-            }
             return ok;
         }
 

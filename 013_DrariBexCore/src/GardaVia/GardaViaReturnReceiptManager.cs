@@ -294,7 +294,8 @@ namespace DrariBex.Core.GardaVia
         #endregion
 
         #region 默认端
-        public void DealWithSendReturnReceipt(string userid, bool isgroup, GardaViaMsgRecord msg, string uuid, bool isSync, DateTime receiveTime, bool isSend, string strJson)
+        /// <param name="readerId">回执的发送人（已读的人），群回执时记入群回执</param>
+        public void DealWithSendReturnReceipt(string userid, bool isgroup, GardaViaMsgRecord msg, string uuid, bool isSync, DateTime receiveTime, bool isSend, string strJson, string readerId = null)
         {
             if(msg.sys != 2)
             {
@@ -330,6 +331,14 @@ namespace DrariBex.Core.GardaVia
                     }
 
                     XMessage.XMessageManager.MessageMnger.SendMsg_ReturnReceiptState(newRet);
+                }
+                if(isgroup && !isSync)
+                {
+                    Data.DT_MessageHistoryRecord groupReceipt = new Data.DT_MessageHistoryRecord();
+                    groupReceipt.GroupId = userid;
+                    groupReceipt.UserBare = readerId;
+                    groupReceipt.Extral = msg.msg;
+                    DataBaseManager.AddHistoryRecordToQueue(DataType.AddToGroupReceipt, groupReceipt);
                 }
             }
 

@@ -257,8 +257,9 @@ namespace DrariBex.Core.Helpers
                         {
                             sb.Append("&");
                         }
+                        //值按调用处给的写入：需要编码的由调用处自己编码（如 %→%25、folderName）
                         sb.Append(HttpUtility.UrlEncode(de.Key.ToString())).Append("=")
-                            .Append(HttpUtility.UrlEncode(de.Value == null ? "" : de.Value.ToString()));
+                            .Append(de.Value == null ? "" : de.Value.ToString());
                     }
                 }
                 return Encoding.UTF8.GetBytes(sb.ToString());

@@ -1,5 +1,6 @@
 using GalaSoft.MvvmLight;
 using System;
+using System.IO;
 using System.Xml.Serialization;
 
 namespace DrariBex.Core.SystemSetting
@@ -24,7 +25,8 @@ namespace DrariBex.Core.SystemSetting
 
         public SoundConfig()
         {
-            ChartMsgSound = new SoundSetItem();
+            //默认为 Windows 的提示音
+            ChartMsgSound = new SoundSetItem() { SoundPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Windows), "Media", "notify.wav") };
             SystemTipSound = new SoundSetItem();
         }
     }

@@ -37,6 +37,12 @@ namespace DrariBex.Core.SystemSetting
         [XmlElement]
         public RoamingConfig RoamingCfg { get; set; } = new RoamingConfig();
 
+        /// <summary>
+        /// 声音设置
+        /// </summary>
+        [XmlElement]
+        public SoundConfig SoundCfg { get; set; } = new SoundConfig();
+
         private static string SettingFile
         {
             get { return Path.Combine(ApplicationDataCacheDir.CurUserDir, "SystemSetting.xml"); }

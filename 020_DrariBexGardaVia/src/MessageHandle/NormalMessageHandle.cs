@@ -5,6 +5,7 @@ using DrariBex.Core.GardaVia;
 using DrariBex.Core.Helpers;
 using DrariBex.Core.IM;
 using DrariBex.Core.Node;
+using DrariBex.Core.SystemSetting;
 
 namespace DrariBex.GardaVia.MessageHandle
 {
@@ -35,6 +36,10 @@ namespace DrariBex.GardaVia.MessageHandle
             if (!IsSend && !contact.ChartVM.IsViewOpen)
             {
                 contact.UnreadNewMessage++;
+            }
+            if (!IsSend && XntSystemSetting.SysSetting.Useful.OpenSound)
+            {
+                XntSystemSetting.SysSetting.SoundCfg.ChartMsgSound.PlaySound();
             }
             CurrentContactViewModel.CurrentContactVM.FreshCurrentContacts(contactName, ContactBare, isGroup, Msg.GetTime, contact.ChartVM.CurrentMsg, contact.UnreadNewMessage);
         }

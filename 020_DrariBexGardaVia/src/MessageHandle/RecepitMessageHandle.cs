@@ -15,7 +15,7 @@ namespace DrariBex.GardaVia.MessageHandle
 
         public override void Handle()
         {
-            GardaViaReturnReceiptManager.Mnger.DealWithSendReturnReceipt(ContactId, isGroup, Record, Msg.UUID, false, Msg.GetTime, IsSend, msgJson);
+            GardaViaReturnReceiptManager.Mnger.DealWithSendReturnReceipt(ContactId, isGroup, Record, Msg.UUID, false, Msg.GetTime, IsSend, msgJson, Msg.From.User);
         }
     }
 }
