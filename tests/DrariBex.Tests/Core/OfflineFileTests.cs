@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Threading;
 using DrariBex.Common.Helper;
+using DrariBex.Core.Data;
 using DrariBex.Core.FensaVio.Config;
 using DrariBex.Core.FensaVio.Data;
 using DrariBex.Core.GardaVia;
@@ -12,7 +13,7 @@ using Xunit;
 namespace DrariBex.Tests.Core
 {
     /// <summary>
-    /// 聊天中的离线文件、图片：上传后发出的消息带文件id（图片带下载地址），收到的按id下载
+    /// 聊天中的离线文件、图片：上传后发出的消息带文件id（图片带下载地址），收到的按id下载；转存到云盘不再发消息
     /// </summary>
     [Collection("Core")]
     public class OfflineFileTests
@@ -79,6 +80,25 @@ namespace DrariBex.Tests.Core
             Assert.True(ok);
             Assert.Equal(FileState.DownLoadComplate, item.FileUpDownState);
             Assert.Equal("文件内容", File.ReadAllText(item.LocalFilePath));
+        }
+
+        [Fact]
+        public void SaveToSkyDrive_PostsFolderAndFileIds_AndSendsNoMessage()
+        {
+            GardaViaUserManager.GardaViaMnger.NorrolixLoginInfo = new NorrolixLoginData();
+            GardaViaMessageItemViewModel item = new GardaViaMessageItemViewModel { OfflineFileId = "f9" };
+            //ContactWindowBase 先经 SetSendToSkyDrive 挂上消息处理的 OnUploadFileCompalte（它发出消息）
+            bool sent = false;
+            item.UploadFileComplate = m => sent = true;
+            OfflineFileRetData ret = null;
+            using (CoreServer server = new CoreServer(200, "{\"status\":\"1\"}"))
+            {
+                Assert.True(item.SaveToSkyDrive("d3", ref ret));
+                Assert.Equal("/cloudlexueserver/offline/resource/shift/pan.do", server.RawUrl);
+                Assert.Contains("fileIds=f9", server.Body);
+                Assert.Contains("folderId=d3", server.Body);
+            }
+            Assert.False(sent);
         }
     }
 }
