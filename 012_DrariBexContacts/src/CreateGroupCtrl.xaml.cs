@@ -36,6 +36,7 @@ namespace DrariBex.Contacts
             CreateGroupViewModel crtVm = this.DataContext as CreateGroupViewModel;
             crtVm.GroupType = crtTyp;
             crtVm.Group = model;
+            crtVm.GroupName = model.Name;
             if (crtTyp == CreateGroupType.AddMembers)
             {//添加成员
                 txtHeader.Text = "添加成员";

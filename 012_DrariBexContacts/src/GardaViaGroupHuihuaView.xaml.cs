@@ -48,6 +48,16 @@ namespace DrariBex.Contacts
                 OpenChartView(null);
                 vm.ChartVM.SetViewOpen();
                 InitBrowser();
+                string realUserId = vm.GetRealUserId();
+                GroupExt.GroupNotice notice = new GroupExt.GroupNotice(realUserId);
+                notice.InitData(vm.Id, vm.FieldId, vm.MemberType, vm.Name);
+                tabNotice.Content = notice;
+                GroupExt.GroupFile file = new GroupExt.GroupFile(realUserId);
+                file.InitData(vm.Id, vm.FieldId, vm.MemberType);
+                tabFile.Content = file;
+                GroupExt.GroupAblum ablum = new GroupExt.GroupAblum(realUserId);
+                ablum.InitData(vm.Id, vm.FieldId, vm.MemberType, false);
+                tabAblum.Content = ablum;
             }
             catch (Exception ex)
             {
@@ -66,6 +76,46 @@ namespace DrariBex.Contacts
             vm = null;
             webChartBrowser = null;
             chartHelper = null;
+        }
+
+        /// <summary>
+        /// 群聊天记录
+        /// </summary>
+        private void btnHistory_Click(object sender, RoutedEventArgs e)
+        {
+            if (vm != null)
+            {
+                ChartHistroyFactoryForGardaVia.OpenGroupHistory(GardaViaUserManager.GardaViaMnger.GardaViaLoginInfo.userName, XFMainConfig.GetJid(vm.Id).Bare, false, vm);
+            }
+        }
+
+        /// <summary>
+        /// 添加群成员
+        /// </summary>
+        private void btnAddMembers_Click(object sender, RoutedEventArgs e)
+        {
+            OpenCreateGroupCtrl(CreateGroupType.AddMembers);
+        }
+
+        /// <summary>
+        /// 修改群名称、群公告
+        /// </summary>
+        private void btnEditGroup_Click(object sender, RoutedEventArgs e)
+        {
+            OpenCreateGroupCtrl(CreateGroupType.UpDateGroup);
+        }
+
+        private void OpenCreateGroupCtrl(CreateGroupType crtTyp)
+        {
+            if (vm == null)
+            {
+                return;
+            }
+            HostPopup popup = new HostPopup();
+            CreateGroupCtrl ctrl = new CreateGroupCtrl(popup, vm.GetRealUserId());
+            ctrl.InitData(vm, crtTyp);
+            popup.InitChild(ctrl);
+            popup.ShowHost();
         }
 
         /// <summary>
