@@ -58,7 +58,7 @@ namespace DrariBex.Contacts
                     return;
                 }
                 isSuccess = menuString == "退出群组" ? GroupListViewModel.GroupList.LeaveGroup(group.Id)
-                    : GroupListViewModel.GroupList.DeleteGroup(group.Id, group.Id, group.FieldId.ToString());
+                    : GroupListViewModel.GroupList.DeleteGroup(group.Id, group.Id.Split(':')[0], group.FieldId.ToString());
             }
             else
             {
