@@ -109,6 +109,14 @@ namespace MeldeVel
             hostPopup.InitChild(new DrariBex.SysMenu.View.SystemSettingCtrl());
             hostPopup.ShowHost();
         }
+
+        /// <summary>
+        /// 打开资源库上传窗口（学校设置 ShowResUploadTool 开启时）
+        /// </summary>
+        private void btnResUpload_Click(object sender, RoutedEventArgs e)
+        {
+            ResLibUploadMnger.Mnger.ShowUploadWindow();
+        }
       
         /// <summary>
         /// 隐藏窗口
@@ -338,6 +346,10 @@ namespace MeldeVel
             {
                 hwnd = new WindowInteropHelper(this).Handle;
                 HwndSource.FromHwnd(hwnd).AddHook(new HwndSourceHook(WndPrc));
+            }
+            if (SettingsFactory.CurrentSettings.ShowResUploadTool)
+            {
+                this.btnResUpload.Visibility = System.Windows.Visibility.Visible;
             }
             if (SettingsFactory.CurrentSettings.SchoolNo == "cd_sszx")
             {

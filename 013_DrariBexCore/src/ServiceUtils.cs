@@ -96,11 +96,11 @@ namespace DrariBex.Core
         }
 
         /// <summary>
-        /// 打开资源服务器（contextPath 下）的网址
+        /// 打开资源服务器的网址：url 是以“/”开头的路径，接在 contextPath 的主机之后
         /// </summary>
         public static void openBrowseByUrlUseContext(string url, string title, string contextPath)
         {
-            defaultOpenBrowse(GetBrowseByUrl(url, title));
+            defaultOpenBrowse(GetBrowseByUrl(new Uri(new Uri(contextPath), url).AbsoluteUri, title));
         }
 
         /// <summary>

@@ -167,7 +167,7 @@ namespace DrariBex.SysMenu
             string NotifyAuthorId = "44ebc2c78f6f4d2f9cfa7dc09624dbd4";//820父账号
             if (NotifyAuthorId == item.SysMsgMenuId || item.SysMsgMenuId == "4;" + NotifyAuthorId || item.SysMsgMenuId == "5;" + NotifyAuthorId)
             {
-                DrariBex.Core.SkyDriveMnger.SendMsgToSkyDrive(DrariBex.Core.GardaVia.GardaViaUserManager.GardaViaMnger.LoginInfo.accountId, DrariBex.Core.GardaVia.GardaViaUserManager.GardaViaMnger.LoginInfo.password, null, null, false, false, false);
+                DrariBex.Core.SkyDriveMnger.SendMsgToSkyDrive(DrariBex.Core.GardaVia.GardaViaUserManager.GardaViaMnger.GardaViaLoginInfo.username, DrariBex.Core.GardaVia.GardaViaUserManager.GardaViaMnger.NorrolixLoginInfo.password, null, null, false, false, false);
                 return;
             }
            

@@ -7,7 +7,7 @@ using DrariBex.Core.XMessage;
 namespace MeldeVel.Huihua
 {
     /// <summary>
-    /// 会话页：最近联系人，双击打开聊天
+    /// 会话页：最近联系人，双击打开聊天（消息中心、工作通知、其他身份打开其视图）
     /// </summary>
     public partial class HuihuaPage : UserControl
     {
@@ -22,6 +22,21 @@ namespace MeldeVel.Huihua
             CheckeMsgModel item = lstHuihua.SelectedItem as CheckeMsgModel;
             if (item == null)
             {
+                return;
+            }
+            if (item.MsgType == ContactType.MsgCenter)
+            {
+                XMessageManager.MessageMnger.SendMsg_OpenMsgCenter();
+                return;
+            }
+            if (item.MsgType == ContactType.WorkNotice)
+            {
+                XMessageManager.MessageMnger.SendMsg_OpenWorkNotice();
+                return;
+            }
+            if (item.MsgType == ContactType.OtherIdentity)
+            {
+                MeldeVel.ViewModel.MainViewModel.MainVM.ShowView(new DrariBex.Contacts.OtherIdentifyUserControl());
                 return;
             }
             object node = item.MsgType == ContactType.GardaViaGroup

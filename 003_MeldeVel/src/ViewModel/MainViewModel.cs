@@ -166,7 +166,30 @@ namespace MeldeVel.ViewModel
             MessageManager.AddMessage<object>(this, XMessageType.JudgeIfMySelf, JudgeIfMySelf);
             //查看联系人资料
             MessageManager.AddMessage<NodeBase>(this, XMessageType.OpenInfoView, OpenInfoView);
+            //打开消息中心、工作通知
+            MessageManager.AddMessage<object>(this, XMessageType.OpenMsgCenter, OpenMsgCenter);
+            MessageManager.AddMessage<object>(this, XMessageType.OpenWorkNotice, OpenWorkNotice);
             #endregion
+        }
+
+        private void OpenMsgCenter(object obj)
+        {
+            ShowView(new DrariBex.SysMenu.View.MsgCenterCtrl());
+        }
+
+        private void OpenWorkNotice(object obj)
+        {
+            ShowView(new WorkNoticeUserControl());
+        }
+
+        /// <summary>
+        /// 在弹出层中显示一个视图（消息中心、工作通知、其他身份）
+        /// </summary>
+        public void ShowView(FrameworkElement view)
+        {
+            HostPopup hostPopup = new HostPopup();
+            hostPopup.InitChild(view);
+            hostPopup.ShowHost();
         }
 
         /// <summary>

@@ -3,6 +3,8 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using GalaSoft.MvvmLight;
 using DrariBex.Core.FensaVio.Config;
+using DrariBex.Core.GardaVia;
+using DrariBex.Core.XMessage;
 
 namespace DrariBex.Contacts.ViewModel
 {
@@ -21,11 +23,44 @@ namespace DrariBex.Contacts.ViewModel
         public ObservableCollection<CheckeMsgModel> CurrentContacts { get; } = new ObservableCollection<CheckeMsgModel>();
 
         /// <summary>
-        /// 登录后初始化
+        /// 登录后初始化：消息中心、工作通知，多身份时还有其他身份
         /// </summary>
         public void InitData()
         {
             Cleanup();
+            //其他身份的未读消息数与最后消息（Cleanup 已取消注册）
+            XMessageManager.MessageMnger.XRegister<string>(this, XMessageType.AddIdentityCount, AddIdentityCount);
+            lock (lockObj)
+            {
+                CurrentContacts.Add(new CheckeMsgModel { Name = "消息中心", MsgType = ContactType.MsgCenter });
+                CurrentContacts.Add(new CheckeMsgModel { Name = "工作通知", MsgType = ContactType.WorkNotice });
+                if (GardaViaUserManager.GardaViaMnger.GardaViaLoginInfo.isMultipleIdentities)
+                {
+                    CurrentContacts.Add(new CheckeMsgModel { Name = "其他身份", MsgType = ContactType.OtherIdentity });
+                }
+            }
+        }
+
+        /// <summary>
+        /// 其他身份的未读消息数与最后消息（"数目;消息"，只有数目时消息不变）
+        /// </summary>
+        private void AddIdentityCount(string countAndMsg)
+        {
+            CheckeMsgModel item = CurrentContacts.FirstOrDefault(p => p.MsgType == ContactType.OtherIdentity);
+            if (item == null || countAndMsg == null)
+            {
+                return;
+            }
+            string[] parts = countAndMsg.Split(new char[] { ';' }, 2);
+            int count;
+            if (int.TryParse(parts[0], out count))
+            {
+                item.MsgCount = count;
+            }
+            if (parts.Length > 1)
+            {
+                item.Msg = parts[1];
+            }
         }
 
         /// <summary>
