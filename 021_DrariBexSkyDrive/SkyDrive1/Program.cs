@@ -42,6 +42,15 @@ namespace DrariBex.SkyDrive
             if (!string.IsNullOrWhiteSpace(strLoginUserName))
             {
                 MainViewModel.MainVM.OtherUserId = strOtherUserName;
+                //系统通知打开时显示我收到的文件，聊天中打开时显示我分享的文件
+                if (strShare == "ToMe")
+                {
+                    MainViewModel.MainVM.CurrentSelectedText = "我收到的文件";
+                }
+                else if (strShare == "FromMe")
+                {
+                    MainViewModel.MainVM.CurrentSelectedText = "我分享的文件";
+                }
                 vm.UserName = strLoginUserName;
                 vm.Password = strPassword;
                 vm.Login();

@@ -93,9 +93,34 @@ namespace DrariBex.SkyDrive
 
         }
 
+        /// <summary>
+        /// 选择文件或文件夹，上传到当前文件夹
+        /// </summary>
         private void rmenuUpload_ItemClick(object sender, RadRoutedEventArgs e)
         {
             this.rmenuUpload.IsOpen = false;
+            MainViewModel mainVM = this.DataContext as MainViewModel;
+            RadMenuItem radMenu = e.OriginalSource as RadMenuItem;
+            if (null == mainVM || null == radMenu || null == mainVM.OptHeaderVM.CurrentFolder)
+                return;
+            List<string> files = new List<string>();
+            if (radMenu.Header.ToString() == "上传文件")
+            {
+                Microsoft.Win32.OpenFileDialog dialog = new Microsoft.Win32.OpenFileDialog();
+                dialog.Multiselect = true;
+                if (dialog.ShowDialog() == true)
+                    files.AddRange(dialog.FileNames);
+            }
+            else
+            {
+                using (System.Windows.Forms.FolderBrowserDialog dialog = new System.Windows.Forms.FolderBrowserDialog())
+                {
+                    if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                        files.Add(dialog.SelectedPath);
+                }
+            }
+            ItemModel parentfolder = mainVM.OptHeaderVM.CurrentFolder;
+            mainVM.TransList.AddUpLoadTask(string.IsNullOrEmpty(parentfolder.Id) ? "document" : parentfolder.Id, parentfolder.Name, null, files, null);
         }
         /// <summary>
         /// 设置打开操作按钮的启用、禁用

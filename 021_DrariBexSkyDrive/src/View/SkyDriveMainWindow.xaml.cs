@@ -39,6 +39,16 @@ namespace DrariBex.SkyDrive.View
             header.SetDisplayButton();
             allFiles.SetGridViewOrListBoxVisible(VM.ViewType == ViewType.Details);
             VM.InitData();
+            //首次打开时询问上传后是否显示分享窗口
+            if (DrariBex.Core.SkyDriveSetting.skyDriveSettting.IsFirstOpen)
+            {
+                NormalPopup pop = new NormalPopup();
+                pop.Owner = this;
+                pop.SizeToContent = SizeToContent.WidthAndHeight;
+                pop.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+                pop.AddContent(new FirstLoginShow());
+                pop.ShowDialog();
+            }
         }
 
         /// <summary>
@@ -52,6 +62,7 @@ namespace DrariBex.SkyDrive.View
                 return;
             }
             VM.CurrentSelectedText = "全部文件";
+            VM.OptHeaderVM.SearchText = null;
             VM.OptHeaderVM.NavigateTo(item);
             VM.OptHeaderVM.AddHistory();
         }
@@ -60,6 +71,7 @@ namespace DrariBex.SkyDrive.View
         {
             header.SetDisplayButton();
             allFiles.SetGridViewOrListBoxVisible(VM.ViewType == ViewType.Details);
+            VM.OptHeaderVM.SearchText = null;
             VM.RefreshFiles();
         }
 

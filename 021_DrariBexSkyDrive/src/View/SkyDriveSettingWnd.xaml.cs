@@ -69,6 +69,8 @@ namespace DrariBex.SkyDrive.View
         {
             SkyDriveSetting.skyDriveSettting.IsShowShareAfterUpload = isShare;
             SkyDriveSetting.skyDriveSettting.SaveSkyDriveSetting();
+            XntSystemSetting.SysSetting.Useful.CheckUpdateWhenSetup = isAutoCheckUpdate;
+            XntSystemSetting.SysSetting.SaveXntSystemSetting();
 
             this.CloseOwner();
         }

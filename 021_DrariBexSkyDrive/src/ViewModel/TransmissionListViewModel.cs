@@ -495,6 +495,22 @@ namespace DrariBex.SkyDrive.ViewModel
                 return;
             }
 
+            //设置了上传后分享：先选择分享人员和留言，上传完成后分享给他们
+            if (userids == null && SkyDriveSetting.skyDriveSettting.IsShowShareAfterUpload)
+            {
+                var win = new ForwardWindowEx1();
+                win.Owner = Application.Current.MainWindow;
+                win.InitData(null, filelst.Select(Path.GetFileName).ToArray());
+                win.ShowDialog();
+
+                var vm = win.usercontrollist.DataContext as SelectedAndSearchViewModel;
+                if (win.DialogResult == true && vm != null)
+                {
+                    userids = vm.GetSelectedUserIds();
+                    strShareMemo = win.ShareMemo;
+                }
+            }
+
             if (filelst != null && filelst.Count != 0)
             {
                 foreach (var path in filelst)
