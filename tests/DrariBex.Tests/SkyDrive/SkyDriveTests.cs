@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -9,7 +11,11 @@ using System.Threading;
 using System.Threading.Tasks;
 using DrariBex.Core;
 using DrariBex.Core.Config;
+using DrariBex.Common.Helper;
 using DrariBex.Core.Data;
+using DrariBex.Core.FensaVio.Data;
+using DrariBex.Core.FensaVio.Helper;
+using DrariBex.Core.FensaVio.Proxy;
 using DrariBex.Core.GardaVia;
 using DrariBex.CustomizationReourses;
 using DrariBex.SkyDrive.Core;
@@ -162,6 +168,127 @@ namespace DrariBex.Tests.SkyDrive
             Assert.False((bool)check.Invoke(manager, new object[] { folder, folder }));
             Assert.False((bool)check.Invoke(manager, new object[] { folder, sub }));
             Assert.True((bool)check.Invoke(manager, new object[] { sub, folder }));
+        }
+
+        /// <summary>
+        /// 在127.0.0.1上起云盘服务器（HttpServerIP/HttpServerPort 指向它）：按请求路径的最后一段应答，记下各段收到的请求体（已解码）
+        /// </summary>
+        static HttpListener StartServer(Dictionary<string, string> replies, ConcurrentDictionary<string, string> bodies)
+        {
+            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            SettingsFactory.CurrentSettings.HttpServerIP = "127.0.0.1";
+            SettingsFactory.CurrentSettings.HttpServerPort = port.ToString();
+            GardaViaUserManager.GardaViaMnger.NorrolixLoginInfo = new NorrolixLoginData() { userId = "u1" };
+            HttpListener http = new HttpListener();
+            http.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            http.Start();
+            Task.Run(() =>
+            {
+                while (http.IsListening)
+                {
+                    HttpListenerContext ctx = http.GetContext();
+                    string name = ctx.Request.Url.Segments.Last();
+                    bodies[name] = Uri.UnescapeDataString(new StreamReader(ctx.Request.InputStream, Encoding.UTF8).ReadToEnd());
+                    byte[] reply = Encoding.UTF8.GetBytes(replies[name]);
+                    ctx.Response.ContentLength64 = reply.Length;
+                    ctx.Response.Close(reply, true);
+                }
+            });
+            return http;
+        }
+
+        /// <summary>
+        /// 打开云盘：客户端 SkyDriveMnger.SendMsgToSkyDrive 以逗号分隔的11段参数启动 SkyDrive1.exe（登录信息加密），云盘 RecvMsg 读回账号、密码、分享标记和登录信息，
+        /// 此后云盘的请求带登录令牌；段数不对时不读。
+        /// 参数按 SendMsgToSkyDrive 的格式写出：它在测试宿主目录（SDK 的 TestHostNetFramework）中找 SkyDrive1.exe，测试无法在那里截下进程参数
+        /// </summary>
+        [Fact]
+        public void RecvMsg_ReadsBackUserPasswordShareAndLoginFromSendMsgToSkyDriveArgument()
+        {
+            XFCryptUtil des = new XFCryptUtil("PLACEHOLDER_TRIPLE_DES_KEY");
+            string arg = string.Format("{0},{1},{2},{3},{4},{5},{6},{7},{8},{9},{10}", "zhangsan", "pwd", "lisi", "李四", false, false, true,
+                des.ThreeDesEncryptHEX("JSESSIONID=1"),
+                des.ThreeDesEncryptHEX(JsonHelper.ToJson(new GardaViaLoginData() { username = "zhangsan" })),
+                des.ThreeDesEncryptHEX(JsonHelper.ToJson(new NorrolixLoginData() { userId = "u1", token = "tok" })),
+                "ToMe");
+            string user, password, other, otherText, share;
+            bool background, close, changed;
+
+            SkyDriveMnger.RecvMsg(arg, out user, out password, out other, out otherText, out background, out close, out changed, out share);
+            Assert.Equal(new[] { "zhangsan", "pwd", "lisi", "李四", "ToMe" }, new[] { user, password, other, otherText, share });
+            Assert.False(background || close);
+            Assert.True(changed);
+            Assert.Equal("zhangsan", GardaViaUserManager.GardaViaMnger.GardaViaLoginInfo.username);
+            Assert.Equal("u1", GardaViaUserManager.GardaViaMnger.NorrolixLoginInfo.userId);
+            Assert.Equal("Bearer tok", FensaVioProxy.NorrolixHttpItem.Header["Authorization"]);
+
+            SkyDriveMnger.RecvMsg("zhangsan,pwd,ToMe", out user, out password, out other, out otherText, out background, out close, out changed, out share);
+            Assert.Null(user);
+        }
+
+        /// <summary>
+        /// 上传文件夹到云盘的文件夹并分享：先在目标文件夹下建同名文件夹，其下文件经 http 上传后存入新文件夹，完成后把文件夹连同留言分享给选中的人员
+        /// </summary>
+        [Fact]
+        public void UploadTask_UploadsFolderIntoTargetFolderThenSharesItWithRecipients()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "sd" + Guid.NewGuid().ToString("N"), "资料");
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, "a.txt"), "hello");
+            ConcurrentDictionary<string, string> bodies = new ConcurrentDictionary<string, string>();
+            HttpListener http = StartServer(new Dictionary<string, string>()
+            {
+                { "uploadFolder.do", "{\"status\":\"1\",\"id\":\"d9\"}" },
+                { "upload.do", "{\"fileId\":\"t1\"}" },
+                { "pan.do", "{\"status\":\"1\",\"fileIds\":[\"f9\"]}" },
+                { "share.do", "{\"status\":\"1\"}" },
+            }, bodies);
+            try
+            {
+                UploadTaskItemViewModel task = new UploadTaskItemViewModel(dir, "全部文件", "d1", new List<string>() { "u2" }) { ShareMemo = "看看" };
+                task.StartUpload();
+
+                Assert.Equal(UploadState.ShareComplate, task.UploadState);
+                Assert.Contains("parentId=d1", bodies["uploadFolder.do"]);
+                Assert.Contains("hello", bodies["upload.do"]);
+                Assert.Contains("fileIds=t1", bodies["pan.do"]);
+                Assert.Contains("folderId=d9", bodies["pan.do"]);
+                Assert.Contains("folderIds=d9", bodies["share.do"]);
+                Assert.Contains("\"u2\"", bodies["share.do"]);
+                Assert.Contains("remark=看看", bodies["share.do"]);
+            }
+            finally
+            {
+                http.Close();
+                Directory.Delete(Path.GetDirectoryName(dir), true);
+            }
+        }
+
+        /// <summary>
+        /// 从回收站还原：选中项的Id以逗号相连发给服务器，按应答的 status 报告成败
+        /// </summary>
+        [Fact]
+        public void RestoreRecycle_SendsSelectedIdsAndReportsServerStatus()
+        {
+            ConcurrentDictionary<string, string> bodies = new ConcurrentDictionary<string, string>();
+            Dictionary<string, string> replies = new Dictionary<string, string>() { { "recover.do", "{\"status\":\"1\"}" } };
+            HttpListener http = StartServer(replies, bodies);
+            try
+            {
+                FensaVioProxy proxy = new FensaVioProxy(FensaVioProxy.NorrolixHttpItem);
+                Assert.True(proxy.RestoreRecycle(new List<string>() { "f1", "d2" }));
+                Assert.Contains("fileIds=f1,d2", bodies["recover.do"]);
+
+                replies["recover.do"] = "{\"status\":\"0\"}";
+                Assert.False(proxy.RestoreRecycle(new List<string>() { "f1" }));
+            }
+            finally
+            {
+                http.Close();
+            }
         }
     }
 }
