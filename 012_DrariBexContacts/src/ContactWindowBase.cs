@@ -737,7 +737,7 @@ namespace DrariBex.Contacts
 
         protected void OpenSkyDriveMethod(string uuid)
         {
-            SkyDriveMnger.SendMsgToSkyDrive(GardaViaUserManager.GardaViaMnger.GardaViaLoginInfo.username, GardaViaUserManager.GardaViaMnger.GardaViaLoginInfo.userName, null, null, false, false, false, "FromMe");
+            SkyDriveMnger.SendMsgToSkyDrive(GardaViaUserManager.GardaViaMnger.GardaViaLoginInfo.username, GardaViaUserManager.GardaViaMnger.NorrolixLoginInfo.password, null, null, false, false, false, "FromMe");
         }
 
         protected void UrlClickMethod(string url)

@@ -1,4 +1,5 @@
 using System.Windows;
+using System.Windows.Controls;
 using DrariBex.Common;
 using DrariBex.SkyDrive.Core;
 using DrariBex.SkyDrive.ViewModel;
@@ -42,12 +43,7 @@ namespace DrariBex.SkyDrive.View
             //首次打开时询问上传后是否显示分享窗口
             if (DrariBex.Core.SkyDriveSetting.skyDriveSettting.IsFirstOpen)
             {
-                NormalPopup pop = new NormalPopup();
-                pop.Owner = this;
-                pop.SizeToContent = SizeToContent.WidthAndHeight;
-                pop.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-                pop.AddContent(new FirstLoginShow());
-                pop.ShowDialog();
+                ShowPopup(new FirstLoginShow());
             }
         }
 
@@ -92,11 +88,19 @@ namespace DrariBex.SkyDrive.View
 
         private void btnSetting_Click(object sender, RoutedEventArgs e)
         {
+            ShowPopup(new SkyDriveSettingWnd());
+        }
+
+        /// <summary>
+        /// 在本窗口居中弹出对话框
+        /// </summary>
+        private void ShowPopup(UserControl content)
+        {
             NormalPopup pop = new NormalPopup();
             pop.Owner = this;
             pop.SizeToContent = SizeToContent.WidthAndHeight;
             pop.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-            pop.AddContent(new SkyDriveSettingWnd());
+            pop.AddContent(content);
             pop.ShowDialog();
         }
     }

@@ -7,6 +7,7 @@ using DrariBex.Core.FensaVio.Config;
 using DrariBex.Core.FensaVio.Data;
 using DrariBex.Core.FensaVio.Proxy;
 using DrariBex.Core.GardaVia;
+using DrariBex.Tests.Core;
 using Xunit;
 
 namespace DrariBex.Tests.Contacts
@@ -29,7 +30,7 @@ namespace DrariBex.Tests.Contacts
         [Fact]
         public void GroupList_GetGroupListParsesGroups_LeaveAndDismissReadTheReply()
         {
-            using (PlatformServer server = new PlatformServer(url => !url.Contains("/cancel")
+            using (RouteServer server = new RouteServer(url => !url.Contains("/cancel")
                 ? "[{\"id\":11,\"name\":\"一班\",\"set\":1,\"fieldId\":1,\"memberType\":0,\"total\":40},{\"id\":14,\"name\":\"兴趣群\",\"fieldId\":3,\"memberType\":2,\"total\":5}]"
                 : url.Contains("/forum/14/") ? "false" : "true"))
             {
@@ -58,7 +59,7 @@ namespace DrariBex.Tests.Contacts
         [Fact]
         public void CreateGroup_PostsTheChosenMembers_NoMembersPostsNothing()
         {
-            using (PlatformServer server = new PlatformServer(url => "{\"success\":true,\"forumId\":21,\"name\":\"备课组\",\"fieldId\":3}"))
+            using (RouteServer server = new RouteServer(url => "{\"success\":true,\"forumId\":21,\"name\":\"备课组\",\"fieldId\":3}"))
             {
                 FensaVioProxy proxy = new FensaVioProxy(FensaVioProxy.ZenreRenHttpItem);
                 CreateGroupComplateRecord record;
@@ -86,7 +87,7 @@ namespace DrariBex.Tests.Contacts
             notice.CreateTitle = "周五活动";
             notice.CreateContent = "下午三点";
             notice.AddDocRes(new[] { file });
-            using (PlatformServer server = new PlatformServer(url => "{\"success\":true}"))
+            using (RouteServer server = new RouteServer(url => "{\"success\":true}"))
             using (ManualResetEvent done = new ManualResetEvent(false))
             {
                 bool published = false;
@@ -108,7 +109,7 @@ namespace DrariBex.Tests.Contacts
         {
             string photo = Path.Combine(Path.GetTempPath(), "照片_" + Guid.NewGuid().ToString("N") + ".png");
             File.WriteAllBytes(photo, new byte[] { 0x89, 0x50, 0x4E, 0x47, 1, 2, 3 });
-            using (PlatformServer server = new PlatformServer(url => url.EndsWith("/album/save") ? "{\"success\":true,\"id\":\"a7\"}" : "{\"success\":true}"))
+            using (RouteServer server = new RouteServer(url => url.EndsWith("/album/save") ? "{\"success\":true,\"id\":\"a7\"}" : "{\"success\":true}"))
             {
                 FensaVioProxy proxy = new FensaVioProxy(FensaVioProxy.ZenreRenHttpItem);
                 string ablumId, msg;

@@ -37,7 +37,8 @@ namespace DrariBex.Tests.Contacts
                 Assert.True(proxy.GetSearchFriendList("张%", null, 1, 12, out people));
                 Assert.Equal(13, people.count);
                 Assert.Equal(new[] { "u8", "u9" }, people.list.Select(p => p.Uid).ToArray());
-                Assert.Contains("search=张%25", server.Requests[1]);
+                Assert.Contains("search=张%", server.Requests[1]);
+                Assert.DoesNotContain("%25", server.Requests[1]);
                 Assert.Contains("limit=12", server.Requests[1]);
 
                 FriendApplyReturn apply;

@@ -1,13 +1,9 @@
 using System;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading.Tasks;
-using System.Web;
+using System.Linq;
 using DrariBex.Contacts.GroupEx;
 using DrariBex.Core.FensaVio.Config;
-using DrariBex.CustomizationReourses;
+using DrariBex.Tests.Core;
 using Xunit;
 
 namespace DrariBex.Tests.Contacts2
@@ -21,37 +17,12 @@ namespace DrariBex.Tests.Contacts2
         string ossRoot, uploadBody;
 
         /// <summary>
-        /// 平台指向127.0.0.1上的HttpListener：STS 请求答 OSS 配置，其余（群文件保存）答 uploadReply
+        /// 平台指向127.0.0.1上的 RouteServer：STS 请求答 OSS 配置，其余（群文件保存）答 uploadReply
         /// </summary>
         HttpUploadModel Upload(string uploadReply, out bool complate, out bool error)
         {
-            TcpListener tcp = new TcpListener(IPAddress.Loopback, 0);
-            tcp.Start();
-            int port = ((IPEndPoint)tcp.LocalEndpoint).Port;
-            tcp.Stop();
-            SettingsFactory.CurrentSettings.FensaVioServer = "http://127.0.0.1:" + port;
-            ossRoot = Path.Combine(Path.GetTempPath(), "contacts2_oss_" + Guid.NewGuid().ToString("N"));
-            Environment.SetEnvironmentVariable("ALIYUN_OSS_LOCAL_ROOT", ossRoot);
-            HttpListener listener = new HttpListener();
-            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            listener.Start();
-            Task.Run(() =>
-            {
-                while (listener.IsListening)
-                {
-                    HttpListenerContext ctx = listener.GetContext();
-                    string reply = uploadReply;
-                    if (ctx.Request.RawUrl.Contains("/ossAuth/getStsInfo"))
-                    {
-                        reply = "{\"success\":true,\"data\":{\"bucket\":\"b1\",\"endpoint\":\"oss.local\",\"durationMillisecond\":3600000}}";
-                    }
-                    else
-                    {
-                        uploadBody = HttpUtility.UrlDecode(new StreamReader(ctx.Request.InputStream, Encoding.UTF8).ReadToEnd());
-                    }
-                    ctx.Response.Close(Encoding.UTF8.GetBytes(reply), true);
-                }
-            });
+            RouteServer server = new RouteServer(url => uploadReply);
+            ossRoot = server.OssRoot;
             string file = Path.Combine(Path.GetTempPath(), "群文件_" + Guid.NewGuid().ToString("N") + ".txt");
             File.WriteAllText(file, "群文件内容");
             try
@@ -67,7 +38,9 @@ namespace DrariBex.Tests.Contacts2
             }
             finally
             {
-                listener.Close();
+                server.Dispose();
+                string request = server.Requests.LastOrDefault(r => !r.Contains("/ossAuth/getStsInfo"));
+                uploadBody = request == null ? null : request.Substring(request.IndexOf(' ') + 1);
                 File.Delete(file);
             }
         }

@@ -13,20 +13,11 @@ namespace DrariBex.Tests.Core
     /// </summary>
     sealed class CoreServer : IDisposable
     {
-        readonly HttpListener listener = new HttpListener();
+        readonly HttpListener listener = Listen();
         public string RawUrl, Authorization, Body;
 
         public CoreServer(int status, string reply)
         {
-            TcpListener tcp = new TcpListener(IPAddress.Loopback, 0);
-            tcp.Start();
-            int port = ((IPEndPoint)tcp.LocalEndpoint).Port;
-            tcp.Stop();
-            SettingsFactory.CurrentSettings.FensaVioServer = "http://127.0.0.1:" + port;
-            SettingsFactory.CurrentSettings.HttpServerIP = "127.0.0.1";
-            SettingsFactory.CurrentSettings.HttpServerPort = port.ToString();
-            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            listener.Start();
             Task.Run(() =>
             {
                 HttpListenerContext ctx = listener.GetContext();
@@ -38,6 +29,24 @@ namespace DrariBex.Tests.Core
                 ctx.Response.ContentLength64 = bytes.Length;
                 ctx.Response.Close(bytes, true);
             });
+        }
+
+        /// <summary>
+        /// 在127.0.0.1的空闲端口上起HttpListener，平台与云校园地址都指向它
+        /// </summary>
+        public static HttpListener Listen()
+        {
+            TcpListener tcp = new TcpListener(IPAddress.Loopback, 0);
+            tcp.Start();
+            int port = ((IPEndPoint)tcp.LocalEndpoint).Port;
+            tcp.Stop();
+            SettingsFactory.CurrentSettings.FensaVioServer = "http://127.0.0.1:" + port;
+            SettingsFactory.CurrentSettings.HttpServerIP = "127.0.0.1";
+            SettingsFactory.CurrentSettings.HttpServerPort = port.ToString();
+            HttpListener listener = new HttpListener();
+            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            listener.Start();
+            return listener;
         }
 
         public void Dispose()

@@ -8,7 +8,7 @@ using DrariBex.Core.FensaVio.Config;
 using DrariBex.Core.FensaVio.Data;
 using DrariBex.Core.GardaVia;
 using DrariBex.Header.ViewModel;
-using DrariBex.Tests.Contacts;
+using DrariBex.Tests.Core;
 using Xunit;
 
 namespace DrariBex.Tests.Header
@@ -32,7 +32,7 @@ namespace DrariBex.Tests.Header
             }
             byte[] bytes = File.ReadAllBytes(picture);
             Encoding latin1 = Encoding.GetEncoding(28591);
-            using (PlatformServer server = new PlatformServer(url => bytes))
+            using (RouteServer server = new RouteServer(url => bytes))
             {
                 PerHeaderViewModel.UserHeader.SetCurrentURI(picture);
                 Assert.StartsWith("/services/lexin/user/" + userId + "/avatar/upload ", server.Requests[0]);

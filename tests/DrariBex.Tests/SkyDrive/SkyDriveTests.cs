@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -20,6 +19,7 @@ using DrariBex.Core.GardaVia;
 using DrariBex.CustomizationReourses;
 using DrariBex.SkyDrive.Core;
 using DrariBex.SkyDrive.ViewModel;
+using DrariBex.Tests.Core;
 using SortBy = DrariBex.SkyDrive.Core.SortBy;
 using SortForward = DrariBex.SkyDrive.Core.SortForward;
 using Xunit;
@@ -171,33 +171,12 @@ namespace DrariBex.Tests.SkyDrive
         }
 
         /// <summary>
-        /// 在127.0.0.1上起云盘服务器（HttpServerIP/HttpServerPort 指向它）：按请求路径的最后一段应答，记下各段收到的请求体（已解码）
+        /// 云盘服务器（RouteServer）收到的、路径以 name 结尾的最后一次请求的正文（已解码）
         /// </summary>
-        static HttpListener StartServer(Dictionary<string, string> replies, ConcurrentDictionary<string, string> bodies)
+        static string Body(RouteServer server, string name)
         {
-            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            int port = ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
-            SettingsFactory.CurrentSettings.HttpServerIP = "127.0.0.1";
-            SettingsFactory.CurrentSettings.HttpServerPort = port.ToString();
-            GardaViaUserManager.GardaViaMnger.NorrolixLoginInfo = new NorrolixLoginData() { userId = "u1" };
-            HttpListener http = new HttpListener();
-            http.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            http.Start();
-            Task.Run(() =>
-            {
-                while (http.IsListening)
-                {
-                    HttpListenerContext ctx = http.GetContext();
-                    string name = ctx.Request.Url.Segments.Last();
-                    bodies[name] = Uri.UnescapeDataString(new StreamReader(ctx.Request.InputStream, Encoding.UTF8).ReadToEnd());
-                    byte[] reply = Encoding.UTF8.GetBytes(replies[name]);
-                    ctx.Response.ContentLength64 = reply.Length;
-                    ctx.Response.Close(reply, true);
-                }
-            });
-            return http;
+            string request = server.Requests.Last(r => r.Split(' ')[0].EndsWith(name));
+            return request.Substring(request.IndexOf(' ') + 1);
         }
 
         /// <summary>
@@ -238,31 +217,31 @@ namespace DrariBex.Tests.SkyDrive
             string dir = Path.Combine(Path.GetTempPath(), "sd" + Guid.NewGuid().ToString("N"), "资料");
             Directory.CreateDirectory(dir);
             File.WriteAllText(Path.Combine(dir, "a.txt"), "hello");
-            ConcurrentDictionary<string, string> bodies = new ConcurrentDictionary<string, string>();
-            HttpListener http = StartServer(new Dictionary<string, string>()
+            GardaViaUserManager.GardaViaMnger.NorrolixLoginInfo = new NorrolixLoginData() { userId = "u1" };
+            RouteServer http = new RouteServer(new Dictionary<string, string>()
             {
-                { "uploadFolder.do", "{\"status\":\"1\",\"id\":\"d9\"}" },
-                { "upload.do", "{\"fileId\":\"t1\"}" },
-                { "pan.do", "{\"status\":\"1\",\"fileIds\":[\"f9\"]}" },
-                { "share.do", "{\"status\":\"1\"}" },
-            }, bodies);
+                { "/uploadFolder.do", "{\"status\":\"1\",\"id\":\"d9\"}" },
+                { "/upload.do", "{\"fileId\":\"t1\"}" },
+                { "/pan.do", "{\"status\":\"1\",\"fileIds\":[\"f9\"]}" },
+                { "/share.do", "{\"status\":\"1\"}" },
+            });
             try
             {
                 UploadTaskItemViewModel task = new UploadTaskItemViewModel(dir, "全部文件", "d1", new List<string>() { "u2" }) { ShareMemo = "看看" };
                 task.StartUpload();
 
                 Assert.Equal(UploadState.ShareComplate, task.UploadState);
-                Assert.Contains("parentId=d1", bodies["uploadFolder.do"]);
-                Assert.Contains("hello", bodies["upload.do"]);
-                Assert.Contains("fileIds=t1", bodies["pan.do"]);
-                Assert.Contains("folderId=d9", bodies["pan.do"]);
-                Assert.Contains("folderIds=d9", bodies["share.do"]);
-                Assert.Contains("\"u2\"", bodies["share.do"]);
-                Assert.Contains("remark=看看", bodies["share.do"]);
+                Assert.Contains("parentId=d1", Body(http, "/uploadFolder.do"));
+                Assert.Contains("hello", Body(http, "/upload.do"));
+                Assert.Contains("fileIds=t1", Body(http, "/pan.do"));
+                Assert.Contains("folderId=d9", Body(http, "/pan.do"));
+                Assert.Contains("folderIds=d9", Body(http, "/share.do"));
+                Assert.Contains("\"u2\"", Body(http, "/share.do"));
+                Assert.Contains("remark=看看", Body(http, "/share.do"));
             }
             finally
             {
-                http.Close();
+                http.Dispose();
                 Directory.Delete(Path.GetDirectoryName(dir), true);
             }
         }
@@ -273,21 +252,21 @@ namespace DrariBex.Tests.SkyDrive
         [Fact]
         public void RestoreRecycle_SendsSelectedIdsAndReportsServerStatus()
         {
-            ConcurrentDictionary<string, string> bodies = new ConcurrentDictionary<string, string>();
-            Dictionary<string, string> replies = new Dictionary<string, string>() { { "recover.do", "{\"status\":\"1\"}" } };
-            HttpListener http = StartServer(replies, bodies);
+            GardaViaUserManager.GardaViaMnger.NorrolixLoginInfo = new NorrolixLoginData() { userId = "u1" };
+            Dictionary<string, string> replies = new Dictionary<string, string>() { { "/recover.do", "{\"status\":\"1\"}" } };
+            RouteServer http = new RouteServer(replies);
             try
             {
                 FensaVioProxy proxy = new FensaVioProxy(FensaVioProxy.NorrolixHttpItem);
                 Assert.True(proxy.RestoreRecycle(new List<string>() { "f1", "d2" }));
-                Assert.Contains("fileIds=f1,d2", bodies["recover.do"]);
+                Assert.Contains("fileIds=f1,d2", Body(http, "/recover.do"));
 
-                replies["recover.do"] = "{\"status\":\"0\"}";
+                replies["/recover.do"] = "{\"status\":\"0\"}";
                 Assert.False(proxy.RestoreRecycle(new List<string>() { "f1" }));
             }
             finally
             {
-                http.Close();
+                http.Dispose();
             }
         }
     }
