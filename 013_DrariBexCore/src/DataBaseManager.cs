@@ -345,6 +345,17 @@ namespace DrariBex.Core
         }
 
         /// <summary>
+        /// 把撤回命令所指的消息（extras.uuid）标为已撤回（管理员撤回与本人撤回的提示不同）
+        /// </summary>
+        public static void MarkMessageWithdrawn(string userBare, GardaViaSysMsgExtras extras)
+        {
+            UpdateMessageistoryColumns(userBare, extras.uuid, new Dictionary<string, object>
+            {
+                { "WithdrawMsg", extras.sysType == GardaViaSysType.ManagerWithdraw ? WithdrawInfo.ManagerWithdrawInfo : WithdrawInfo.withdrawInfo }
+            });
+        }
+
+        /// <summary>
         /// 修改一条记录的列（如 cDeleted=1 标记删除）
         /// </summary>
         public static void UpdateMessageistoryColumns(string userBare, string uuid, Dictionary<string, object> columns)

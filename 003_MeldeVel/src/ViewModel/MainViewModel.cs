@@ -271,11 +271,7 @@ namespace MeldeVel.ViewModel
         private void SaveGardaViaWithdrawHistory(GardaViaMessageItemViewModel item)
         {
             SaveGardaViaHistory(item);
-            bool byManager = item.extras.sysType == GardaViaSysType.ManagerWithdraw;
-            DataBaseManager.UpdateMessageistoryColumns(item.UserBare, item.extras.uuid, new Dictionary<string, object>
-            {
-                { "WithdrawMsg", byManager ? WithdrawInfo.ManagerWithdrawInfo : WithdrawInfo.withdrawInfo }
-            });
+            DataBaseManager.MarkMessageWithdrawn(item.UserBare, item.extras);
         }
 
         /// <summary>

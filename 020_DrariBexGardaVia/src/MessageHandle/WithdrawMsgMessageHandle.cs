@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using DrariBex.Core;
 using DrariBex.Core.GardaVia;
 using DrariBex.Core.IM;
@@ -19,11 +18,7 @@ namespace DrariBex.GardaVia.MessageHandle
         public override void Handle()
         {
             string uuid = Record.extras.uuid;
-            bool byManager = Record.extras.sysType == GardaViaSysType.ManagerWithdraw;
-            DataBaseManager.UpdateMessageistoryColumns(ContactBare, uuid, new Dictionary<string, object>
-            {
-                { "WithdrawMsg", byManager ? WithdrawInfo.ManagerWithdrawInfo : WithdrawInfo.withdrawInfo }
-            });
+            DataBaseManager.MarkMessageWithdrawn(ContactBare, Record.extras);
             XMessageManager.MessageMnger.SendMsg_WithDrawState(new SendMsgReturnReceiptState
             {
                 uuid = uuid,
