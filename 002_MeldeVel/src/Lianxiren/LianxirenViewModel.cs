@@ -8,6 +8,8 @@ namespace MeldeVel.Lianxiren
     {
         private object currentModel;
 
+        private int loadVersion;
+
         public object CurrentModel
         {
             get { return currentModel; }
@@ -25,6 +27,7 @@ namespace MeldeVel.Lianxiren
 
         public void InitData(GardaViaOrgItemViewModel model) 
         {
+            var version = Interlocked.Increment(ref loadVersion);
             if (model != null)
             {
                 if (model.Type == "user" || model.Type == "teacher" || model.Type == "student" ||
@@ -46,7 +49,8 @@ namespace MeldeVel.Lianxiren
                     {
                         var current = new GroupInfoViewModel();
                         current.InitGroupInfoSync(model);
-                        CurrentModel = current;
+                        if (version == Thread.VolatileRead(ref loadVersion))
+                            CurrentModel = current;
                     });
                     thd.Start();
                 }
