@@ -35,6 +35,7 @@ namespace MeldeVel.IM
         private readonly TIMClientApi.TIMCommCallback loginCallback;
         private readonly TIMClientApi.TIMCommCallback logoutCallback = (code, desc, json, data) => { };
         private bool isInited;
+        private bool isUserConfigured;
 
         private TIMClient()
         {
@@ -56,6 +57,7 @@ namespace MeldeVel.IM
             ConnectStateTimerModel.timer.Init();
             MainViewModel.MainVM.MainViewType = MainViewType.MainView;
             XMessageManager.MessageMnger.SendMsg_GetOrgChartFailed(null);
+            isUserConfigured = false;
             LoginAsync();
         }
 
@@ -66,7 +68,7 @@ namespace MeldeVel.IM
         {
             try
             {
-                if (!isInited)
+                if (!isInited || !isUserConfigured)
                 {
                     //SDK 应用号与用户签名由IM服务器配置给出，树中没有，这里用登录得到的IM用户与签名
                     TIMManager.Instance.Init(new TIMUserConfig()
@@ -74,8 +76,12 @@ namespace MeldeVel.IM
                         User_ID = GardaViaUserManager.GardaViaMnger.GardaViaLoginInfo.imUserId,
                         User_sign = GardaViaUserManager.GardaViaMnger.CurrentUserSign
                     });
-                    TIMManager.Instance.AddMessageListener(recvCallback, networkCallback, kickedCallback, sigExpiredCallback);
+                    if (!isInited)
+                    {
+                        TIMManager.Instance.AddMessageListener(recvCallback, networkCallback, kickedCallback, sigExpiredCallback);
+                    }
                     isInited = true;
+                    isUserConfigured = true;
                 }
                 TIMManager.Instance.Login(loginCallback);
             }
