@@ -42,6 +42,8 @@ namespace MeldeVel.Lianxiren
             new Duration(TimeSpan.FromSeconds(1)));
 
         private Storyboard storyboard = new Storyboard();
+
+        private bool isUnloaded = false;
         /// <summary>
         /// 构造初始化
         /// </summary>
@@ -187,6 +189,11 @@ namespace MeldeVel.Lianxiren
         /// <param name="e"></param>
         void LianxirenCtrl_Loaded(object sender, RoutedEventArgs e)
         {
+            if (isUnloaded)
+            {
+                isUnloaded = false;
+                InitAndRegisterMessage();
+            }
             imgFresh.RenderTransform = rtf;
 
             rtf.CenterX = 8;
@@ -233,6 +240,7 @@ namespace MeldeVel.Lianxiren
         void LianxirenCtrl_Unloaded(object sender, RoutedEventArgs e)
         {
             MessageManager.UnRegisterXMessage();
+            isUnloaded = true;
             LianxirenViewModelEx vm = DataContext as LianxirenViewModelEx;
             if (vm != null)
             {
@@ -548,6 +556,8 @@ namespace MeldeVel.Lianxiren
 
         DrariBex.Core.XFMessageManager MessageManager = new XFMessageManager();
 
+        private bool isReleased = false;
+
         private bool isBusy=false;
         public bool IsBusy
         {
@@ -576,6 +586,7 @@ namespace MeldeVel.Lianxiren
         public void ReleaseData()
         {
             MessageManager.UnRegisterXMessage();
+            isReleased = true;
         }
 
         public void InitData()
@@ -708,6 +719,11 @@ namespace MeldeVel.Lianxiren
         /// </summary>
         public void SyncGetOrgList()
         {
+            if (isReleased)
+            {
+                isReleased = false;
+                InitAndRegisterMessage();
+            }
             if (GardaViaUserManager.GardaViaMnger.IsInitOrgSucces)//加载过程避免重新加载
             {
                 InitData();
