@@ -52,6 +52,7 @@ namespace MeldeVel
             {
 
                 DrariBex_Core_Log.WriteLog(excep, "", "", true);
+                this.Shutdown();
             }
         }
 
