@@ -52,6 +52,10 @@ namespace MeldeVel.Work.DragView
                 {
 
                     var root = flist.ElementAt(0);
+                    if (root != vm)
+                    {
+                        return;
+                    }
 
                     if (root.AppItems == null)
                     {
