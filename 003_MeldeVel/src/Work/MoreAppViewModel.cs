@@ -288,7 +288,7 @@
                           AppItemModelList.Add(tempItem);
                       }
                       AllMyItemsSearch = new List<AppItemModel>(AppItemModelList);
-                      AllAppItems = AllMyItemsSearch;
+                      AllMyItems = AllMyItemsSearch;
                   }
               }
               catch (Exception ex)
