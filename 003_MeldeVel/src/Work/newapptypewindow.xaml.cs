@@ -44,7 +44,7 @@ namespace MeldeVel.Work
             if (this.AppTypeNames != null)
             {
                 var query = from item in this.AppTypeNames
-                            where item == this.txtName.Text
+                            where item == name
                             select item;
                 if (query != null && query.Count()>0)
                 {
@@ -52,11 +52,11 @@ namespace MeldeVel.Work
                     txtError.Visibility = System.Windows.Visibility.Visible;
                     return;
                 }
-                this.NewAppTypeName = this.txtName.Text;
+                this.NewAppTypeName = name;
             }
             else
             {
-                this.NewAppTypeName = this.txtName.Text;
+                this.NewAppTypeName = name;
             }
             this.DialogResult = true;
         }
