@@ -882,6 +882,7 @@ namespace DrariBex.Core.Helpers
             {
                 browser.Dispose();
                 browser = null;
+                bInit = false;
             }
             ForwardMethod = null;
         }
