@@ -915,7 +915,7 @@ namespace WebChartLibrary.Template
             {
                 dateTimeStr = time.Hour.ToString("00") + ":" + time.Minute.ToString("00");
             }
-            else if ((time.Subtract(yesterday)).TotalHours < 24 && yesterday.Day == time.Day)
+            else if (time.Date == yesterday)
             {
                 dateTimeStr = "昨天" + " " + time.Hour.ToString("00") + ":" + time.Minute.ToString("00");
             }
