@@ -479,7 +479,7 @@ namespace WebChartLibrary
 
         public void UpDownloadFileProcessChanged(string uuid, string percent)
         {
-            string canncleStr = "<font class=\"optionname\" onclick=\"jsobject.notify(\"{0}_cancel\")\" style=\"cursor:pointer\">取消</font>";
+            string canncleStr = string.Format("<font class=\"optionname\" onclick=\"jsobject.notify(\\'{0}_cancel\\')\" style=\"cursor:pointer\">取消</font>", uuid);
             string jsStr = "";
             jsStr += "var processElement = document.getElementById('"+ uuid+"_bar');";
             jsStr += "if(processElement){ processElement.style.width='"+percent+"';}";
