@@ -49,7 +49,7 @@ namespace DrariBex.Common.Helper
         {
             foreach (string suffix in TransformTypes)
             {
-                if (name.EndsWith(suffix))
+                if (name.EndsWith(suffix, System.StringComparison.OrdinalIgnoreCase))
                 {
                     return true;
                 }
