@@ -62,7 +62,7 @@ namespace DrariBex.Common.Helper
         {
             BitmapImage image = new BitmapImage();
 
-            using (FileStream fs = new FileStream(strFilePath, FileMode.Open))
+            using (FileStream fs = new FileStream(strFilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 // 使用 BeginInit 和 EndInit 方法来指定初始化的开始和结束 
                 image.BeginInit();
@@ -94,12 +94,12 @@ namespace DrariBex.Common.Helper
                 System.Drawing.Imaging.BitmapData data0 = bmp0.LockBits(new System.Drawing.Rectangle(0, 0, img0.Width, img0.Height), System.Drawing.Imaging.ImageLockMode.ReadOnly, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
                 System.Drawing.Imaging.BitmapData data1 = bmp1.LockBits(new System.Drawing.Rectangle(0, 0, img0.Width, img0.Height), System.Drawing.Imaging.ImageLockMode.ReadOnly, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
                 IntPtr ptr0 = data0.Scan0;
-                int length0 = data0.Width * data0.Height * 3;
+                int length0 = Math.Abs(data0.Stride) * data0.Height;
                 byte[] bytes0 = new byte[length0];
                 Marshal.Copy(ptr0, bytes0, 0, length0);
                 bmp0.UnlockBits(data0);
                 IntPtr ptr1 = data1.Scan0;
-                int length1 = data1.Width * data1.Height * 3;
+                int length1 = Math.Abs(data1.Stride) * data1.Height;
                 byte[] bytes1 = new byte[length1];
                 Marshal.Copy(ptr1, bytes1, 0, length1);
                 bmp1.UnlockBits(data1);
@@ -107,6 +107,8 @@ namespace DrariBex.Common.Helper
                     return false;
                 for (int i = 0; i < length0; i++)
                 {
+                    if (i % Math.Abs(data0.Stride) >= data0.Width * 3)
+                        continue;
                     if (bytes0[i] != bytes1[i])
                         return false;
                 }
@@ -120,8 +122,10 @@ namespace DrariBex.Common.Helper
         /// </summary>
         public static bool IsSameImg(System.Drawing.Image img0, string strImagePath)
         {
-            System.Drawing.Image img1 = System.Drawing.Image.FromFile(strImagePath);
-            return IsSameImg(img0, img1);
+            using (System.Drawing.Image img1 = System.Drawing.Image.FromFile(strImagePath))
+            {
+                return IsSameImg(img0, img1);
+            }
 
         }
 
@@ -161,11 +165,11 @@ namespace DrariBex.Common.Helper
             Uri outUri = new Uri(strImagePathOrResource, UriKind.RelativeOrAbsolute);
             #region 如果未找到，尝试查询最近修改的图片
             //如果是Uri
-            if (!System.IO.File.Exists(strImagePathOrResource) && !strImagePathOrResource.Contains("http:") && outUri.IsAbsoluteUri)
+            if (!System.IO.File.Exists(strImagePathOrResource) && !strImagePathOrResource.Contains("http:") && outUri.IsAbsoluteUri && outUri.IsFile)
             {
                 string strNewPicPath = null;
                 FileInfo fi = new FileInfo(strImagePathOrResource);
-                FileInfo[] files = fi.Directory.GetFiles("*.png", SearchOption.TopDirectoryOnly);
+                FileInfo[] files = fi.Directory.Exists ? fi.Directory.GetFiles("*.png", SearchOption.TopDirectoryOnly) : null;
                 if (files != null && files.Length > 0)
                 {
                     strNewPicPath = files.OrderByDescending(item => item.CreationTime).ElementAt(0).FullName;
@@ -179,7 +183,7 @@ namespace DrariBex.Common.Helper
             }
             #endregion
             #region 从网络获取图片
-            else if (outUri.IsAbsoluteUri && strImagePathOrResource.Contains("http:"))
+            else if (outUri.IsAbsoluteUri && (strImagePathOrResource.Contains("http:") || outUri.Scheme == Uri.UriSchemeHttps))
             {
                 // Create source.
                 System.Windows.Media.Imaging.BitmapImage bi = new System.Windows.Media.Imaging.BitmapImage();
