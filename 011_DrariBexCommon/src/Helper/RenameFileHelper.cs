@@ -46,6 +46,7 @@ namespace DrariBex.Common.Helper
             else
             {
                 strNewFileReName = strNewFileName;
+                iCount = 0;
                 File.Move(strOldFileName, strNewFileName);
                 return true;
             }
