@@ -76,7 +76,11 @@ namespace DrariBex.Common
                 {
                     if (LogQueues != null && LogQueues.Count > 0)
                     {
-                        var log = LogQueues.Dequeue();
+                        LogInfo log;
+                        lock (LogQueues)
+                        {
+                            log = LogQueues.Dequeue();
+                        }
 
                         if (!string.IsNullOrWhiteSpace(log.LogFileName))
                         {
@@ -132,7 +136,10 @@ namespace DrariBex.Common
         {
             try
             {
-                LogQueues.Enqueue(new LogInfo() { LogFileName = strLogFileName, LogContent = strLogText });
+                lock (LogQueues)
+                {
+                    LogQueues.Enqueue(new LogInfo() { LogFileName = strLogFileName, LogContent = strLogText });
+                }
             }
             catch (Exception exp)
             {
