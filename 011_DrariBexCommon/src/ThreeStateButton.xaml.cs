@@ -142,6 +142,10 @@ namespace DrariBex.Common
 
         private void treebtn_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
+            if (isRadioButton && State == ThreeState.MouseClick)
+            {
+                return;
+            }
             if (this.IsMouseOver)
             {
                 State = ThreeState.MouseEnter;
