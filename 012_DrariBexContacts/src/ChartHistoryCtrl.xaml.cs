@@ -234,7 +234,7 @@ namespace DrariBex.Contacts
 
                                     DT_MessageHistoryRecord addRecord =
                                         RecordConvertHelper.SycmrToDTRecord(syMsgRecord, scrq, isSelfMsg, myJid, myName,
-                                            history_record.msg_id, true,
+                                            history_record.msg_id, isGroup,
                                             XFMainConfig.GetJid(vmContactNode.Id).Bare, recordJson, vm.ContactVM.Name);
                                     if (addRecord != null)
                                     {
