@@ -101,7 +101,8 @@ namespace DrariBex.Contacts.ChatMessageHandle
         {
             if (!string.IsNullOrEmpty(keyText))
             {
-                text = text.Replace(keyText, "<span style=\"background-color:#FFFF00\">" + keyText + "</span>");
+                string keyPattern = Regex.Escape(keyText.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;")).Replace("\\ ", "(?: |&nbsp;)");
+                text = Regex.Replace(text, "(" + keyPattern + ")|&#?\\w+;", m => m.Groups[1].Success ? "<span style=\"background-color:#FFFF00\">" + m.Value + "</span>" : m.Value);
             }
             return text.Replace("\r\n", "<br/>").Replace("\n", "<br/>");
         }
