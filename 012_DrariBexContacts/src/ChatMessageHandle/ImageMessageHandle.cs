@@ -197,6 +197,7 @@ namespace DrariBex.Contacts.ChatMessageHandle
 
         public override void MenuItemSave_Click()
         {
+            string imagePath = GetImagePath();
             SaveFileDialog sdl = new SaveFileDialog();
             sdl.Title = "保存";
 
@@ -207,12 +208,13 @@ namespace DrariBex.Contacts.ChatMessageHandle
             bool? r = sdl.ShowDialog();
             if (r.HasValue && r.Value && File.Exists(imagePath))
             {
-                File.Copy(imagePath, sdl.FileName);
+                File.Copy(imagePath, sdl.FileName, true);
             }
         }
 
         public override void MenuItemFaceSave_Click()
         {
+            string imagePath = GetImagePath();
             FileInfo fileInfo = new FileInfo(imagePath);
             string destdir = ApplicationDataCacheDir.GetGardaViaIMFaceStoreDir();
 
