@@ -598,7 +598,12 @@ namespace DrariBex.Contacts.ChatMessageHandle
                 dialogExForFolder.ShowFileDialog(false);
                 if (dialogExForFolder.IsDialogResult == true && dialogExForFolder.FolderNames != null && dialogExForFolder.FolderNames.Length > 0)
                 {
-                    msgItem.LocalFilePath = System.IO.Path.Combine(dialogExForFolder.FolderNames[0], msgItem.Name);
+                    string folderName = System.IO.Path.GetFileName(msgItem.Name.TrimEnd('\\', '/'));
+                    if (string.IsNullOrEmpty(folderName) || folderName == "." || folderName == "..")
+                    {
+                        return false;
+                    }
+                    msgItem.LocalFilePath = System.IO.Path.Combine(dialogExForFolder.FolderNames[0], folderName);
                     return true;
                 }
             }
