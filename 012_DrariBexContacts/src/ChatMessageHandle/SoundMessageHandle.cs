@@ -96,10 +96,12 @@ namespace DrariBex.Contacts.ChatMessageHandle
         {
             if (File.Exists(msgItem.LocalFilePath))
             {
-                GardaViaPlaySoundMnger.Mnger.PlayComplate += new Action<string, string>(Mnger_PlayComplate);
-                GardaViaPlaySoundMnger.Mnger.PlayNew += new Action<string, string, bool, int, bool>(Mnger_PlayNew);
                 if (!GardaViaPlaySoundMnger.Mnger.Play(msgItem.LocalFilePath, uuid, soundLength, isSend, msgItem.R, isGroup))
                 {
+                    GardaViaPlaySoundMnger.Mnger.PlayComplate -= new Action<string, string>(Mnger_PlayComplate);
+                    GardaViaPlaySoundMnger.Mnger.PlayNew -= new Action<string, string, bool, int, bool>(Mnger_PlayNew);
+                    GardaViaPlaySoundMnger.Mnger.PlayComplate += new Action<string, string>(Mnger_PlayComplate);
+                    GardaViaPlaySoundMnger.Mnger.PlayNew += new Action<string, string, bool, int, bool>(Mnger_PlayNew);
                     chartHelper.PalySound(uuid, soundLength, isSend);
                 }
             }
@@ -112,6 +114,7 @@ namespace DrariBex.Contacts.ChatMessageHandle
         void Mnger_PlayNew(string msguuid, string soundLen, bool bSend, int sendStatus, bool bGroup)
         {
             GardaViaPlaySoundMnger.Mnger.PlayNew -= new Action<string, string, bool, int, bool>(Mnger_PlayNew);
+            GardaViaPlaySoundMnger.Mnger.PlayComplate -= new Action<string, string>(Mnger_PlayComplate);
             chartHelper.ReceiveSoundComplate(msguuid, soundLen, bSend, sendStatus, bGroup);
         }
         /// <summary>
