@@ -748,6 +748,7 @@ namespace DrariBex.Contacts
                 Dictionary<string, string> nowUUID2userId = new Dictionary<string, string>();
                 do
                 {
+                    nowUUID2userId.Clear();
                     redundantlFd = DataBaseManager.GetUnReadReceiveHistroy(XFMainConfig.GetJid(vmContactNode.ImUserId).Bare, 500);
                     if (redundantlFd != null && redundantlFd.Count > 0)
                     {
