@@ -328,10 +328,13 @@ namespace DrariBex.Contacts
                     chartHelper.ClearDocument();
                     vmGardaViaHistory.CurrentTime = new DateTime(1970, 1, 1);
                     var currentTime = new DateTime(1970, 1, 1);
+                    vmGardaViaHistory.CurrentMsgData.CollectionChanged -= MsgCollectionChanged;
                     foreach (var item in vmGardaViaHistory.SearchDataList)
                     {
+                        vmGardaViaHistory.CurrentMsgData.Add(item);
                         AddHistoryMessage(item, false, ref currentTime);
                     }
+                    vmGardaViaHistory.CurrentMsgData.CollectionChanged += MsgCollectionChanged;
 
                     //是否有更多查询记录
                     if (vmGardaViaHistory.SearchDataList.Count > 0 && isHasMoreSearch(vmGardaViaHistory.SearchDataList[0]))
@@ -396,10 +399,13 @@ namespace DrariBex.Contacts
                 chartHelper.ClearDocument();
                 vmGardaViaHistory.CurrentTime = new DateTime(1970, 1, 1);
                 var currentTime = new DateTime(1970, 1, 1);
+                vmGardaViaHistory.CurrentMsgData.CollectionChanged -= MsgCollectionChanged;
                 foreach (var item in vmGardaViaHistory.SearchDataList)
                 {
+                    vmGardaViaHistory.CurrentMsgData.Add(item);
                     AddHistoryMessage(item, false, ref currentTime);
                 }
+                vmGardaViaHistory.CurrentMsgData.CollectionChanged += MsgCollectionChanged;
 
                 //是否有更多查询记录
                 if (vmGardaViaHistory.SearchDataList.Count > 0 && isHasMoreSearch(vmGardaViaHistory.SearchDataList[0]))
