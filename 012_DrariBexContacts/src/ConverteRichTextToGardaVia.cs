@@ -35,6 +35,10 @@ namespace DrariBex.Contacts
                 {
                     if (block is System.Windows.Documents.Paragraph)
                     {
+                        if (block.PreviousBlock != null)
+                        {
+                            strPh = strPh + "\r\n";
+                        }
                         foreach (System.Windows.Documents.Inline inline in (block as System.Windows.Documents.Paragraph).Inlines)
                         {
                             if (inline is System.Windows.Documents.Run)
