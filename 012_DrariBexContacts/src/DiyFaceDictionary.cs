@@ -21,7 +21,6 @@ namespace DrariBex.Contacts
         public static void ChangeFaceDir()
         {
             //首先，把圈子缓存目录下面的表情迁移到IMCache中，再给IMCache中的表情生成快捷索引
-            DicDiyFace.Clear();
             string mDiyFaceDir = ApplicationDataCacheDir.GetGardaViaFaceStoreDir();
 
             string mDiyFaceIMDir = ApplicationDataCacheDir.GetGardaViaIMFaceStoreDir();
@@ -42,7 +41,16 @@ namespace DrariBex.Contacts
                         string jiont = mDiyFaceIMDir + "\\" + key;
                         //目标文件夹已存在同名表情时不移动
                         if (!File.Exists(jiont))
-                            File.Move(iSourcePath, jiont);
+                        {
+                            try
+                            {
+                                File.Move(iSourcePath, jiont);
+                            }
+                            catch (IOException)
+                            {
+                                //文件被占用时跳过
+                            }
+                        }
                     }
                     #endregion
                 }
@@ -52,8 +60,9 @@ namespace DrariBex.Contacts
                           where s.EndsWith(".jpg") || s.EndsWith(".png") || s.EndsWith(".jpeg") ||
                           s.EndsWith(".bmp") || s.EndsWith(".gif")
                           select s;
-            if (lstNeed.Count() > 0)
+            lock (DicDiyFace)
             {
+                DicDiyFace.Clear();
                 foreach (var item in lstNeed)
                 {
                     int count = item.LastIndexOf("\\") + 1;
@@ -65,7 +74,10 @@ namespace DrariBex.Contacts
 
         public static void DeleteDicDiyFace(string name)
         {
-            DicDiyFace.Remove(name);
+            lock (DicDiyFace)
+            {
+                DicDiyFace.Remove(name);
+            }
         }
 
     }
