@@ -214,7 +214,7 @@ namespace DrariBex.Contacts
                         if (dialog == true)
                         {
                             if (File.Exists(path))
-                                File.Copy(path, sfd.FileName);
+                                File.Copy(path, sfd.FileName, true);
                         }
                     }
                 }
@@ -634,7 +634,7 @@ namespace DrariBex.Contacts
             if (obj.Contains("_RightImage"))
             {
                 string uuid = obj.Replace("_RightImage", "");
-                var images = from item in vm.GroupVM.ChartVM.Messagelist
+                var images = from item in vm.CurrentMsgData
                              where item.UUID == uuid
                              select item;
                 if (images != null && images.Count() != 0)
