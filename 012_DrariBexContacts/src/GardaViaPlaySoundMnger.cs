@@ -37,7 +37,7 @@ namespace DrariBex.Contacts
                         //上一个在继续播放
 
                         //正在播放
-                        if (player.NaturalDuration.TimeSpan != player.Position)
+                        if (player.NaturalDuration.HasTimeSpan && player.NaturalDuration.TimeSpan != player.Position)
                         {
                             PlayNew(preuuid, presoundLen, preIsSend, preSendstatus, preIsGroup);
                             preIsSend = isSend;
