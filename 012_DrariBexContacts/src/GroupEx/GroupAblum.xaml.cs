@@ -25,6 +25,7 @@ namespace DrariBex.Contacts.GroupEx
     {
         private WpfCefBrowser browser;
         private bool isInit = false;
+        private bool browserReleased = false;
 
         MenuItem itemCopy = null;
         MenuItem itemSave = null;
@@ -91,6 +92,15 @@ namespace DrariBex.Contacts.GroupEx
             InitializeComponent();
             cefCompletionCallback.CreatComplete += new Action(cefCompletionCallback_CreatComplete);
             this.DataContext = downlistVM;
+            this.Loaded += new RoutedEventHandler(GroupAblum_Loaded);
+        }
+        private void GroupAblum_Loaded(object sender, RoutedEventArgs e)
+        {
+            if (browserReleased && browser == null)
+            {
+                browserReleased = false;
+                AddViewMethod(startUrl);
+            }
         }
         public void Init(string strGroupId, int ifieldId)
         {
@@ -359,7 +369,8 @@ namespace DrariBex.Contacts.GroupEx
             Thread.Sleep(500);
             this.Dispatcher.Invoke(new Action(() =>
                 {
-                    browser.Opacity = 1;
+                    if (browser != null)
+                        browser.Opacity = 1;
                     rbiLoader.IsBusy = false;
                 }
                 ));
@@ -389,6 +400,9 @@ namespace DrariBex.Contacts.GroupEx
                     CefListManager.browserList.Remove(browser);
                 }
                 browser.Dispose();
+                grdWeb.Children.Remove(browser);
+                browser = null;
+                browserReleased = true;
             }
         }
 
