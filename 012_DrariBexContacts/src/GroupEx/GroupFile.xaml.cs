@@ -48,6 +48,8 @@ namespace DrariBex.Contacts.GroupEx
         return;
       this.isInit = true;
       this.startUrl = GardaViaURLConfig.GetGroupSapceURL(strGroupId, ifieldId.ToString(), 2, true)+"?tab=lib";
+      this.cefCompletionCallback.CreatComplete -= new Action(this.cefCompletionCallback_CreatComplete);
+      this.cefCompletionCallback.CreatComplete += new Action(this.cefCompletionCallback_CreatComplete);
       CefCookieManager.Create(ApplicationDataCacheDir.WebCacheDir + "\\glue\\" + GardaViaUserManager.GardaViaMnger.LoginInfo.fleafUid, false, (CefCompletionCallback) this.cefCompletionCallback);
     }
 
@@ -154,7 +156,8 @@ namespace DrariBex.Contacts.GroupEx
       System.Threading.Thread.Sleep(500);
       this.Dispatcher.Invoke((Delegate) new System.Action((() =>
       {
-        this.browser.Opacity = 1.0;
+        if (this.browser != null)
+          this.browser.Opacity = 1.0;
         this.rbiLoader.IsBusy = false;
       })), new object[0]);
     }
@@ -184,6 +187,9 @@ namespace DrariBex.Contacts.GroupEx
             if (CefListManager.browserList.Contains((WpfCefBrowser)this.browser))
                 CefListManager.browserList.Remove((WpfCefBrowser)this.browser);
             this.browser.Dispose();
+            this.grdWeb.Children.Remove((UIElement)this.browser);
+            this.browser = null;
+            this.isInit = false;
     }
 
     private void btnRefresh_Click(object sender, RoutedEventArgs e)
