@@ -47,6 +47,8 @@ namespace DrariBex.Contacts.GroupEx
       if (this.isInit)
         return;
       this.isInit = true;
+      this.cefCompletionCallback.CreatComplete -= new Action(this.cefCompletionCallback_CreatComplete);
+      this.cefCompletionCallback.CreatComplete += new Action(this.cefCompletionCallback_CreatComplete);
       this.startUrl = GardaViaURLConfig.GetGroupSapceURL(strGroupId, ifieldId.ToString(), 0, true)+"?tab=notice";
       CefCookieManager.Create(ApplicationDataCacheDir.WebCacheDir + "\\glue\\" + GardaViaUserManager.GardaViaMnger.LoginInfo.fleafUid, false, (CefCompletionCallback) this.cefCompletionCallback);
     }
@@ -155,7 +157,8 @@ namespace DrariBex.Contacts.GroupEx
       System.Threading.Thread.Sleep(500);
       this.Dispatcher.Invoke((Delegate) new System.Action((() =>
       {
-        this.browser.Opacity = 1.0;
+        if (this.browser != null)
+          this.browser.Opacity = 1.0;
         this.rbiLoader.IsBusy = false;
       })), new object[0]);
     }
@@ -184,7 +187,10 @@ namespace DrariBex.Contacts.GroupEx
       this.browser.NavigateTo("about:blank");
       if (CefListManager.browserList.Contains(this.browser))
         CefListManager.browserList.Remove(this.browser);
+      this.grdWeb.Children.Remove((UIElement) this.browser);
       this.browser.Dispose();
+      this.browser = null;
+      this.isInit = false;
     }
 
     private void btnRefresh_Click(object sender, RoutedEventArgs e)
