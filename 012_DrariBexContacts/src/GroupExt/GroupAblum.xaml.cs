@@ -20,11 +20,13 @@ namespace DrariBex.Contacts.GroupExt
     public partial class GroupAblum : UserControl
     {
         string realUserId;
+        GroupAblumViewModel ablumVm;
         public GroupAblum(string realUserId)
         {
             this.InitializeComponent();
             this.realUserId = realUserId;
             GroupAblumViewModel vm = new GroupAblumViewModel(realUserId);
+            ablumVm = vm;
             DataContext = vm;
         }
 
@@ -54,6 +56,10 @@ namespace DrariBex.Contacts.GroupExt
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
+            if (this.DataContext == null)
+            {
+                this.DataContext = ablumVm;
+            }
             var vm = this.DataContext as GroupAblumViewModel;
             if (vm != null)
             {
@@ -501,7 +507,7 @@ namespace DrariBex.Contacts.GroupExt
         private void OpenImage(GroupImgItemModel img)
         {
             var vm = this.DataContext as GroupAblumViewModel;
-            if (vm == null || img == null)
+            if (vm == null || img == null || vm.CurrentAblum == null)
             {
                 return;
             }
