@@ -554,9 +554,16 @@ namespace DrariBex.Contacts.GroupExt
                 {
                     try
                     {
-                        if (ImgResQueue.Count > 0)
+                        GroupNoticeRes _res = null;
+                        lock (ImgResQueue)
                         {
-                            GroupNoticeRes _res = ImgResQueue.Dequeue();
+                            if (ImgResQueue.Count > 0)
+                            {
+                                _res = ImgResQueue.Dequeue();
+                            }
+                        }
+                        if (_res != null)
+                        {
                             _res.InitImage();
                         }
                         else
@@ -575,9 +582,12 @@ namespace DrariBex.Contacts.GroupExt
         {
             try
             {
-                if (ImgResQueue.Contains(res) == false)
+                lock (ImgResQueue)
                 {
-                    ImgResQueue.Enqueue(res);
+                    if (ImgResQueue.Contains(res) == false)
+                    {
+                        ImgResQueue.Enqueue(res);
+                    }
                 }
             }
             catch
@@ -589,9 +599,12 @@ namespace DrariBex.Contacts.GroupExt
         public static void ClearQueue()
         {
             IsRun = false;
-            while (ImgResQueue.Count > 0)
+            lock (ImgResQueue)
             {
-                ImgResQueue.Dequeue();
+                while (ImgResQueue.Count > 0)
+                {
+                    ImgResQueue.Dequeue();
+                }
             }
         }
     }
@@ -614,9 +627,16 @@ namespace DrariBex.Contacts.GroupExt
                     {
                         if (IsStop == false)
                         {
-                            if (ImgResQueue.Count > 0)
+                            GroupImgItemModel _res = null;
+                            lock (ImgResQueue)
                             {
-                                GroupImgItemModel _res = ImgResQueue.Dequeue();
+                                if (ImgResQueue.Count > 0)
+                                {
+                                    _res = ImgResQueue.Dequeue();
+                                }
+                            }
+                            if (_res != null)
+                            {
                                 _res.InitImage();
                             }
                             else
@@ -642,9 +662,12 @@ namespace DrariBex.Contacts.GroupExt
 
             try
             {
-                if (ImgResQueue.Contains(res) == false)
+                lock (ImgResQueue)
                 {
-                    ImgResQueue.Enqueue(res);
+                    if (ImgResQueue.Contains(res) == false)
+                    {
+                        ImgResQueue.Enqueue(res);
+                    }
                 }
             }
             catch (Exception)
@@ -658,9 +681,12 @@ namespace DrariBex.Contacts.GroupExt
         public static void ClearQueue()
         {
             IsRun = false;
-            while (ImgResQueue.Count > 0)
+            lock (ImgResQueue)
             {
-                ImgResQueue.Dequeue();
+                while (ImgResQueue.Count > 0)
+                {
+                    ImgResQueue.Dequeue();
+                }
             }
         }
 
@@ -685,9 +711,16 @@ namespace DrariBex.Contacts.GroupExt
                     {
                         if (IsStop == false)
                         {
-                            if (ImgResQueue.Count > 0)
+                            GroupPicItemModel _res = null;
+                            lock (ImgResQueue)
                             {
-                                GroupPicItemModel _res = ImgResQueue.Dequeue();
+                                if (ImgResQueue.Count > 0)
+                                {
+                                    _res = ImgResQueue.Dequeue();
+                                }
+                            }
+                            if (_res != null)
+                            {
                                 _res.InitFirstImage();
                             }
                             else
@@ -714,9 +747,12 @@ namespace DrariBex.Contacts.GroupExt
 
             try
             {
-                if (ImgResQueue.Contains(res) == false)
+                lock (ImgResQueue)
                 {
-                    ImgResQueue.Enqueue(res);
+                    if (ImgResQueue.Contains(res) == false)
+                    {
+                        ImgResQueue.Enqueue(res);
+                    }
                 }
             }
             catch (Exception)
@@ -731,9 +767,12 @@ namespace DrariBex.Contacts.GroupExt
         public static void ClearQueue()
         {
             IsRun = false;
-            while (ImgResQueue.Count > 0)
+            lock (ImgResQueue)
             {
-                ImgResQueue.Dequeue();
+                while (ImgResQueue.Count > 0)
+                {
+                    ImgResQueue.Dequeue();
+                }
             }
         }
 
