@@ -94,7 +94,7 @@ namespace DrariBex.Contacts.GroupExt
             set
             {
                 header = value;
-                RaisePropertyChanged("header");
+                RaisePropertyChanged("Header");
             }
         }
 
