@@ -355,7 +355,7 @@ namespace DrariBex.Contacts.GroupExt
                         {
                             ImgList = new ObservableCollection<GroupImgItemModel>();
                         }
-                        PicCount = imgList.Count;
+                        PicCount = Math.Max(record.count, imgList.Count);
                         if (ImgList != null && ImgList.Count != 0)
                         {
                             if (!File.Exists(picFirstImg))
@@ -454,12 +454,16 @@ namespace DrariBex.Contacts.GroupExt
                                 newList.AddRange(list);
                             }
                             ImgList = new ObservableCollection<GroupImgItemModel>(newList);
-                            if (ImgList.Count >= 10)
+                            if (!isUpOrDown)
                             {
-                                IsHaveMore = true;
+                                IsHaveMore = list.Count >= 10;
                             }
                         }
-                        PicCount = imgList.Count;
+                        else if (!isUpOrDown)
+                        {
+                            IsHaveMore = false;
+                        }
+                        PicCount = Math.Max(record.count, imgList.Count);
                     }
                 }
                 catch (Exception ex)
