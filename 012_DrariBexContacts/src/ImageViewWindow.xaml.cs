@@ -257,6 +257,8 @@ namespace DrariBex.Contacts
                             {
                                 currentMsg = messagelist[i];
                                 this.imagefile = ContactWindowBase.GetImagePath(currentMsg);
+                                if (string.IsNullOrWhiteSpace(imagefile))
+                                    return;
                                 using (System.IO.FileStream fs = new System.IO.FileStream(imagefile, System.IO.FileMode.Open, System.IO.FileAccess.Read))
                                 {
                                     System.Drawing.Image img = System.Drawing.Image.FromStream(fs);
@@ -286,6 +288,8 @@ namespace DrariBex.Contacts
                             {
                                 currentMsg = messagelist[i];
                                 this.imagefile = ContactWindowBase.GetImagePath(currentMsg);
+                                if (string.IsNullOrWhiteSpace(imagefile))
+                                    return;
                                 using (System.IO.FileStream fs = new System.IO.FileStream(imagefile, System.IO.FileMode.Open, System.IO.FileAccess.Read))
                                 {
                                     System.Drawing.Image img = System.Drawing.Image.FromStream(fs);
