@@ -32,6 +32,14 @@ namespace DrariBex.Contacts.SearchFriendAndGroup.View
                 AddFriendsWindow.Closed += new EventHandler(AddFriendsWindow_Closed);
                 AddFriendsWindow.InitData(bfriend);
             }
+            else if (bfriend)
+            {
+                AddFriendsWindow.bdFriend_MouseLeftButtonDown(null, null);
+            }
+            else
+            {
+                AddFriendsWindow.bdGroup_MouseLeftButtonDown(null, null);
+            }
             AddFriendsWindow.WindowState = WindowState.Normal;
             AddFriendsWindow.Owner = Application.Current.MainWindow;
             AddFriendsWindow.Show();
