@@ -90,7 +90,7 @@ namespace DrariBex.Contacts.SearchFriendAndGroup.ViewModel
             TotalRecords = 0;
             if (th != null)
             {
-                if (th.ThreadState == ThreadState.Running)
+                if (th.IsAlive)
                 {
                     th.Abort();
 
@@ -110,7 +110,7 @@ namespace DrariBex.Contacts.SearchFriendAndGroup.ViewModel
 
             if (th != null)
             {
-                if (th.ThreadState == ThreadState.Running)
+                if (th.IsAlive)
                 {
                     return;
                 }
