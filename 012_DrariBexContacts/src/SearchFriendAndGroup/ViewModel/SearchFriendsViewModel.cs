@@ -167,7 +167,7 @@ namespace DrariBex.Contacts.SearchFriendAndGroup.ViewModel
             }
 
             //如果上一次请求未结束，则本次请求忽略
-            if (null != th && ThreadState.Running == th.ThreadState)
+            if (null != th && th.IsAlive)
             {
                 return;
             }
