@@ -98,7 +98,7 @@ namespace DrariBex.Contacts.SearchFriendAndGroup.ViewModel
             TotalPage = 1;
             CurRecordCount = 0;
             TotalRecords = 0;
-            if (th != null && th.ThreadState == System.Threading.ThreadState.Running)
+            if (th != null && th.IsAlive)
             {
                 th.Abort();
             }
@@ -110,7 +110,7 @@ namespace DrariBex.Contacts.SearchFriendAndGroup.ViewModel
         {
             if (CurPage >= TotalPage)
                 return;
-            if (th != null && th.ThreadState == System.Threading.ThreadState.Running)
+            if (th != null && th.IsAlive)
             {
                 return;
             }
