@@ -279,7 +279,8 @@ namespace DrariBex.Contacts
                             System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(newImg.PixelWidth, newImg.PixelHeight, System.Drawing.Imaging.PixelFormat.Format32bppPArgb);
                             System.Drawing.Imaging.BitmapData data = bmp.LockBits(new System.Drawing.Rectangle(System.Drawing.Point.Empty, bmp.Size), System.Drawing.Imaging.ImageLockMode.WriteOnly, System.Drawing.Imaging.PixelFormat.Format32bppPArgb);
 
-                            newImg.CopyPixels(Int32Rect.Empty, data.Scan0, data.Height * data.Stride, data.Stride);
+                            FormatConvertedBitmap convertedImg = new FormatConvertedBitmap(newImg, PixelFormats.Pbgra32, null, 0);
+                            convertedImg.CopyPixels(Int32Rect.Empty, data.Scan0, data.Height * data.Stride, data.Stride);
                             bmp.UnlockBits(data);
 
 
