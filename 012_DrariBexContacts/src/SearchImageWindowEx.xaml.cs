@@ -438,7 +438,7 @@ namespace DrariBex.Contacts
                     {
                         if (isGif)
                         {
-                            File.Copy(currentPath, sfd.FileName);
+                            File.Copy(currentPath, sfd.FileName, true);
                         }
                         else
                         {
@@ -446,7 +446,7 @@ namespace DrariBex.Contacts
                             System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(bi.PixelWidth, bi.PixelHeight, System.Drawing.Imaging.PixelFormat.Format32bppPArgb);
                             BitmapData data = bitmap.LockBits(new System.Drawing.Rectangle(System.Drawing.Point.Empty, bitmap.Size), ImageLockMode.WriteOnly,
                                                               System.Drawing.Imaging.PixelFormat.Format32bppPArgb);
-                            bi.CopyPixels(Int32Rect.Empty, data.Scan0, data.Height * data.Stride, data.Stride);  //把图像数據拷貝到System.Drawing.Bitmap的數據內存中。
+                            new FormatConvertedBitmap(bi, PixelFormats.Pbgra32, null, 0).CopyPixels(Int32Rect.Empty, data.Scan0, data.Height * data.Stride, data.Stride);  //把图像数據拷貝到System.Drawing.Bitmap的數據內存中。
                             bitmap.UnlockBits(data);
                             bitmap.Save(sfd.FileName);
                             bitmap.Dispose();
@@ -868,6 +868,10 @@ namespace DrariBex.Contacts
 
                 int index2 = strCurrentImagePath.LastIndexOf('\\') + 1;
                 int index3 = strCurrentImagePath.LastIndexOf('.');
+                if (index3 < index2)
+                {
+                    index3 = strCurrentImagePath.Length;
+                }
                 var filename = strCurrentImagePath.Substring(index2, index3 - index2);
                 string path = strCurrentImagePath.Substring(0, index2);
                 if (currentImgInfo.RawFormat.Equals(ImageFormat.Gif))
