@@ -492,9 +492,14 @@ namespace DrariBex.Contacts.ViewModel
         /// <returns>包含性</returns>
         private bool IsContainsSearchText(string bodyStr)
         {
+            if (bodyStr != null && bodyStr.Contains("}[$#") && bodyStr.Contains("[#$#]") && bodyStr.Contains("#$]true"))
+            {
+                bodyStr = bodyStr.Substring(0, bodyStr.LastIndexOf("}[$#") + 1);
+            }
+
             GardaViaMsgRecord msg = JsonHelper.FromJson<GardaViaMsgRecord>(bodyStr);
 
-            if (msg.t == 0)
+            if (msg != null && msg.t == 0 && msg.msg != null)
             {
                 foreach (string str in GetFontBodys(msg.msg))
                 {
