@@ -24,10 +24,12 @@ namespace DrariBex.Core
             else if (bmp.RawFormat.Equals(ImageFormat.Png))
             {
                 filename = string.Format("{0}.png", picName);
+                format = ImageFormat.Png;
             }
             else if (bmp.RawFormat.Equals(ImageFormat.Bmp))
             {
                 filename = string.Format("{0}.bmp", picName);
+                format = ImageFormat.Bmp;
             }
             else
             {
