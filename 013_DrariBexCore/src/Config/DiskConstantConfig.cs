@@ -682,7 +682,7 @@ namespace DrariBex.Core.Config
         {
             get
             {
-                return DISK_CONTEXTPATH + " /resource/recycler/file/remove.do";
+                return DISK_CONTEXTPATH + "/resource/recycler/file/remove.do";
             }
         }
 
