@@ -53,7 +53,7 @@ namespace DrariBex.Core
 
         public TreeListItemViewModel GetUser(string strUserBare)
         {
-            var tagitem = OrgChartMembers.Where(tagitem1 => tagitem1.TreeItem.Username==strUserBare.ToLower());
+            var tagitem = OrgChartMembers.Where(tagitem1 => tagitem1.TreeItem.Username.ToLower()==strUserBare.ToLower());
             if (tagitem!=null && tagitem.Count()>0)
             {
                 return tagitem.ElementAt(0);
