@@ -399,6 +399,7 @@ namespace DrariBex.Core.FensaVio.Proxy
             catch (Exception ex)
             {
                 DrariBex_Core_Log.WriteLog(ex, "GetSearchFriendList方法执行失败, 原因如下：", "", true);
+                return false;
             }
             return true;
         }
@@ -422,6 +423,7 @@ namespace DrariBex.Core.FensaVio.Proxy
             catch (Exception ex)
             {
                 DrariBex_Core_Log.WriteLog(ex, "GetApplyFriAndGroupList方法执行失败, 原因如下：", "", true);
+                return false;
             }
             return true;
         }
@@ -451,6 +453,7 @@ namespace DrariBex.Core.FensaVio.Proxy
             catch (Exception ex)
             {
                 DrariBex_Core_Log.WriteLog(ex, "ApplyFriend方法执行失败, 原因如下：", "", true);
+                return false;
             }
             return true;
         }
@@ -476,6 +479,7 @@ namespace DrariBex.Core.FensaVio.Proxy
             catch (Exception ex)
             {
                 DrariBex_Core_Log.WriteLog(ex, "DealWithFriendApplys方法执行失败, 原因如下：", "", true);
+                return false;
             }
             return true;
         }
@@ -501,6 +505,7 @@ namespace DrariBex.Core.FensaVio.Proxy
             catch (Exception ex)
             {
                 DrariBex_Core_Log.WriteLog(ex, "DeleteFriend方法执行失败, 原因如下：", "", true);
+                return false;
             }
             return true;
         }
@@ -553,6 +558,7 @@ namespace DrariBex.Core.FensaVio.Proxy
             catch (Exception ex)
             {
                 DrariBex_Core_Log.WriteLog(ex, "DeleteFriend方法执行失败, 原因如下：", "", true);
+                return false;
             }
             return true;
         }
@@ -588,6 +594,7 @@ namespace DrariBex.Core.FensaVio.Proxy
             catch (Exception ex)
             {
                 DrariBex_Core_Log.WriteLog(ex, "GetSearchGroupList方法执行失败, 原因如下：", "", true);
+                return false;
             }
             return true;
         }
