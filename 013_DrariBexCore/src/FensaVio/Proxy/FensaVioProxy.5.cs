@@ -616,6 +616,7 @@ namespace DrariBex.Core.FensaVio.Proxy
             catch (Exception ex)
             {
                 DrariBex_Core_Log.WriteLog(ex, "GetFriendList方法执行失败, 原因如下：", "", true);
+                return false;
             }
             return true;
         }
