@@ -758,9 +758,9 @@ namespace DrariBex.Core.FensaVio.Proxy
                     ht.Add("folderId", strfolderId);
                 }
                 ht.Add("page", icurrentPage);
-                ht.Add("limit ", ilimit);
+                ht.Add("limit", ilimit);
                 ht.Add("orderby", strOrderby);
-                ht.Add("sequence ", strSequence);
+                ht.Add("sequence", strSequence);
 
                 string url = XFMainConfig.GetMyDocumentFileFoldersForPageUrl;
                 var helper = new HttpHelper();
@@ -801,9 +801,9 @@ namespace DrariBex.Core.FensaVio.Proxy
             {
                 Hashtable ht = new Hashtable();
                 ht.Add("page", icurrentPage);
-                ht.Add("limit ", ilimit);
+                ht.Add("limit", ilimit);
                 ht.Add("orderby", strOrderby);
-                ht.Add("sequence ", strSequence);
+                ht.Add("sequence", strSequence);
 
                 string url = XFMainConfig.GetFilesForTypeUrl(strType);
                 var helper = new HttpHelper();
@@ -878,9 +878,9 @@ namespace DrariBex.Core.FensaVio.Proxy
                     ht.Add("searchParam", strSearchtxt);
                 }
                 ht.Add("page", icurrentPage);
-                ht.Add("limit ", ilimit);
+                ht.Add("limit", ilimit);
                 ht.Add("orderby", strOrderby);
-                ht.Add("sequence ", strSequence);
+                ht.Add("sequence", strSequence);
 
 
                 string url = XFMainConfig.SearchFilesUrl;
@@ -1026,11 +1026,11 @@ namespace DrariBex.Core.FensaVio.Proxy
 
                 if (bPublic)
                 {
-                    ht.Add("encrypt ", "0");
+                    ht.Add("encrypt", "0");
                 }
                 else
                 {
-                    ht.Add("encrypt ", "1");
+                    ht.Add("encrypt", "1");
                 }
 
                 string url = XFMainConfig.CreatePublicShareUrl;
