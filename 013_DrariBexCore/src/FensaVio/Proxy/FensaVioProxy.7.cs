@@ -249,7 +249,11 @@ namespace DrariBex.Core.FensaVio.Proxy
         {
             try
             {
-                int compare = string.Compare(serverVersion.Replace("\r\n", ""), localVersion);
+                Version serverVer;
+                Version localVer;
+                int compare = (Version.TryParse(serverVersion.Replace("\r\n", ""), out serverVer) && Version.TryParse(localVersion, out localVer))
+                    ? serverVer.CompareTo(localVer)
+                    : string.Compare(serverVersion.Replace("\r\n", ""), localVersion, StringComparison.Ordinal);
                 if (compare > 0)//前 > 后
                 {
                     return true;
@@ -312,6 +316,7 @@ namespace DrariBex.Core.FensaVio.Proxy
             catch (Exception ex)
             {
                 DrariBex_Core_Log.WriteLog(ex, "GetLoginKey方法执行失败, 原因如下：");
+                return false;
             }
             return true;
         }
@@ -419,7 +424,7 @@ namespace DrariBex.Core.FensaVio.Proxy
             catch (Exception ex)
             {
                 DrariBex_Core_Log.WriteLog(ex, "GetIdentitiesList失败, 原因如下：");
-                return true;
+                return false;
             }
 
             return true;
@@ -452,7 +457,7 @@ namespace DrariBex.Core.FensaVio.Proxy
             catch (Exception ex)
             {
                 DrariBex_Core_Log.WriteLog(ex, "GetSchoolSetting失败, 原因如下：");
-                return true;
+                return false;
             }
 
             return true;
@@ -482,7 +487,7 @@ namespace DrariBex.Core.FensaVio.Proxy
             catch (Exception ex)
             {
                 DrariBex_Core_Log.WriteLog(ex, "GetOtherIdentities失败, 原因如下：");
-                return true;
+                return false;
             }
 
             return true;
@@ -513,7 +518,7 @@ namespace DrariBex.Core.FensaVio.Proxy
             catch (Exception ex)
             {
                 DrariBex_Core_Log.WriteLog(ex, "GetGroupIdentity失败, 原因如下：");
-                return true;
+                return false;
             }
 
             return true;
