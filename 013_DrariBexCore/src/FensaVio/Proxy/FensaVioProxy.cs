@@ -94,7 +94,7 @@ namespace DrariBex.Core.FensaVio.Proxy
             encryptedString = "";
             try
             {
-                string result = "{" + string.Format("\"password\":\"{0}\",\"username\":\"{1}\"", Password, UserName) + "}";
+                string result = JsonHelper.ToJson(new { password = Password, username = UserName });
                 XFCryptUtil util = new XFCryptUtil("<CRYPT_KEY>");
                 result = util.Encrypt(result);
                 string mac = ServiceUtils.GetMAC();
@@ -412,7 +412,7 @@ namespace DrariBex.Core.FensaVio.Proxy
             catch (Exception ex)
             {
                 DrariBex_Core_Log.WriteLog(ex, "GetLastSyncDateline失败, 原因如下：", "");
-                return true;
+                return false;
             }
         }
 
@@ -441,7 +441,7 @@ namespace DrariBex.Core.FensaVio.Proxy
             catch (Exception ex)
             {
                 DrariBex_Core_Log.WriteLog(ex, "GetAddedAppList失败, 原因如下：", "");
-                return true;
+                return false;
             }
         }
 
@@ -479,7 +479,7 @@ namespace DrariBex.Core.FensaVio.Proxy
             catch (Exception ex)
             {
                 DrariBex_Core_Log.WriteLog(ex, "GetAllAppList失败, 原因如下：", "", false);
-                return true;
+                return false;
             }
         }
 
@@ -568,7 +568,7 @@ namespace DrariBex.Core.FensaVio.Proxy
             catch (Exception ex)
             {
                 DrariBex_Core_Log.WriteLog(ex, "GetMsgCenterCategorys失败, 原因如下：", "");
-                return true;
+                return false;
             }
         }
 
@@ -602,7 +602,7 @@ namespace DrariBex.Core.FensaVio.Proxy
             catch (Exception ex)
             {
                 DrariBex_Core_Log.WriteLog(ex, "GetMsgCenterList失败, 原因如下：", "");
-                return true;
+                return false;
             }
         }
 
@@ -625,7 +625,7 @@ namespace DrariBex.Core.FensaVio.Proxy
                     return false;
                 }
                 data = JsonHelper.FromJson<OperateData>(http_result.Html);
-                if (data == null || data == null)
+                if (data == null || !data.success)
                 {
                     return false;
                 }
@@ -634,7 +634,7 @@ namespace DrariBex.Core.FensaVio.Proxy
             catch (Exception ex)
             {
                 DrariBex_Core_Log.WriteLog(ex, "SetMsgReaded失败, 原因如下：", "");
-                return true;
+                return false;
             }
         }
 
