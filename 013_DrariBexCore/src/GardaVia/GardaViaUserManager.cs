@@ -206,7 +206,11 @@ namespace DrariBex.Core.GardaVia
         /// </summary>
         public UserNode GetImUserById(string imUserId)
         {
-            NodeBase node = Users1.FirstOrDefault(item => item.ImUserId == imUserId);
+            NodeBase node;
+            lock (Users1)
+            {
+                node = Users1.FirstOrDefault(item => item.ImUserId == imUserId);
+            }
             if (node == null && GardaViaFriends != null)
             {
                 node = GardaViaFriends.FirstOrDefault(item => item.ImUserId == imUserId);
@@ -220,7 +224,10 @@ namespace DrariBex.Core.GardaVia
         public UserNode[] GetUsers(string userBare)
         {
             string id = XFMainConfig.GetId(userBare);
-            return Users1.Where(item => item.Id == id).OfType<UserNode>().ToArray();
+            lock (Users1)
+            {
+                return Users1.Where(item => item.Id == id).OfType<UserNode>().ToArray();
+            }
         }
 
         /// <summary>
