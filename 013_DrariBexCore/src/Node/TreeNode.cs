@@ -222,6 +222,11 @@ namespace DrariBex.Core.Node
                         childNode.ParentName = this.ParentName == null ? Name : ParentName + "\\" + Name;
                     }
 
+                    if (childNode is TreeNode)
+                    {
+                        (childNode as TreeNode).RefreshChildrenParentName();
+                    }
+
 
                     childNode.IsCheckedChanged += TreeitemIsCheckedChanged;
 
@@ -235,6 +240,28 @@ namespace DrariBex.Core.Node
         }
 
  
+
+        private void RefreshChildrenParentName()
+        {
+            if (this.Children == null)
+            {
+                return;
+            }
+
+            string lowerId = this.Id.ToLower();
+            foreach (var child in this.Children)
+            {
+                if (!lowerId.Contains("friend") && !lowerId.Contains("class:std") && !lowerId.Contains("class:parent"))
+                {
+                    child.ParentName = this.ParentName == null ? Name : ParentName + "\\" + Name;
+                }
+
+                if (child is TreeNode)
+                {
+                    (child as TreeNode).RefreshChildrenParentName();
+                }
+            }
+        }
 
         public override string GetNodeType()
         {
