@@ -87,8 +87,16 @@ namespace DrariBex.Core.Obneza
             string str = result.ToString();
             JavaScriptSerializer js = new JavaScriptSerializer();
             js.MaxJsonLength = System.Int32.MaxValue;
-            loginresult = js.Deserialize<loginResult>(result.Html);
-            ObnezaURLConfig.OpenId = loginresult.data.id;
+            try
+            {
+                loginresult = js.Deserialize<loginResult>(result.Html);
+                ObnezaURLConfig.OpenId = loginresult.data.id;
+            }
+            catch (Exception ex)
+            {
+                ObneZaSkyDrive_Log.WriteLog("接口调用失败, 原因如下：" + ex.ToString());
+                return false;
+            }
             return true;
         }
 
