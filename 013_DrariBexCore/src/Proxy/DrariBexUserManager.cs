@@ -312,7 +312,7 @@ namespace DrariBex.Core.Proxy
         /// <param name="newFriendUser"></param>
         public void AddFriendUser(TreeListItemViewModel newFriendUser)
         {
-            if (FriendMembers != null && FriendMembers.Count != 0 && !FriendMembers.Contains(newFriendUser))
+            if (FriendMembers != null && !FriendMembers.Contains(newFriendUser))
             {
                 FriendMembers.Add(newFriendUser);
             }
