@@ -66,8 +66,8 @@ namespace DrariBex.Core.Proxy
                 var retData = s.Deserialize<OfflineFileRetData>(httpResult.Html);
                 if(retData!=null)
                 {
-                    if (retData.status == "1")
-                        folderId = retData.id;
+                    if (retData.status != "1") return false;
+                    folderId = retData.id;
                     return true;
                 }
             }
