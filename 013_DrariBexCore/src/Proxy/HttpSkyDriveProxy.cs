@@ -71,7 +71,7 @@ namespace DrariBex.Core.Proxy
             catch (Exception ex)
             {
                 DrariBex_Core_Log.WriteLog("GetFriendList方法执行失败, 原因如下：" + ex.ToString());
-                return true;
+                return false;
             }
 
             return true;
@@ -813,6 +813,10 @@ namespace DrariBex.Core.Proxy
                 else if (!string.IsNullOrWhiteSpace(record.id))
                 {
                     strFolderId = record.id;
+                }
+                else
+                {
+                    return false;
                 }
                 
             }
