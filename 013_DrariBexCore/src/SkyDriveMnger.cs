@@ -155,7 +155,7 @@ namespace DrariBex.Core
                 bStartupBackground = strArr[4].ToLower().Contains("true") ? true : false;
                 bClose = strArr[5].ToLower().Contains("true") ? true : false;
                 bChangedUser = strArr[6].ToLower().Contains("true") ? true : false;
-                Core.FensaVio.Proxy.FensaVioProxy.NorrolixHttpItem.Cookie = tripleDes.ThreeDesDecryptHEX(strArr[7]);
+                string strCookie = tripleDes.ThreeDesDecryptHEX(strArr[7]);
                 string jsonLoginInfo = tripleDes.ThreeDesDecryptHEX(strArr[8]);
                 string jsonNorrolixLoginInfo = tripleDes.ThreeDesDecryptHEX(strArr[9]);
                 Core.GardaVia.GardaViaUserManager.GardaViaMnger.GardaViaLoginInfo = JsonHelper.FromJson<Core.FensaVio.Data.GardaViaLoginData>(jsonLoginInfo);
@@ -184,6 +184,7 @@ namespace DrariBex.Core
                 {
                     httpItem1.Header.Add("Authorization", "Bearer " + Core.GardaVia.GardaViaUserManager.GardaViaMnger.NorrolixLoginInfo.token);
                 }
+                httpItem1.Cookie = strCookie;
                 Core.FensaVio.Proxy.FensaVioProxy.NorrolixHttpItem = httpItem1;
             }
             catch (Exception ex)
