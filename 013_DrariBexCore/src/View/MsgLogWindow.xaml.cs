@@ -19,6 +19,11 @@ namespace DrariBex.Core.View
 
             GardaViaXMPPClient.Client.AgsXmpp.OnWriteSocketData += AgsXmpp_OnWriteXml;
             GardaViaXMPPClient.Client.AgsXmpp.OnReadSocketData += AgsXmpp_OnReadXml;
+            this.Closed += (s, e) =>
+            {
+                GardaViaXMPPClient.Client.AgsXmpp.OnWriteSocketData -= AgsXmpp_OnWriteXml;
+                GardaViaXMPPClient.Client.AgsXmpp.OnReadSocketData -= AgsXmpp_OnReadXml;
+            };
 
             msgInf = new MessageInf();
             this.DataContext = msgInf;
