@@ -32,6 +32,7 @@ namespace DrariBex.Core.ViewModel
             this.personName = msgData.name;
             this.id = msgData.id;
             this.additionalMsg = msgData.message;
+            this.friendmsgData = msgData;
         }
         public CheckMsgViewModel(GroupAuthenticationInfo msgData)
         {
