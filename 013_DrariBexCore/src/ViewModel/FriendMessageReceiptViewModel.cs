@@ -24,7 +24,7 @@ namespace DrariBex.Core.ViewModel
             {
                 foreach (FriendMessageReceipt p in FriendMessageSendList)
                 {
-                    if ((p.SendTime - ServerTimer.Timer.CurrentTime) > ts)
+                    if ((ServerTimer.Timer.CurrentTime - p.SendTime) > ts)
                     {
                     }
                 }
