@@ -42,7 +42,7 @@ namespace DrariBex.Core.ViewModel
             {
                 this.FileTransList = p2pFileTransMsg.FileTransList;
                 this.isDirect = true;
-                this.filePath = ApplicationDataCacheDir.FileDownLoadCache + "\\" + this.fileName + "_" + UUID + "\\";
+                this.filePath = ApplicationDataCacheDir.FileDownLoadCache + "\\" + Path.GetFileName(this.fileName) + "_" + UUID + "\\";
             }
             else
             {
@@ -828,6 +828,10 @@ namespace DrariBex.Core.ViewModel
             long readFileLengthPosition = System.BitConverter.ToInt64(bufferData, 4);
             string fileName = System.Text.Encoding.UTF8.GetString(bufferData, 12, bufferData.Length - 12);
             string pinjiefileName = this.filePath + fileName;
+            if (!IsUnderDirectory(this.filePath, pinjiefileName))
+            {
+                return;
+            }
             if (this.currentFileFullName != pinjiefileName)
             {
                 if (FS != null)
@@ -962,6 +966,11 @@ namespace DrariBex.Core.ViewModel
             {
 
                 if (!isTransmit) { isTransmit = true; }
+                if (!IsUnderDirectory(filePath, filePath + this.currentFileFullName))
+                {
+                    CancelTransmit();
+                    return;
+                }
                 if(!Directory.Exists(filePath))
                 {
                     Directory.CreateDirectory(filePath);
@@ -1019,6 +1028,19 @@ namespace DrariBex.Core.ViewModel
             }
         }
 
+        private static bool IsUnderDirectory(string root, string path)
+        {
+            try
+            {
+                string fullRoot = Path.GetFullPath(root).TrimEnd('\\', '/') + Path.DirectorySeparatorChar;
+                return Path.GetFullPath(path).StartsWith(fullRoot, StringComparison.OrdinalIgnoreCase);
+            }
+            catch
+            {
+                return false;
+            }
+        }
+
         /// <summary>
         /// 请求发送封包
         /// </summary>
@@ -1061,6 +1083,7 @@ namespace DrariBex.Core.ViewModel
                 mylist.AddRange(filenamebytes);
                 RequestSendFilePakMsg.Block = mylist.ToArray();
             }
+            byte[] requestBlock = RequestSendFilePakMsg.Block;
             sendFilePak(RequestSendFilePakMsg);
             int TimeCount = 0;
             Timer timer1 = new Timer();
@@ -1074,6 +1097,10 @@ namespace DrariBex.Core.ViewModel
                     RequestSendFilePakMsg = new UDPPacket();
                     RequestSendFilePakMsg.type = PacketTypeSendFileData;
                     RequestSendFilePakMsg.LastPos = currGetPos;
+                    if (this.IsDirect)
+                    {
+                        RequestSendFilePakMsg.Block = requestBlock;
+                    }
                     sendFilePak(RequestSendFilePakMsg);
                     return;
                 }
