@@ -25,6 +25,12 @@ namespace DrariBex.Core.ViewModel
         /// </summary>
         public UDPPacket(byte[] data)
         {
+            if (data.Length < HeaderSize)
+            {
+                RemoteIP = IPAddress.Any;
+                Block = new byte[0];
+                return;
+            }
             type = data[0];
             LastPos = BitConverter.ToInt64(data, 1);
             byte[] ip = new byte[4];
