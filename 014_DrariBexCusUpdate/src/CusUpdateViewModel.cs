@@ -322,12 +322,14 @@ namespace DrariBex.CusUpdate
                 #endregion
 
                 #region 解压缩压缩包到主程序完成
+                bool bExtracted = false;
                 try
                 {
                     SharpCompress.Archives.ArchiveFactory.WriteToDirectory(
                         strUpdateRarPath,
                         AppStartupPath,
                         new SharpCompress.Common.ExtractionOptions { Overwrite = true, ExtractFullPath = true });
+                    bExtracted = true;
                     Process.Start(AppStartupPath + "\\" + AppExcuteFileName);
                     if (System.IO.File.Exists(strUpdateRarPath))
                     {
@@ -344,6 +346,12 @@ namespace DrariBex.CusUpdate
                 {
                     Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                     {
+                        if (!bExtracted)
+                        {
+                            Owner.txtComplate.Text = "升级失败!";
+                            Owner.btnRetry.Visibility = Visibility.Visible;
+                            Owner.btnClose1.Visibility = Visibility.Collapsed;
+                        }
                         Owner.grdUpdateComplateView.Visibility = Visibility.Visible;
                         Owner.grdUpdateView.Visibility = Visibility.Hidden;
                     }));
