@@ -35,7 +35,7 @@ namespace DrariBex.CusUpdate
                     {
                         if (webclient.IsBusy)
                         {
-                            bCancel = true;
+                            webclient.CancelAsync();
                         }
                     }
                     this.Close();
