@@ -122,7 +122,10 @@ namespace DrariBex.CusUpdate
         {
             try
             {
-                int num = string.Compare(serverVersion.Replace(Environment.NewLine, ""), localVersion);
+                string server = serverVersion.Replace(Environment.NewLine, "");
+                Version sv, lv;
+                int num = (Version.TryParse(server, out sv) && Version.TryParse(localVersion, out lv))
+                    ? sv.CompareTo(lv) : string.Compare(server, localVersion);
                 if (num > 0)
                 {
                     return true;
