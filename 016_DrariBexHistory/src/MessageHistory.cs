@@ -443,8 +443,8 @@ namespace DrariBex.History
                         // 渠道书所有的UUID节点值相等的节点UUID,然后取得该节点的父节点(select r:UUID == UUID ).Parent , 删除该父节点  .Remove();
                         doc.Descendants("UUID").Where(element => element.Value == UUID).Select(element => element.Parent).Remove();
                         doc.Save(hisfile.FullName);// 保存这个xml文件
-                        return true;
                     }
+                    return hisfiles.Length > 0;
                 }
             }
             catch { }
