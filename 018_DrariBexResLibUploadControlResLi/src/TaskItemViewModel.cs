@@ -558,7 +558,7 @@ namespace DrariBex.ResLibUploadControl.ResLib
                 }
 
                
-                if (IsFile)
+                if (IsFile && uploadfiles.Count == 1)
                 {
                     UploadState = uploadfiles[0].UploadState;
                 }
@@ -798,6 +798,12 @@ namespace DrariBex.ResLibUploadControl.ResLib
 
                 string folderrecvstr = ReadUTF(stream);
 
+                if (string.IsNullOrWhiteSpace(folderrecvstr) || folderrecvstr.Contains("0\\"))
+                {
+                    uploadfile.UploadState = UploadState.UploadFailed;
+                    return;
+                }
+
                 CurrentSize += 1;
                 uploadfile.CurrentSize += 1;
                 downsize = 1;
@@ -854,11 +860,27 @@ namespace DrariBex.ResLibUploadControl.ResLib
 
         private String ReadUTF(NetworkStream stream)
         {
-            byte[] buffer = new byte[1024];
-            stream.Read(buffer, 0, 1024);
-            byte[] len = new byte[] { buffer[1], buffer[0] };
+            byte[] head = ReadFully(stream, 2);
+            byte[] len = new byte[] { head[1], head[0] };
             ushort length = BitConverter.ToUInt16(new List<byte>(len).ToArray(), 0);
-            return Encoding.UTF8.GetString(buffer, 2, length);
+            byte[] buffer = ReadFully(stream, length);
+            return Encoding.UTF8.GetString(buffer, 0, length);
+        }
+
+        private byte[] ReadFully(NetworkStream stream, int count)
+        {
+            byte[] buf = new byte[count];
+            int read = 0;
+            while (read < count)
+            {
+                int n = stream.Read(buf, read, count - read);
+                if (n <= 0)
+                {
+                    throw new EndOfStreamException();
+                }
+                read += n;
+            }
+            return buf;
         }
     }
 }
