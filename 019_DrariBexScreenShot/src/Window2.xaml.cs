@@ -237,7 +237,7 @@ namespace DrariBex.ScreenShot
                 System.Windows.Point pos = new System.Windows.Point(Canvas.GetLeft(thumb)+2, Canvas.GetTop(thumb)+2);
                 System.Windows.Point absolute = cavs.PointToScreen(pos);
 
-                if (thumb.Width < SystemParameters.VirtualScreenLeft + 5 || thumb.Height < SystemParameters.VirtualScreenTop + 5)
+                if (thumb.Width < 5 || thumb.Height < 5)
                 {
                     this.Close();
                     if (ClickAction != null)
@@ -286,7 +286,7 @@ namespace DrariBex.ScreenShot
             System.Windows.Point pos = new System.Windows.Point(Canvas.GetLeft(thumb)+2, Canvas.GetTop(thumb)+2);
             System.Windows.Point absolute = cavs.PointToScreen(pos);
 
-            if (thumb.Width < SystemParameters.VirtualScreenLeft + 5 || thumb.Height < SystemParameters.VirtualScreenTop + 5)
+            if (thumb.Width < 5 || thumb.Height < 5)
             {
                 this.Close();
                 if (ClickAction != null)
@@ -704,12 +704,13 @@ namespace DrariBex.ScreenShot
             encoder.Save(strm);
 
             System.Drawing.Bitmap submyii = new System.Drawing.Bitmap(strm);
-            strm.Close();
 
             using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(bitmap))
             {
                 g.DrawImage(submyii, 0, 0);
             }
+            submyii.Dispose();
+            strm.Close();
             //假如规则目录存在，则保存到目录下
             if (!string.IsNullOrWhiteSpace(strSaverFileName))
             {
