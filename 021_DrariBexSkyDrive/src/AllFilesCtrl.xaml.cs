@@ -372,7 +372,8 @@ namespace DrariBex.SkyDrive
                 object current_item = listbox.SelectedItem;
                 bool is_item_checked = false;
                 ItemModel item_model = null;
-                VisualUpwardSearch<ListBoxItem>(e.OriginalSource as DependencyObject);
+                ListBoxItem clicked_item = VisualUpwardSearch<ListBoxItem>(e.OriginalSource as DependencyObject) as ListBoxItem;
+                item_model = clicked_item != null ? clicked_item.DataContext as ItemModel : null;
 
                 if ((e.ClickCount == 1) && Keyboard.IsKeyDown(Key.LeftShift) && current_item != null && item_model != null && current_item != item_model)
                 {
