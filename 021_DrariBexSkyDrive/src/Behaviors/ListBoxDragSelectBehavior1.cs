@@ -54,6 +54,7 @@ namespace DrariBex.SkyDrive.Behaviors
                         if (e.ChangedButton == MouseButton.Left)
                         {
                             myDragStartPoint = e.GetPosition(panel);
+                            panel.CaptureMouse();
                         }
 
                     };
@@ -99,6 +100,7 @@ namespace DrariBex.SkyDrive.Behaviors
                         {
                             myDragStartPoint = null;
                             myAdorner.HighlightArea = new Rect();
+                            panel.ReleaseMouseCapture();
                         }
                     };
                 }
