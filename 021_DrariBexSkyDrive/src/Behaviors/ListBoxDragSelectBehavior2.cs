@@ -52,6 +52,7 @@ namespace DrariBex.SkyDrive.Behaviors
                         if (e.ChangedButton == MouseButton.Left)
                         {
                             myDragStartPoint = e.GetPosition(panel);
+                            panel.CaptureMouse();
                         }
 
                     };
@@ -86,6 +87,7 @@ namespace DrariBex.SkyDrive.Behaviors
                         if (e.ChangedButton == MouseButton.Left)
                         {
                             myDragStartPoint = null;
+                            panel.ReleaseMouseCapture();
                             myAdorner.HighlightArea = new Rect();
                         }
                     };
