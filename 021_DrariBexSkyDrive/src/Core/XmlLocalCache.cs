@@ -207,7 +207,7 @@ namespace DrariBex.SkyDrive.Core
                 XElement item = items.ElementAt(0);
                 record = new ItemRecord(item.Attribute("ParId")==null?null:item.Attribute("ParId").Value.ToString(), item.Attribute("Id").Value.ToString(), item.Attribute("Name").Value.ToString(), double.Parse(item.Attribute("Size").Value), double.Parse(item.Attribute("Time").Value), bool.Parse(item.Attribute("IsFolder").Value));
             }
-            return true;
+            return record != null;
         }
         /// <summary>
         /// 获取父项parentId下的直接子项
