@@ -70,6 +70,9 @@ namespace DrariBex.SkyDrive {
 
             string urlStr = ServiceUtils.GetBrowseByUrl(url, name);
             browser.NavigateTo(urlStr);
+            if (!grdbweb.Children.Contains(browser)) {
+                grdbweb.Children.Add(browser);
+            }
             grdbweb.Visibility = Visibility.Visible;
             txtTip.Visibility = Visibility.Hidden;
         }
