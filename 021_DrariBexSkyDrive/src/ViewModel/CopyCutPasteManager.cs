@@ -80,10 +80,12 @@ namespace DrariBex.SkyDrive.ViewModel
                     DrariBex.Core.XMessage.XMessageManager.MessageMnger.SendMsg_SetSkyDriveBusy(true);
                     try
                     {
+                        var resources = InsideResources.ToList();
                         System.Threading.Thread ThreadGet = new System.Threading.Thread(() =>
                         {
-
-                            foreach (var item in InsideResources)
+                          try
+                          {
+                            foreach (var item in resources)
                             {
                                 if (!IsNotExistItem(item, current))
                                 {
@@ -145,7 +147,7 @@ namespace DrariBex.SkyDrive.ViewModel
                             }
 
                             List<ItemModel> fileorfolders = new List<ItemModel>();
-                            foreach (var item in InsideResources)
+                            foreach (var item in resources)
                             {
                                 string opcmd = "copy";
                                 if (bCut == true)
@@ -249,7 +251,8 @@ namespace DrariBex.SkyDrive.ViewModel
                             {
                                 PasteComplate(current);
                             }
-
+                          }
+                          finally { DrariBex.Core.XMessage.XMessageManager.MessageMnger.SendMsg_SetSkyDriveBusy(false); }
 
                         });
                         ThreadGet.IsBackground = true;
@@ -257,7 +260,6 @@ namespace DrariBex.SkyDrive.ViewModel
                     }
                     catch
                     { DrariBex.Core.XMessage.XMessageManager.MessageMnger.SendMsg_SetSkyDriveBusy(false); }
-                    finally { DrariBex.Core.XMessage.XMessageManager.MessageMnger.SendMsg_SetSkyDriveBusy(false); }
 
 
                 }
