@@ -359,7 +359,7 @@ namespace DrariBex.SkyDrive.ViewModel
                 }
                 else if (text == "回收站")
                 {
-                    proxy.RemoveFiles(fileIds, out result);
+                    proxy.RemoveFiles(fileIds.Concat(folderIds).ToList(), out result);
                 }
                 else
                 {
