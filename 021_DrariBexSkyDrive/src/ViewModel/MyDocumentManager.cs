@@ -45,7 +45,7 @@ namespace DrariBex.SkyDrive.ViewModel
         /// <param name="strDocId"></param>
         public void GetMyDocumentFiles(string strDocId, SortBy sortby, SortForward sortforward)
         {
-            if (th != null && th.ThreadState == ThreadState.Running)
+            if (th != null && th.IsAlive)
                 return;
 
             th = new Thread(() =>
