@@ -46,7 +46,7 @@ namespace DrariBex.SkyDrive.ViewModel
             {
                 iRecvTotalPage = 0;
             }
-            if (th != null && th.ThreadState == ThreadState.Running)
+            if (th != null && th.IsAlive)
             {
                 return;
             }
