@@ -48,7 +48,7 @@ namespace DrariBex.SkyDrive.ViewModel
 
         public void GetMyFilesForType(SortBy sortby, SortForward sortforward, string strFileType)
         {
-            if (th != null && th.ThreadState == ThreadState.Running)
+            if (th != null && th.IsAlive)
             {
                 return;
             }
