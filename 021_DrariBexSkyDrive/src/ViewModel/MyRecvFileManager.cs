@@ -39,7 +39,7 @@ namespace DrariBex.SkyDrive.ViewModel
                 iRecvTotalPage = 0;
             }
 
-            if (th != null && th.ThreadState == ThreadState.Running)
+            if (th != null && th.IsAlive)
                 return;
 
             th = new Thread(() =>
