@@ -34,7 +34,7 @@ namespace DrariBex.SkyDrive.ViewModel
 
         public void GetMyShareFiles(SortBy sortby, SortForward sortforward, String strOtherUserId)
         {
-            if (th != null && th.ThreadState == ThreadState.Running)
+            if (th != null && th.IsAlive)
                 return;
 
             th = new Thread(() =>
@@ -116,7 +116,15 @@ namespace DrariBex.SkyDrive.ViewModel
                 XMessageManager.MessageMnger.SendMsg_SetSkyDriveBusy(true);
                 RecvFileListInfo rfi = null;
                 HttpResult result = null;
-                String strOtherUserTeacherId = strOtherUserId;
+                String strOtherUserTeacherId = null;
+                if (!string.IsNullOrWhiteSpace(strOtherUserId))
+                {
+                    TreeListItemViewModel item = DrariBexUserManager.Instence.GetUser(strOtherUserId);
+                    if (item != null)
+                    {
+                        strOtherUserTeacherId = item.Teacher.UserId;
+                    }
+                }
 
                 new FensaVioProxy(FensaVioProxy.NorrolixHttpItem).GetMySharedFiles(iRecvTotalPage, ilimit, SortConverter.GetSortBy(sortby), SortConverter.GetSortFor(sortforward), strOtherUserTeacherId, out rfi, out result);
 
