@@ -32,7 +32,7 @@ namespace DrariBex.SkyDrive.ViewModel
 
         public void GetRecycleFiles(SortBy sortby, SortForward sortforward)
         {
-            if (th != null && th.ThreadState == System.Threading.ThreadState.Running)
+            if (th != null && th.IsAlive)
             {
                 return;
             }
