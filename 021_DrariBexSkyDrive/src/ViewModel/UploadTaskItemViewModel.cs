@@ -118,25 +118,41 @@ namespace DrariBex.SkyDrive.ViewModel
             new Thread(StartUpload) { IsBackground = true }.Start();
         }
 
+        private readonly object startLock = new object();
+        private readonly ManualResetEvent uploadDone = new ManualResetEvent(true);
+
         /// <summary>
         /// 开始（或继续）上传，已上传完成的项不再上传；完成后如有分享人员则分享
         /// </summary>
         public void StartUpload()
         {
-            if (this.UploadState == UploadState.Uploading || this.UploadState == UploadState.Complate || this.UploadState == UploadState.ShareComplate)
+            lock (startLock)
             {
-                return;
+                if (this.UploadState == UploadState.Uploading || this.UploadState == UploadState.Complate || this.UploadState == UploadState.ShareComplate)
+                {
+                    return;
+                }
+                //等暂停前的上传线程传完当前文件并退出
+                this.uploadDone.WaitOne();
+                this.uploadDone.Reset();
+                this.UploadState = UploadState.Uploading;
             }
-            this.UploadState = UploadState.Uploading;
-            bool ok = Upload(this.UploadFiles[0]);
-            if (this.UploadState != UploadState.Uploading)
+            try
             {
-                return;
+                bool ok = Upload(this.UploadFiles[0]);
+                if (this.UploadState != UploadState.Uploading)
+                {
+                    return;
+                }
+                this.UploadState = ok ? UploadState.Complate : UploadState.UploadFailed;
+                if (ok && this.ShareUserList != null && this.ShareUserList.Count != 0)
+                {
+                    Share();
+                }
             }
-            this.UploadState = ok ? UploadState.Complate : UploadState.UploadFailed;
-            if (ok && this.ShareUserList != null && this.ShareUserList.Count != 0)
+            finally
             {
-                Share();
+                this.uploadDone.Set();
             }
         }
 
