@@ -591,6 +591,7 @@ namespace DrariBex.SysMenu
                     }
                     else
                     {
+                        RestoreHotKey(handle);
                         string hotKeyName = DrariBex.Core.SystemSetting.XntSystemSetting.SysSetting.Useful.SKey1 + "+" + DrariBex.Core.SystemSetting.XntSystemSetting.SysSetting.Useful.SKey2 + "+" + DrariBex.Core.SystemSetting.XntSystemSetting.SysSetting.Useful.SKey3;
                         TipAlert tipAlert = new TipAlert(MessageBoxState.ERROR, "热键" + hotKeyName + "注册失败, 可能原因是热键已被其他应用使用。", this);
                         tipAlert.ShowDialog();
@@ -622,6 +623,7 @@ namespace DrariBex.SysMenu
                     }
                     else
                     {
+                        RestoreHotKey(handle);
                         string hotKeyName = DrariBex.Core.SystemSetting.XntSystemSetting.SysSetting.Useful.SKey1 + "+" + DrariBex.Core.SystemSetting.XntSystemSetting.SysSetting.Useful.SKey2;
                         TipAlert tipAlert = new TipAlert(MessageBoxState.ERROR, "热键" + hotKeyName + "注册失败, 可能原因是热键已被其他应用使用。", this);
                         tipAlert.ShowDialog();
@@ -806,6 +808,7 @@ namespace DrariBex.SysMenu
                 }
                 else
                 {
+                    RestoreHotKey(handle);
                     string hotKeyName = DrariBex.Core.SystemSetting.XntSystemSetting.SysSetting.Useful.SKey1 + "+" + DrariBex.Core.SystemSetting.XntSystemSetting.SysSetting.Useful.SKey2 + "+" + DrariBex.Core.SystemSetting.XntSystemSetting.SysSetting.Useful.SKey3;
                     TipAlert tipAlert = new TipAlert(MessageBoxState.FALSE, "无法设置热键" + hotKeyName + ", 可能被其他应用占用", this);
                     tipAlert.ShowDialog();
@@ -838,6 +841,7 @@ namespace DrariBex.SysMenu
                 }
                 else
                 {
+                    RestoreHotKey(handle);
                     string hotKeyName = DrariBex.Core.SystemSetting.XntSystemSetting.SysSetting.Useful.SKey1 + "+" + DrariBex.Core.SystemSetting.XntSystemSetting.SysSetting.Useful.SKey2;
                     if (bdefault == true)
                     {
@@ -863,6 +867,29 @@ namespace DrariBex.SysMenu
                 res = true;
             }
             return res;
+        }
+
+        private void RestoreHotKey(IntPtr handle)
+        {
+            var useful = XntSystemSetting.SysSetting.Useful;
+            System.Windows.Forms.KeysConverter k = new System.Windows.Forms.KeysConverter();
+            if (!string.IsNullOrWhiteSpace(useful.SKey1) && !string.IsNullOrWhiteSpace(useful.SKey2) && !string.IsNullOrWhiteSpace(useful.SKey3))
+            {
+                Win32API.RegisterHotKey(handle, 7891, KeyModifiers.Alt | KeyModifiers.Control, (System.Windows.Forms.Keys)k.ConvertFromString(useful.SKey3));
+            }
+            else if (!string.IsNullOrWhiteSpace(useful.SKey1) && !string.IsNullOrWhiteSpace(useful.SKey2))
+            {
+                KeyModifiers m = KeyModifiers.None;
+                if (useful.SKey1.ToLower().Contains("ctrl"))
+                {
+                    m = KeyModifiers.Control;
+                }
+                else if (useful.SKey1.ToLower().Contains("alt"))
+                {
+                    m = KeyModifiers.Alt;
+                }
+                Win32API.RegisterHotKey(handle, 7891, m, (System.Windows.Forms.Keys)k.ConvertFromString(useful.SKey2));
+            }
         }
 
         private void Window_Unloaded(object sender, RoutedEventArgs e)
