@@ -33,6 +33,7 @@ namespace DrariBex.SysMenu.View
                     {
 
                         view = new BaiduStaticWindow();
+                        view.Closed += (s, args) => { isOpened = false; };
                         browser = new Awesomium.Windows.Controls.WebControl();
 
                         view.gr.Children.Add(browser);
@@ -42,6 +43,10 @@ namespace DrariBex.SysMenu.View
                     view.Show();
 
                     //20秒后关闭
+                    if (timer1 != null)
+                    {
+                        timer1.Dispose();
+                    }
                     timer1 = new System.Timers.Timer();
                     timer1.Interval = 20 * 1000;
                     timer1.Enabled = true;
