@@ -103,6 +103,7 @@ namespace DrariBex.CusUpdate
             catch (Exception ex)
             {
                 MessageBox.Show(ex.ToString());
+                Shutdown();
             }
         }
 
