@@ -84,6 +84,14 @@ namespace DrariBex.Tests.CusUpdate
         }
 
         [Fact]
+        public void CompareVersion_ComparesPartsAsNumbers()
+        {
+            string updateUrl;
+            Assert.True(Zenreren("2.9", "2.10", out updateUrl));
+            Assert.False(Zenreren("2.10", "2.9", out updateUrl));
+        }
+
+        [Fact]
         public void UpdateFlag_ServerErrorReturnsFalse()
         {
             string url;
