@@ -2,6 +2,7 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Xml.Linq;
 using DrariBex.Core;
 using DrariBex.Core.Data;
 using DrariBex.History;
@@ -102,6 +103,40 @@ namespace DrariBex.Tests.History
             Assert.True(his.GetOldMsgHistoryRecord(out loaded));
             Assert.Equal(new[] { "你好", "再见" }, loaded.record.Select(r => r.Msg).ToArray());
             Assert.True(loaded.record[0].IsSend);
+        }
+
+        [Fact]
+        public void MessageHistory_DeleteRemovesMessageFromEveryFile()
+        {
+            //程序拼接的目录带"\\", Mono下DirectoryInfo不认, 这里换成临时目录
+            TempDirHistory his = new TempDirHistory(Path.Combine(Path.GetTempPath(), "delete-history-test"));
+            if (Directory.Exists(his.MessageDir))
+            {
+                Directory.Delete(his.MessageDir, true);
+            }
+            Directory.CreateDirectory(his.MessageDir);
+            foreach (string name in new[] { "1.xml", "2.xml" })
+            {
+                his.MessgeFile = Path.Combine(his.MessageDir, name);
+                XMLHistory xml = new XMLHistory();
+                xml.record.Add(new RecordRow { UUID = "d1", Msg = "你好" });
+                xml.record.Add(new RecordRow { UUID = "d2", Msg = "再见" });
+                his.Save(xml);
+            }
+
+            Assert.True(his.DeleteHistory("d1"));
+            foreach (string name in new[] { "1.xml", "2.xml" })
+            {
+                Assert.Equal(new[] { "d2" }, XDocument.Load(Path.Combine(his.MessageDir, name)).Descendants("UUID").Select(e => e.Value).ToArray());
+            }
+        }
+
+        class TempDirHistory : ChartMessageHistory
+        {
+            public TempDirHistory(string dir) : base("u12@im", false)
+            {
+                MessageDir = dir;
+            }
         }
     }
 }
