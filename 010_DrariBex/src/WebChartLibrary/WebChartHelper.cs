@@ -461,7 +461,7 @@ namespace WebChartLibrary
             string eleName = "newDiv";
             string parentName = "exParEle";
             string jsStr = "";
-            jsStr += JSTextHelper.CreateDiv(eleName, htmlStr);
+            jsStr += JSTextHelper.CreateDiv(eleName, htmlStr.Replace("\"", "\\\""));
             jsStr += JSTextHelper.GetParentElement(messageuuid, parentName);
             jsStr += JSTextHelper.InsertToElementForVar(parentName, eleName, true);
 
