@@ -1,3 +1,4 @@
+using System;
 using WebChartLibrary.Template;
 using Xunit;
 
@@ -34,6 +35,14 @@ namespace DrariBex.Tests.WebChart
             Assert.Contains("<div class=\"chat_user_title\">Tom&lt;b&gt;</div>", html);
             Assert.Contains("<div id=\"m2_Content\" contentType=\"msg\">hi</div>", html);
             Assert.Contains("id=\"m2_LoadState\"></div>", html);
+        }
+
+        [Fact]
+        public void MessageFromAYearAgoOnYesterdaysDayNumber_IsNotLabelledYesterday()
+        {
+            DateTime yesterday = DateTime.Today.AddDays(-1);
+            Assert.Equal("昨天 12:30", HtmlTextHelper.GetDateTimeFormat(yesterday.AddHours(12).AddMinutes(30)));
+            Assert.DoesNotContain("昨天", HtmlTextHelper.GetDateTimeFormat(yesterday.AddYears(-1).AddHours(12).AddMinutes(30)));
         }
 
         [Fact]
