@@ -26,6 +26,18 @@ namespace DrariBex.Tests.Foundation
         }
 
         [Fact]
+        public void ImageHelper_ImagesWithPaddedRows_CompareByTheirPixelsUpToTheLastRow()
+        {
+            using (var a = new System.Drawing.Bitmap(5, 4))
+            using (var b = new System.Drawing.Bitmap(5, 4))
+            {
+                Assert.True(ImageHelper.IsSameImg(a, b));
+                b.SetPixel(4, 3, System.Drawing.Color.Red);
+                Assert.False(ImageHelper.IsSameImg(a, b));
+            }
+        }
+
+        [Fact]
         public void RenameFileHelper_PicksTheNextFreeName()
         {
             string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
