@@ -92,7 +92,10 @@ namespace DrariBex.Contacts.ViewModel
 
         private void SetFaces(IEnumerable<KeyValuePair<string, string>> faces)
         {
-            FaceList = new ObservableCollection<GardaViaFaceItemModel>(faces.ToList().Select(p => new GardaViaFaceItemModel { Name = p.Key, Src = p.Value }));
+            lock (DiyFaceDictionary.DicDiyFace)
+            {
+                FaceList = new ObservableCollection<GardaViaFaceItemModel>(faces.ToList().Select(p => new GardaViaFaceItemModel { Name = p.Key, Src = p.Value }));
+            }
         }
     }
 }
