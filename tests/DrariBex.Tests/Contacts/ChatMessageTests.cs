@@ -30,6 +30,16 @@ namespace DrariBex.Tests.Contacts
         }
 
         [Fact]
+        public void SearchHighlight_MarksTheWordsAndKeepsTheEscapedText()
+        {
+            string mark = "<span style=\"background-color:#FFFF00\">";
+
+            Assert.Equal("it'" + mark + "s</span>&nbsp;" + mark + "s</span>nowing", FaceTextToUrlHelper.Convert("it's&nbsp;snowing", "m3", null, null, "s"));
+            Assert.Equal(mark + "good&nbsp;morning</span>", FaceTextToUrlHelper.Convert("good&nbsp;morning", "m4", null, null, "good morning"));
+            Assert.Equal(mark + "it's</span>&nbsp;ok", FaceTextToUrlHelper.Convert("it's&nbsp;ok", "m5", null, null, "it's"));
+        }
+
+        [Fact]
         public void Factory_PicksTheHandlerForEachMessageType()
         {
             var expected = new Dictionary<string, Type>
