@@ -31,10 +31,12 @@ namespace DrariBex.Contacts.GroupExt
     /// </summary>
     public partial class GroupFile : UserControl
     {
+        GroupFileViewModel fileVm;
         public GroupFile(string realUserId)
         {
             InitializeComponent();
             GroupFileViewModel vm = new GroupFileViewModel(realUserId);
+            fileVm = vm;
             this.DataContext = vm;
         }
 
@@ -59,6 +61,10 @@ namespace DrariBex.Contacts.GroupExt
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
+            if (this.DataContext == null)
+            {
+                this.DataContext = fileVm;
+            }
             GroupFileViewModel vm = this.DataContext as GroupFileViewModel;
             if (vm != null)
             {
