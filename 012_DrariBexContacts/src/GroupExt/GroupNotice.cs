@@ -679,11 +679,15 @@ namespace DrariBex.Contacts.GroupExt
                                 temps.AddRange(models);
                             }
                             Notices = new ObservableCollection<GroupNoticeItemModel>(temps);
-                            if (Notices.Count >= 10)
+                            if (!isUpOrDown)
                             {
-                                IsHaveMore = true;
+                                IsHaveMore = models.Count >= 10;
                             }
                             GardaViaGroupNoticeImageMnger.RunGroupNotice(this.groupId, this.ifieldId.ToString());
+                        }
+                        else if (!isUpOrDown)
+                        {
+                            IsHaveMore = false;
                         }
                         IsHaveNoNotice = (notices.Count <= 0);
                     }
