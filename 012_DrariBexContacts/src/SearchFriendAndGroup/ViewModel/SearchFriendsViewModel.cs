@@ -147,7 +147,7 @@ namespace DrariBex.Contacts.SearchFriendAndGroup.ViewModel
             TotalRecords = 0;
 
             //根据上次搜索状态是否中断选择继续搜索还是放弃上一次
-            if (null != th && ThreadState.Running == th.ThreadState)
+            if (null != th && th.IsAlive)
             {
                 th.Abort();
             }
