@@ -104,6 +104,26 @@ namespace DrariBex.Tests.Contacts
             File.Delete(file);
         }
 
+        /// <summary>
+        /// GroupNoticeViewModel.GetNewNotices：往下取更多公告时没有更旧的了，“更多”不再显示
+        /// </summary>
+        [Fact]
+        public void GroupNotice_MoreFindsNothingOlder_HasMoreIsCleared()
+        {
+            GroupNoticeViewModel notice = new GroupNoticeViewModel("u1");
+            notice.InitData("31", 3, 2, "兴趣群");
+            notice.IsHaveMore = true;
+            using (RouteServer server = new RouteServer(url => "{\"list\":[]}"))
+            using (ManualResetEvent done = new ManualResetEvent(false))
+            {
+                notice.PropertyChanged += (o, e) => { if (e.PropertyName == "IsBusy" && !notice.IsBusy) done.Set(); };
+                notice.GetNewNotices(false);
+                Assert.True(done.WaitOne(20000));
+                Assert.Contains("/notice", server.Requests.Single());
+                Assert.False(notice.IsHaveMore);
+            }
+        }
+
         [Fact]
         public void GroupAblum_CreateThenUploadPhoto()
         {
