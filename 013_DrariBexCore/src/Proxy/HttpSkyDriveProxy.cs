@@ -1467,9 +1467,9 @@ namespace DrariBex.Core.Proxy
                     hash.Add("folderId", strfolderId);
                 }  
                 hash.Add("page", icurrentPage);     // 默认为“1”
-                hash.Add("limit ", ilimit);         // 默认为“1000”
+                hash.Add("limit", ilimit);         // 默认为“1000”
                 hash.Add("orderby", strOrderby);    // 默认为“name”
-                hash.Add("sequence ", strSequence); // 默认为“asc”
+                hash.Add("sequence", strSequence); // 默认为“asc”
 
                 HttpResult httpResult = new HttpHelper().PostHtml(DiskConstantConfig.GetMyDocumentFileFoldersForPageURL, _httpitem, hash);
 
@@ -1511,9 +1511,9 @@ namespace DrariBex.Core.Proxy
             {
                 Hashtable hash = new Hashtable();              
                 hash.Add("page", icurrentPage);     // 默认为“1”
-                hash.Add("limit ", ilimit);         // 默认为“1000”
+                hash.Add("limit", ilimit);         // 默认为“1000”
                 hash.Add("orderby", strOrderby);    // 默认为“name”
-                hash.Add("sequence ", strSequence); // 默认为“asc”
+                hash.Add("sequence", strSequence); // 默认为“asc”
 
                 string strURl = string.Format(DiskConstantConfig.GetFilesForTypeURL, strType);  //  1 : 文档  ;  2 ： 视频  ； 3 ： 图片  ；  4 ： 文档 ； 5 ：音频 ； 6 ： 压缩 ； 7 ： 应用
                         
@@ -1556,9 +1556,9 @@ namespace DrariBex.Core.Proxy
             {
                 Hashtable hash = new Hashtable();
                 hash.Add("page", icurrentPage);     // 默认为“1”
-                hash.Add("limit ", ilimit);         // 默认为“1000”
+                hash.Add("limit", ilimit);         // 默认为“1000”
                 hash.Add("orderby", strOrderby);    // 默认为“name”
-                hash.Add("sequence ", strSequence); // 默认为“asc”
+                hash.Add("sequence", strSequence); // 默认为“asc”
 
                 HttpResult httpResult = new HttpHelper().PostHtml(DiskConstantConfig.GetUnfinishedURL, _httpitem, hash);
                 
@@ -1627,9 +1627,9 @@ namespace DrariBex.Core.Proxy
                     hash.Add("searchParam", strSearchtxt);
                 }
                 hash.Add("page", icurrentPage);     // 默认为“1”
-                hash.Add("limit ", ilimit);         // 默认为“1000”
+                hash.Add("limit", ilimit);         // 默认为“1000”
                 hash.Add("orderby", strOrderby);    // 默认为“name”
-                hash.Add("sequence ", strSequence); // 默认为“asc”
+                hash.Add("sequence", strSequence); // 默认为“asc”
 
                 HttpResult httpResult = new HttpHelper().PostHtml(DiskConstantConfig.SearchFilesURL, _httpitem, hash);
 
@@ -1762,11 +1762,11 @@ namespace DrariBex.Core.Proxy
 
                 if (bPublic)
                 {
-                    hash.Add("encrypt ", "0");    // 0:公开
+                    hash.Add("encrypt", "0");    // 0:公开
                 }
                 else
                 {
-                    hash.Add("encrypt ", "1"); //1:隐私
+                    hash.Add("encrypt", "1"); //1:隐私
                 }
               
                 HttpResult httpResult = new HttpHelper().PostHtml(DiskConstantConfig.CreatePublicShareURL, _httpitem, hash);
