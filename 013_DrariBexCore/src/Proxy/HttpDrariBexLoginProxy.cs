@@ -144,6 +144,7 @@ namespace DrariBex.Core.Proxy
             catch (Exception ex)
             {
                 DrariBex_Core_Log.WriteLog("GetFriendList方法执行失败, 原因如下：" + ex.ToString());
+                return false;
             }
             return true;
         }
@@ -253,6 +254,7 @@ namespace DrariBex.Core.Proxy
             catch (Exception ex)
             {
                 DrariBex_Core_Log.WriteLog("GetDepartmentAndTeacherList方法执行失败, 原因如下：" + ex.ToString());
+                return false;
             }
             return true;
         }
@@ -279,6 +281,7 @@ namespace DrariBex.Core.Proxy
             catch (Exception ex)
             {
                 DrariBex_Core_Log.WriteLog("GetFriendList方法执行失败, 原因如下：" + ex.ToString());
+                return false;
             }
             return true;
         }
