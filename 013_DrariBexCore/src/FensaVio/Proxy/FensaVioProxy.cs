@@ -528,7 +528,7 @@ namespace DrariBex.Core.FensaVio.Proxy
             catch (Exception ex)
             {
                 DrariBex_Core_Log.WriteLog(ex, "GetMsgCenterCategorys()失败, 原因如下：","");
-                return true;
+                return false;
             }
         }
 
