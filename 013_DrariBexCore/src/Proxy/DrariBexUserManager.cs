@@ -118,7 +118,7 @@ namespace DrariBex.Core.Proxy
             IEnumerable<TreeListItemViewModel> result = OrgChartMembers.Where(
                 delegate(TreeListItemViewModel tagitem)
                 {
-                    return tagitem.TreeItem.Username == strUserBare.ToLower();
+                    return tagitem.TreeItem.Username.ToLower() == strUserBare.ToLower();
                 });
             if (result != null && result.Count() != 0)
             {
@@ -132,7 +132,7 @@ namespace DrariBex.Core.Proxy
                     IEnumerable<TreeListItemViewModel> result2 = FriendMembers.Where(
                         delegate(TreeListItemViewModel tagitem)
                         {
-                            return tagitem.TreeItem.Username == strUserBare.ToLower();
+                            return tagitem.TreeItem.Username.ToLower() == strUserBare.ToLower();
                         });
                     if (result2 != null && result2.Count() != 0)
                     {
@@ -209,7 +209,7 @@ namespace DrariBex.Core.Proxy
                 IEnumerable<TreeListItemViewModel> result = OrgChartMembers1.Where(
                     delegate(TreeListItemViewModel tagitem)
                     {
-                        return tagitem.TreeItem.Username + "@" + Config.MainConstantConfig.ClientResourceName == strUserBare.ToLower();
+                        return (tagitem.TreeItem.Username + "@" + Config.MainConstantConfig.ClientResourceName).ToLower() == strUserBare.ToLower();
                     });
                 if (result != null && result.Count() != 0)
                 {
@@ -235,7 +235,7 @@ namespace DrariBex.Core.Proxy
                 IEnumerable<TreeListItemViewModel> result = FriendMembers.Where(
                     delegate(TreeListItemViewModel tagitem)
                     {
-                        return tagitem.TreeItem.Username + "@" + Config.MainConstantConfig.ClientResourceName == strUserBare.ToLower();
+                        return (tagitem.TreeItem.Username + "@" + Config.MainConstantConfig.ClientResourceName).ToLower() == strUserBare.ToLower();
                     });
                 if (result != null && result.Count() != 0)
                 {
