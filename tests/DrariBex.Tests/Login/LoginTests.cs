@@ -39,5 +39,12 @@ namespace DrariBex.Tests.Login
             Assert.False(HasNewVersion("2.3.5", "2.3.5"));
             Assert.False(HasNewVersion("2.3.5", "2.3.4"));
         }
+
+        [Fact]
+        public void UpdateCheck_ComparesVersionPartsAsNumbers()
+        {
+            Assert.True(HasNewVersion("2.3.9", "2.3.10"));
+            Assert.False(HasNewVersion("2.3.10", "2.3.9"));
+        }
     }
 }
