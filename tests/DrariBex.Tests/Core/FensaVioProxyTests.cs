@@ -54,6 +54,28 @@ namespace DrariBex.Tests.Core
         }
 
         [Fact]
+        public void Login_PasswordWithQuote_SendsValidJson()
+        {
+            GardaViaLoginData data;
+            string errorTip, encrypted;
+            using (new CoreServer(200, "{\"success\":true,\"userId\":\"u42\"}"))
+            {
+                Assert.True(new FensaVioProxy().Login("zhang", "my\"pw", out data, out errorTip, out encrypted, false));
+            }
+            Assert.Equal(new XFCryptUtil("<CRYPT_KEY>").Encrypt("{\"password\":\"my\\\"pw\",\"username\":\"zhang\"}"), encrypted);
+        }
+
+        [Fact]
+        public void GetSchoolSetting_EmptyReply_ReportsFailure()
+        {
+            GardaViaLoginData data;
+            using (new CoreServer(200, ""))
+            {
+                Assert.False(new FensaVioProxy().GetSchoolSetting("u42", out data));
+            }
+        }
+
+        [Fact]
         public void XFCryptUtil_RoundTrip()
         {
             XFCryptUtil util = new XFCryptUtil(XFCryptUtil.strKey4ye);
@@ -105,6 +127,19 @@ namespace DrariBex.Tests.Core
             }
             Assert.Equal("a.doc", files.files[0].fileName);
             Assert.Equal(1, files.totalCount);
+        }
+
+        [Fact]
+        public void GetMyDocumentFiles_SendsPageSizeAndSortDirection()
+        {
+            GardaViaUserManager.GardaViaMnger.NorrolixLoginInfo = new NorrolixLoginData();
+            RecvFileListInfo files;
+            using (CoreServer server = new CoreServer(200, "{\"files\":[],\"totalCount\":0,\"totalpages\":0}"))
+            {
+                Assert.True(new FensaVioProxy().GetMyDocumentFiles("document", 1, 20, "scrq", "desc", out files));
+                Assert.Contains("limit=20", server.Body);
+                Assert.Contains("sequence=desc", server.Body);
+            }
         }
     }
 }
