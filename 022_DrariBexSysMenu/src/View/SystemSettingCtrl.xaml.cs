@@ -916,6 +916,7 @@ namespace DrariBex.SysMenu.View
                 }
                 else
                 {
+                    RestoreHotKey(windowHandle);
                     string ResultKey = XntSystemSetting.SysSetting.Useful.SKey1 + "+" + XntSystemSetting.SysSetting.Useful.SKey2 + "+" + XntSystemSetting.SysSetting.Useful.SKey3;
                     BaseWindow reg = new TipAlert(MessageBoxState.OK, "无法设置热键" + ResultKey + ", 可能被其他应用占用", this.GetOwner());
                     reg.ShowDialog();
@@ -950,6 +951,7 @@ namespace DrariBex.SysMenu.View
                 }
                 else
                 {
+                    RestoreHotKey(windowHandle);
                     string ResultKey = XntSystemSetting.SysSetting.Useful.SKey1 + "+" + XntSystemSetting.SysSetting.Useful.SKey2;
                     if (bdefault)
                     {
@@ -976,6 +978,31 @@ namespace DrariBex.SysMenu.View
             }
 
             return result;
+        }
+
+        /// <summary>
+        /// 注册新热键失败时，重新注册设置中原有的热键
+        /// </summary>
+        private void RestoreHotKey(IntPtr windowHandle)
+        {
+            System.Windows.Forms.KeysConverter converter = new System.Windows.Forms.KeysConverter();
+            if (!string.IsNullOrWhiteSpace(XntSystemSetting.SysSetting.Useful.SKey1) && !string.IsNullOrWhiteSpace(XntSystemSetting.SysSetting.Useful.SKey2) && !string.IsNullOrWhiteSpace(XntSystemSetting.SysSetting.Useful.SKey3))
+            {
+                Win32API.RegisterHotKey(windowHandle, 7891, KeyModifiers.Alt | KeyModifiers.Ctrl, (System.Windows.Forms.Keys)converter.ConvertFromString(XntSystemSetting.SysSetting.Useful.SKey3));
+            }
+            else if (!string.IsNullOrWhiteSpace(XntSystemSetting.SysSetting.Useful.SKey1) && !string.IsNullOrWhiteSpace(XntSystemSetting.SysSetting.Useful.SKey2))
+            {
+                KeyModifiers modifier = KeyModifiers.None;
+                if (XntSystemSetting.SysSetting.Useful.SKey1.ToLower().Contains("ctrl"))
+                {
+                    modifier = KeyModifiers.Ctrl;
+                }
+                else if (XntSystemSetting.SysSetting.Useful.SKey1.ToLower().Contains("alt"))
+                {
+                    modifier = KeyModifiers.Alt;
+                }
+                Win32API.RegisterHotKey(windowHandle, 7891, modifier, (System.Windows.Forms.Keys)converter.ConvertFromString(XntSystemSetting.SysSetting.Useful.SKey2));
+            }
         }
 
         #endregion
