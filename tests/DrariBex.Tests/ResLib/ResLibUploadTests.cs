@@ -194,5 +194,48 @@ namespace DrariBex.Tests.ResLib
             Assert.Equal(UploadState.Complate, task.UploadState);
             Assert.Equal(3, task.CurrentSize);
         }
+
+        /// <summary>
+        /// 服务器建文件夹失败（应答 "0\..."）：文件夹不算完成，任务为上传失败，其下的项不以应答文字为父文件夹
+        /// </summary>
+        [Fact]
+        public void FolderRefusedByServer_FailsTaskAndChildrenKeepTheirParent()
+        {
+            string dir = NewDir("A/A1");
+            UploadFileModel a = new UploadFileModel(Path.Combine(dir, "A"), "p1", "资源库");
+            TaskItemViewModel task = NewTask(a);
+            Upload(task, server => Receive(server, "0\\创建失败"));
+            Assert.Equal(UploadState.UploadFailed, a.UploadState);
+            Assert.Equal(UploadState.UploadFailed, task.UploadState);
+            Assert.Equal("p1", a.Children[0].ParentFolderId);
+        }
+
+        /// <summary>
+        /// 文件夹Id的应答分两段到达（先长度，后内容）时也读全，其下的项建在该文件夹下
+        /// </summary>
+        [Fact]
+        public void FolderIdReplyArrivingInTwoParts_IsReadWhole()
+        {
+            string dir = NewDir("A/A1");
+            UploadFileModel a = new UploadFileModel(Path.Combine(dir, "A"), "p1", "资源库");
+            TaskItemViewModel task = NewTask(a);
+            Upload(task, server =>
+            {
+                using (TcpClient client = server.AcceptTcpClient())
+                {
+                    NetworkStream s = client.GetStream();
+                    for (int i = 0; i < 5; i++)
+                    {
+                        ReadUTF(s);
+                    }
+                    s.Write(new byte[] { 0, 2 }, 0, 2);
+                    s.Flush();
+                    System.Threading.Thread.Sleep(300);
+                    s.Write(Encoding.UTF8.GetBytes("FA"), 0, 2);
+                }
+            });
+            Assert.Equal(UploadState.Complate, task.UploadState);
+            Assert.Equal("FA", a.Children[0].ParentFolderId);
+        }
     }
 }
