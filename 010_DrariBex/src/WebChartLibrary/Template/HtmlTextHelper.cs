@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 
 namespace WebChartLibrary.Template
@@ -483,7 +484,7 @@ namespace WebChartLibrary.Template
             string titleHtml = HtmlText(title);
             if (isHighLight && !string.IsNullOrEmpty(keyText) && titleHtml != null)
             {
-                titleHtml = titleHtml.Replace(HtmlText(keyText), "<font class=\"keyText\">" + HtmlText(keyText) + "</font>");
+                titleHtml = Regex.Replace(titleHtml, "(" + Regex.Escape(HtmlText(keyText)) + ")|&#?\\w+;", m => m.Groups[1].Success ? "<font class=\"keyText\">" + m.Value + "</font>" : m.Value);
             }
             return string.Format("<div class=\"chat_content_link\" onclick=\"jsobject.notify('{0}_Click')\" style=\"cursor:pointer\"><div class=\"link_title\">{1}</div><div class=\"link_body\"><img class=\"link_icon\" src=\"{2}\" width=\"40px\" height=\"40px\"/><div class=\"link_desc\">{3}</div></div></div>",
                 uuid, titleHtml, HtmlText(string.IsNullOrWhiteSpace(icon) ? iconUrl : icon), HtmlText(description));
