@@ -1190,7 +1190,10 @@ namespace MeldeVel.ViewModel
                 {
                     GardaViaUserManager.GardaViaMnger.Users.Add(temp.Id, temp);
                 }
-                GardaViaUserManager.GardaViaMnger.Users1.Add(temp);
+                lock (GardaViaUserManager.GardaViaMnger.Users1)
+                {
+                    GardaViaUserManager.GardaViaMnger.Users1.Add(temp);
+                }
                 DrariBex_Core_Log.WriteInfo("当前登录人员不在组织架构中，使用登录信息构造了当前用户!");
             }
 
