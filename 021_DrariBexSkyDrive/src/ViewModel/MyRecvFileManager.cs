@@ -123,7 +123,15 @@ namespace DrariBex.SkyDrive.ViewModel
                 XMessageManager.MessageMnger.SendMsg_SetSkyDriveBusy(true);
                 RecvFileListInfo rfi = null;
                 HttpResult result = null;
-                String strOtherUserTeacherId = strOtherUserId;
+                String strOtherUserTeacherId = null;
+                if (!string.IsNullOrWhiteSpace(strOtherUserId))
+                {
+                    TreeListItemViewModel item = DrariBexUserManager.Instence.GetUser(strOtherUserId);
+                    if (item != null)
+                    {
+                        strOtherUserTeacherId = item.Teacher.UserId;
+                    }
+                }
 
                 new FensaVioProxy(FensaVioProxy.NorrolixHttpItem).GetMyReceivedFiles(iRecvTotalPage, ilimit, SortConverter.GetSortBy(sortby), SortConverter.GetSortFor(sortforward), strFilterType, strOtherUserTeacherId, out rfi, out result);
 
