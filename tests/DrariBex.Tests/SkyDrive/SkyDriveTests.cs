@@ -247,6 +247,49 @@ namespace DrariBex.Tests.SkyDrive
         }
 
         /// <summary>
+        /// 滚动到底加载下一页：上一页还在等服务器应答时再次滚到底，不再起第二个线程，下一页只取一次
+        /// </summary>
+        [Fact]
+        public void LoadMore_WhilePageStillLoading_FetchesNextPageOnce()
+        {
+            GardaViaUserManager.GardaViaMnger.NorrolixLoginInfo = new NorrolixLoginData() { userId = "u1" };
+            ManualResetEventSlim entered = new ManualResetEventSlim();
+            ManualResetEventSlim release = new ManualResetEventSlim();
+            RouteServer http = new RouteServer(url =>
+            {
+                entered.Set();
+                release.Wait(10000);
+                return "{\"files\":[{\"id\":\"f9\",\"fileName\":\"b.doc\"}],\"totalCount\":120,\"totalpages\":3}";
+            });
+            MyDocumentManager manager = MyDocumentManager.Mnger;
+            try
+            {
+                manager.iTotalPage = 3;
+                manager.iRecvTotalPage = 1;
+                manager.GetMyDocumentFiles("document", SortBy.Time, SortForward.Down);
+                Assert.True(entered.Wait(10000));
+                //滚到底时滚动事件接连触发
+                for (int i = 0; i < 10; i++)
+                {
+                    Thread.Sleep(30);
+                    manager.GetMyDocumentFiles("document", SortBy.Time, SortForward.Down);
+                }
+                release.Set();
+                Thread.Sleep(1000);
+
+                Assert.Equal(2, manager.iRecvTotalPage);
+                Assert.Single(http.Requests);
+            }
+            finally
+            {
+                release.Set();
+                http.Dispose();
+                manager.iTotalPage = 0;
+                manager.iRecvTotalPage = 0;
+            }
+        }
+
+        /// <summary>
         /// 从回收站还原：选中项的Id以逗号相连发给服务器，按应答的 status 报告成败
         /// </summary>
         [Fact]
