@@ -290,6 +290,56 @@ namespace DrariBex.Tests.SkyDrive
         }
 
         /// <summary>
+        /// 暂停后再开始：暂停前的线程传完当前文件即退出，再开始的线程只传余下的文件，每个文件只上传一次
+        /// </summary>
+        [Fact]
+        public void UploadTask_StopThenStartWhileFileUploading_UploadsEachFileOnce()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "sd" + Guid.NewGuid().ToString("N"), "资料");
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, "a.txt"), "hello");
+            File.WriteAllText(Path.Combine(dir, "b.txt"), "world");
+            GardaViaUserManager.GardaViaMnger.NorrolixLoginInfo = new NorrolixLoginData() { userId = "u1" };
+            ManualResetEventSlim entered = new ManualResetEventSlim();
+            ManualResetEventSlim release = new ManualResetEventSlim();
+            RouteServer http = new RouteServer(url =>
+            {
+                string path = url.Split('?')[0];
+                if (path.EndsWith("/uploadFolder.do"))
+                {
+                    return "{\"status\":\"1\",\"id\":\"d9\"}";
+                }
+                if (path.EndsWith("/upload.do"))
+                {
+                    entered.Set();
+                    release.Wait(10000);
+                    return "{\"fileId\":\"t1\"}";
+                }
+                return path.EndsWith("/pan.do") ? "{\"status\":\"1\",\"fileIds\":[\"f9\"]}" : "";
+            });
+            try
+            {
+                UploadTaskItemViewModel task = new UploadTaskItemViewModel(dir, "全部文件", "d1", null);
+                Task first = Task.Run(() => task.StartUpload());
+                Assert.True(entered.Wait(10000));
+                task.StopUpload();
+                Task second = Task.Run(() => task.StartUpload());
+                Thread.Sleep(300);
+                release.Set();
+
+                Assert.True(Task.WaitAll(new[] { first, second }, 10000));
+                Assert.Equal(UploadState.Complate, task.UploadState);
+                Assert.Equal(2, http.Requests.Count(r => r.Split(' ')[0].EndsWith("/upload.do")));
+            }
+            finally
+            {
+                release.Set();
+                http.Dispose();
+                Directory.Delete(Path.GetDirectoryName(dir), true);
+            }
+        }
+
+        /// <summary>
         /// 从回收站还原：选中项的Id以逗号相连发给服务器，按应答的 status 报告成败
         /// </summary>
         [Fact]
