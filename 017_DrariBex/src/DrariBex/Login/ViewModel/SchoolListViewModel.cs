@@ -155,7 +155,7 @@ namespace DrariBex.Login.ViewModel
 
             IsBusy = true;
             //如果按下查询后，立即终止之前的请求，发送新的请求
-            if (th != null && th.ThreadState == ThreadState.Running)
+            if (th != null && th.IsAlive)
             {
                 th.Abort();
             }
@@ -212,7 +212,7 @@ namespace DrariBex.Login.ViewModel
 
         public void RefreshSchoolList(int iPageNo) {
             //如果之前的线程没有结束。马上终止
-            if (th != null && th.ThreadState == ThreadState.Running)
+            if (th != null && th.IsAlive)
             {
                 th.Abort();
             }
