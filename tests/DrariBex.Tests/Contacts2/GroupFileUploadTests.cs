@@ -9,7 +9,7 @@ using Xunit;
 namespace DrariBex.Tests.Contacts2
 {
     /// <summary>
-    /// 群文件上传（job 32）：文件先进 OSS（本地文件夹中的替身），再把 OSS 返回的信息交给平台的 UploadGroupFile
+    /// 群文件上传：文件先进 OSS（本地文件夹中的替身），再把 OSS 返回的信息交给平台的 UploadGroupFile
     /// </summary>
     [Collection("Core")]
     public class GroupFileUploadTests
