@@ -583,10 +583,9 @@ namespace DrariBex.Core.FensaVio.Proxy
             {
                 AllFriendSet = new Dictionary<string, int>();
             }
-            var _switch = (IMSelector.Instance.isIM);
-            switch (_switch)
+            switch (IMSelector.Instance.isIM)
             {
-                case Switch.On:
+                case IMPassway.Tigase:
 
                     if (AllFriendSet.ContainsKey(toUserId))
                     {
