@@ -5,7 +5,7 @@ using DrariBex.Core.GardaVia;
 
 namespace DrariBex.Core.GardaVia
 {
-    public class GardaViaMsgRecord : GardaViaMsgRecord0
+    public class GardaViaMsgRecord : GardaViaMsgRecordBase
     {
         public string url;
         public string offlineFileId;
@@ -17,7 +17,7 @@ namespace DrariBex.Core.GardaVia
         public GardaViaSysMsgExtras extras = new GardaViaSysMsgExtras();
     }
 
-    public class GardaViaMsgRecordWithdraw : GardaViaMsgRecord0
+    public class GardaViaMsgRecordWithdraw : GardaViaMsgRecordBase
     {
         public string url;
         public string offlineFileId;
@@ -33,7 +33,7 @@ namespace DrariBex.Core.GardaVia
         public static int shake = 10;
     }
 
-    public class GardaViaMsgRecord0
+    public class GardaViaMsgRecordBase
     {
         public string userName;
         public int t;
