@@ -90,7 +90,7 @@ namespace DrariBex.Core.Data
 		public string status;
 	}
 	
-	public class HttpResultRecord1 
+	public class HttpShareResultRecord 
 	{
 		public string password;
 		public string status;

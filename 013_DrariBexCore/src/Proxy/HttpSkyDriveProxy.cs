@@ -1747,7 +1747,7 @@ namespace DrariBex.Core.Proxy
         /// <param name="bPublic">是否设置为公开,false 则设置为私隐</param>
         /// <param name="result">输出文件链接(公开/私隐文件都可获取对应的下载文件链接)</param>        
         /// <returns>true：获取下载文件链接成功，false：失败</returns>
-        public bool CreatePublicPrivateShare(string strFileId, bool bPublic,  out HttpResultRecord1 result)
+        public bool CreatePublicPrivateShare(string strFileId, bool bPublic,  out HttpShareResultRecord result)
         {
             result = null;
             InitData();
@@ -1777,7 +1777,7 @@ namespace DrariBex.Core.Proxy
                 }
 
                 System.Web.Script.Serialization.JavaScriptSerializer Json2 = new System.Web.Script.Serialization.JavaScriptSerializer();
-                result = Json2.Deserialize<HttpResultRecord1>(httpResult.Html);
+                result = Json2.Deserialize<HttpShareResultRecord>(httpResult.Html);
 
                 if (result != null && result.url != null && result.url.Contains(MainConstantConfig.IP)
                     && SettingsFactory.CurrentSettings.SkyDrivePTContext == "/lexueserver"

@@ -103,7 +103,7 @@ namespace DrariBex.SkyDrive.View
 
         private void rbtnCreatePublicLink_Click(object sender, RoutedEventArgs e)
         {
-            HttpResultRecord1 data = null;
+            HttpShareResultRecord data = null;
             if (this.fileIds == null || this.fileIds.Length == 0) return;
 
             FensaVioProxy proxy = new FensaVioProxy(FensaVioProxy.NorrolixHttpItem);
@@ -132,7 +132,7 @@ namespace DrariBex.SkyDrive.View
 
         private void rbtnCreatePrivateLink_Click(object sender, RoutedEventArgs e)
         {
-            HttpResultRecord1 data = null;
+            HttpShareResultRecord data = null;
             if (this.fileIds == null || this.fileIds.Length == 0) return;
 
             FensaVioProxy proxy = new FensaVioProxy(FensaVioProxy.NorrolixHttpItem);

@@ -156,7 +156,7 @@ namespace DrariBex.SkyDrive.ViewModel
                                 }
                                 if (item.FileOrFolderType == FileOrFolderType.File)
                                 {
-                                    DrariBex.Core.Data.HttpResultRecord1 hr1;
+                                    DrariBex.Core.Data.HttpShareResultRecord hr1;
                                     if (new DrariBex.Core.FensaVio.Proxy.FensaVioProxy(DrariBex.Core.FensaVio.Proxy.FensaVioProxy.NorrolixHttpItem).NetPostFileOrFolder(opcmd, "file", item.Id, strParentid, out hr1))
                                     {
                                         fileorfolders.Add(item);
@@ -203,7 +203,7 @@ namespace DrariBex.SkyDrive.ViewModel
 
                                     }
 
-                                    DrariBex.Core.Data.HttpResultRecord1 hr1;
+                                    DrariBex.Core.Data.HttpShareResultRecord hr1;
                                     if (new DrariBex.Core.FensaVio.Proxy.FensaVioProxy(DrariBex.Core.FensaVio.Proxy.FensaVioProxy.NorrolixHttpItem).NetPostFileOrFolder(opcmd, "folder", item.Id, strParentid, out hr1))
                                     {
                                         fileorfolders.Add(item);

@@ -451,7 +451,7 @@ namespace DrariBex.SkyDrive.ViewModel
             new Thread(() =>
             {
                 HttpResult result = null;
-                HttpResultRecord1 data = null;
+                HttpShareResultRecord data = null;
                 if (new FensaVioProxy(FensaVioProxy.NorrolixHttpItem).TransferToSkyDirve(fileIds, folderIds, "document", out result, out data) && folderIds.Count != 0)
                 {
                     FolderTreeManager.Mnger.RefreshRoot();

@@ -25,7 +25,7 @@ namespace DrariBex.Core.FensaVio.Proxy
         /// <param name="result"></param>
         /// <param name="data"></param>
         /// <returns></returns>
-        public bool TransferToSkyDirve(List<string> FileIds, List<string> folderids, string folderId, out HttpResult result, out HttpResultRecord1 data)
+        public bool TransferToSkyDirve(List<string> FileIds, List<string> folderids, string folderId, out HttpResult result, out HttpShareResultRecord data)
         {
             data = null;
             result = null;
@@ -95,7 +95,7 @@ namespace DrariBex.Core.FensaVio.Proxy
                     return false;
                 }
 
-                data = JsonHelper.FromJson<HttpResultRecord1>(result.Html);
+                data = JsonHelper.FromJson<HttpShareResultRecord>(result.Html);
                 if (!string.IsNullOrWhiteSpace(data.status) && data.status == "1")
                 {
                     return true;
@@ -426,7 +426,7 @@ namespace DrariBex.Core.FensaVio.Proxy
         /// <param name="targetId"></param>
         /// <param name="data"></param>
         /// <returns></returns>
-        public bool NetPostFileOrFolder(string strFileId, string objectType, string srcId, string targetId, out HttpResultRecord1 data)
+        public bool NetPostFileOrFolder(string strFileId, string objectType, string srcId, string targetId, out HttpShareResultRecord data)
         {
             data = null;
 
@@ -442,7 +442,7 @@ namespace DrariBex.Core.FensaVio.Proxy
                 var helper = new HttpHelper();
                 HttpResult result = helper.PostHtml(url, HttpItem, ht);
 
-                data = JsonHelper.FromJson<HttpResultRecord1>(result.Html);
+                data = JsonHelper.FromJson<HttpShareResultRecord>(result.Html);
                 if (!string.IsNullOrWhiteSpace(data.status) && data.status == "1")
                 {
                     return true;
@@ -1012,7 +1012,7 @@ namespace DrariBex.Core.FensaVio.Proxy
         /// <param name="bPublic"></param>
         /// <param name="result"></param>
         /// <returns></returns>
-        public bool CreatePublicPrivateShare(string strFileId, bool bPublic, out HttpResultRecord1 result)
+        public bool CreatePublicPrivateShare(string strFileId, bool bPublic, out HttpShareResultRecord result)
         {
             result = null;
             if (string.IsNullOrWhiteSpace(strFileId))
@@ -1042,7 +1042,7 @@ namespace DrariBex.Core.FensaVio.Proxy
                 }
 
 
-                result = JsonHelper.FromJson<HttpResultRecord1>(result1.Html);
+                result = JsonHelper.FromJson<HttpShareResultRecord>(result1.Html);
 
                 if (result != null)
                 {
