@@ -21,7 +21,7 @@ namespace DrariBex.Core.Data
     /// <summary>
     /// 创建资源库文件夹返回
     /// </summary>
-    public class ResLibFolderItem1
+    public class ResLibCreateFolderResult
     {
         public bool success;
     }

@@ -71,7 +71,7 @@ namespace DrariBex.Core.FensaVio.Proxy
         /// 创建云盘文件夹
         /// </summary>
         /// <param name="strParentFolderId">父文件夹ID</param>
-        public bool CreateReslibFolder(string strParentFolderId, string strTopFolderId, string folderName, out ResLibFolderItem1 data)
+        public bool CreateReslibFolder(string strParentFolderId, string strTopFolderId, string folderName, out ResLibCreateFolderResult data)
         {
             data = null;
             try
@@ -87,7 +87,7 @@ namespace DrariBex.Core.FensaVio.Proxy
                 {
                     return false;
                 }
-                data = result.Html.FromJson<ResLibFolderItem1>();
+                data = result.Html.FromJson<ResLibCreateFolderResult>();
                 if (!data.success)
                 {
                     return false;
