@@ -7,7 +7,7 @@ using DrariBex.Core.Node;
 using DrariBex.Core.Search;
 using Xunit;
 
-namespace DrariBex.Tests.Core2
+namespace DrariBex.Tests.Core
 {
     [Collection("Core")]
     public class UserSearchTests

@@ -9,10 +9,9 @@ using DrariBex.Core.Chart;
 using DrariBex.Core.Data;
 using DrariBex.Core.FensaVio.Data;
 using DrariBex.Core.GardaVia;
-using DrariBex.Tests.Core;
 using Xunit;
 
-namespace DrariBex.Tests.Core2
+namespace DrariBex.Tests.Core
 {
     // GardaViaReturnReceiptManager 有 DispatcherTimer 字段，单例构造要用 Application.Current，Mono 下不能加载；
     // 这里测接收方的已读回执：它发出的 sys=2 记录正是该管理器按 msg 里的 UUID 标记“已读”的那种；

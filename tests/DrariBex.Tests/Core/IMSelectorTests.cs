@@ -11,7 +11,7 @@ using DrariBex.Core.IM;
 using DrariBex.GardaVia.MessageHandle;
 using Xunit;
 
-namespace DrariBex.Tests.Core2
+namespace DrariBex.Tests.Core
 {
     [Collection("Core")]
     public class IMSelectorTests

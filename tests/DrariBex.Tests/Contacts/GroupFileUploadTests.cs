@@ -6,7 +6,7 @@ using DrariBex.Core.FensaVio.Config;
 using DrariBex.Tests.Core;
 using Xunit;
 
-namespace DrariBex.Tests.Contacts2
+namespace DrariBex.Tests.Contacts
 {
     /// <summary>
     /// 群文件上传：文件先进 OSS（本地文件夹中的替身），再把 OSS 返回的信息交给平台的 UploadGroupFile

@@ -3,7 +3,7 @@ using System.Threading;
 using DrariBex.Core.ViewModel;
 using Xunit;
 
-namespace DrariBex.Tests.Core2
+namespace DrariBex.Tests.Core
 {
     public class UdpPacketTests
     {

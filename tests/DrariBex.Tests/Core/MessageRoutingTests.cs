@@ -2,7 +2,7 @@ using DrariBex.Core;
 using DrariBex.Core.XMessage;
 using Xunit;
 
-namespace DrariBex.Tests.Core2
+namespace DrariBex.Tests.Core
 {
     public class MessageRoutingTests
     {

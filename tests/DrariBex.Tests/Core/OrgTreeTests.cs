@@ -4,10 +4,9 @@ using DrariBex.Core.Data;
 using DrariBex.Core.FensaVio.Data;
 using DrariBex.Core.FensaVio.Proxy;
 using DrariBex.Core.GardaVia;
-using DrariBex.Tests.Core;
 using Xunit;
 
-namespace DrariBex.Tests.Core2
+namespace DrariBex.Tests.Core
 {
     [Collection("Core")]
     public class OrgTreeTests
