@@ -38,7 +38,7 @@ namespace DrariBex.Tests.Core
         [Fact]
         public void LoginOnXmppChannelDeliversAChatMessageAndAWrongPasswordFailsAuth()
         {
-            const string password = "XMPP_PASSWORD_PLACEHOLDER"; // 003 GardaviaXMPPClient.Login 的常量
+            const string password = "XMPP_PASSWORD_PLACEHOLDER"; // MeldeVel GardaviaXMPPClient.Login 的常量
             GardaViaUserManager.GardaViaMnger.gardaviaPassway = "tigase";
             GardaViaUserManager.GardaViaMnger.GardaViaLoginInfo = new GardaViaLoginData { userId = "im1", configs = new ConfigData { fleafXmppIP = "127.0.0.1", fleafXmppPort = "15222", fleafXmppServer = "im.test" } };
             XmppClientConnection me = GardaViaXMPPClient.Client.AgsXmpp;
