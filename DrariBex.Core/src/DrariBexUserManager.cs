@@ -16,13 +16,13 @@ namespace DrariBex.Core
             OrgChartMembers = new List<TreeListItemViewModel>();
             OrgChartMembers1 = new List<TreeListItemViewModel>();
             OrgChartTreeList = new List<TreeListItemViewModel>();
-            TeacherFriends = new List<TestTree>();
+            TeacherFriends = new List<OrgChartTree>();
         }
 
         /// <summary>
         /// 组织机构数据
         /// </summary>
-        public TestJson OrgChartInfo { get; set; }
+        public OrgChartJson OrgChartInfo { get; set; }
 
 
         #region 通讯录
@@ -44,7 +44,7 @@ namespace DrariBex.Core
         /// <summary>
         /// 老师的好友集合
         /// </summary>
-        public List<TestTree> TeacherFriends { get; set; }
+        public List<OrgChartTree> TeacherFriends { get; set; }
 
     
 
@@ -98,7 +98,7 @@ namespace DrariBex.Core
         }
 
 
-        public void GetTeacherFromTreeItem(TestTree treeitem, out TestTeacher teacher)
+        public void GetTeacherFromTreeItem(OrgChartTree treeitem, out OrgChartTeacher teacher)
         {
             teacher = null;
 

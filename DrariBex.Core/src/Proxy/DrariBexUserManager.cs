@@ -20,7 +20,7 @@ namespace DrariBex.Core.Proxy
         /// <summary>
         /// 登录获取的组织架构信息及用户信息
         /// </summary>
-        public Data.TestJson OrgChartInfo
+        public Data.OrgChartJson OrgChartInfo
         {
             get;
             set;
@@ -81,7 +81,7 @@ namespace DrariBex.Core.Proxy
         /// <summary>
         /// 学生老师关系
         /// </summary>
-        public List<Data.TestTree> TeacherFriends
+        public List<Data.OrgChartTree> TeacherFriends
         {
             get;
             set;
@@ -108,7 +108,7 @@ namespace DrariBex.Core.Proxy
             FriendMembers = new List<TreeListItemViewModel>();
             FriendMembers1 = new List<TreeListItemViewModel>();
             FriendTreeList = new List<TreeListItemViewModel>();
-            TeacherFriends = new List<Data.TestTree>();
+            TeacherFriends = new List<Data.OrgChartTree>();
         }
         /// <summary>
         /// 根据传入的Name查找ViewModel
@@ -403,13 +403,13 @@ namespace DrariBex.Core.Proxy
         /// </summary>
         /// <param name="treeitem"></param>
         /// <param name="teacher"></param>
-        public void GetTeacherFromTreeItem(Data.TestTree treeitem, out Data.TestTeacher teacher)
+        public void GetTeacherFromTreeItem(Data.OrgChartTree treeitem, out Data.OrgChartTeacher teacher)
         {
             teacher = null;
             if (Instence.OrgChartInfo.TeacherList != null)
             {
-                IEnumerable<Data.TestTeacher> result = Instence.OrgChartInfo.TeacherList.Where(
-                    delegate(Data.TestTeacher item)
+                IEnumerable<Data.OrgChartTeacher> result = Instence.OrgChartInfo.TeacherList.Where(
+                    delegate(Data.OrgChartTeacher item)
                     {
                         return item.UserName.ToLower() == treeitem.Username.ToLower();
                     });

@@ -120,7 +120,7 @@ namespace DrariBex.Core.Proxy
             }
         }
 
-        public bool GetFriendList(out TestJson Json, out HttpResult result)
+        public bool GetFriendList(out OrgChartJson Json, out HttpResult result)
         {
             Json = null;
             result = null;
@@ -134,7 +134,7 @@ namespace DrariBex.Core.Proxy
                 result = httpresult;
                 JavaScriptSerializer serilizer = new JavaScriptSerializer();
                 serilizer.MaxJsonLength = Int32.MaxValue;
-                Json = serilizer.Deserialize<TestJson>(httpresult.Html);
+                Json = serilizer.Deserialize<OrgChartJson>(httpresult.Html);
                 DrariBexUserManager.Instence.OrgChartInfo = Json;
                 if (Json != null && Json.Friend != null)
                 {

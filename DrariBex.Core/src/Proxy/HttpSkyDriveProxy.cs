@@ -34,7 +34,7 @@ namespace DrariBex.Core.Proxy
         /// <param name="Json">组织架构信息输出参数 </param>
         /// <param name="result">返回信息param>
         /// <returns>获取组织架构信息成功/true:获取组织架构信息成功，false:获取组织架构信息失败</returns>
-        public bool GetFriendList(out TestJson Json, out HttpResult result)
+        public bool GetFriendList(out OrgChartJson Json, out HttpResult result)
         {
             Json = null;
             result = null;
@@ -58,7 +58,7 @@ namespace DrariBex.Core.Proxy
 
                 System.Web.Script.Serialization.JavaScriptSerializer Json2 = new System.Web.Script.Serialization.JavaScriptSerializer();
                 Json2.MaxJsonLength = int.MaxValue;
-                Json = Json2.Deserialize<TestJson>(httpResult.Html);
+                Json = Json2.Deserialize<OrgChartJson>(httpResult.Html);
 
                 DrariBexUserManager.Instence.OrgChartInfo = Json;
 

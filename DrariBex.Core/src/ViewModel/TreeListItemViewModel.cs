@@ -16,7 +16,7 @@ namespace DrariBex.Core.ViewModel
         /// <summary>
         /// 由组织架构树节点生成（含下级）
         /// </summary>
-        public TreeListItemViewModel(TestTree treeItem)
+        public TreeListItemViewModel(OrgChartTree treeItem)
         {
             TreeItem = treeItem;
             Text = treeItem.Text;
@@ -24,14 +24,14 @@ namespace DrariBex.Core.ViewModel
             Pinyin = ChineseCharHelper.GetPinyin(Text);
             if (Type == "0" && DrariBexUserManager.Instence.OrgChartInfo != null)
             {
-                TestTeacher teacher;
+                OrgChartTeacher teacher;
                 DrariBexUserManager.Instence.GetTeacherFromTreeItem(treeItem, out teacher);
                 Teacher = teacher;
             }
             if (treeItem.Children != null)
             {
                 Children = new ObservableCollection<TreeListItemViewModel>();
-                foreach (TestTree child in treeItem.Children)
+                foreach (OrgChartTree child in treeItem.Children)
                 {
                     Children.Add(new TreeListItemViewModel(child));
                 }
@@ -41,24 +41,24 @@ namespace DrariBex.Core.ViewModel
         /// <summary>
         /// 由老师信息生成人员节点
         /// </summary>
-        public TreeListItemViewModel(TestTeacher teacher)
+        public TreeListItemViewModel(OrgChartTeacher teacher)
         {
             Teacher = teacher;
             Text = teacher.Name;
             Type = "0";
             Pinyin = ChineseCharHelper.GetPinyin(Text);
-            TreeItem = new TestTree { Id = teacher.UserId, Text = teacher.Name, Type = "0", Username = teacher.UserName };
+            TreeItem = new OrgChartTree { Id = teacher.UserId, Text = teacher.Name, Type = "0", Username = teacher.UserName };
         }
 
         /// <summary>
         /// 原始树节点
         /// </summary>
-        public TestTree TreeItem { get; private set; }
+        public OrgChartTree TreeItem { get; private set; }
 
         /// <summary>
         /// 老师信息（人员节点）
         /// </summary>
-        public TestTeacher Teacher { get; private set; }
+        public OrgChartTeacher Teacher { get; private set; }
 
         public string Text { get; set; }
 

@@ -66,7 +66,7 @@ namespace DrariBex.SkyDrive.View
             if (DrariBexUserManager.Instence.OrgChartInfo.Friend != null)
             {
                 ObservableCollection<TreeListItemViewModel> friendlist = new ObservableCollection<TreeListItemViewModel>();
-                foreach (TestTree src in DrariBexUserManager.Instence.OrgChartInfo.Friend)
+                foreach (OrgChartTree src in DrariBexUserManager.Instence.OrgChartInfo.Friend)
                 {
                     TreeListItemViewModel element = new TreeListItemViewModel(src);
 

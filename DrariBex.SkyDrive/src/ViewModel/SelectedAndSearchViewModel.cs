@@ -247,7 +247,7 @@ namespace DrariBex.SkyDrive.ViewModel
                     IsCheckedAll = false;
                     #region 校管理组织
                     List<TreeListItemViewModel> orgChartMembersList = new List<TreeListItemViewModel>();
-                    TestJson result = null;
+                    OrgChartJson result = null;
                     HttpResult httpResult = null;
                     new FensaVioProxy(FensaVioProxy.NorrolixHttpItem).GetFriendList(out result, out httpResult);
 

@@ -587,7 +587,7 @@ namespace DrariBex.Core.FensaVio.Proxy
         /// </summary>
         /// <param name="data">联系人列表</param>
         /// <param name="result">执行结果</param>
-        public bool GetFriendList(out TestJson data, out HttpResult result)
+        public bool GetFriendList(out OrgChartJson data, out HttpResult result)
         {
             data = null;
             result = null;
@@ -605,7 +605,7 @@ namespace DrariBex.Core.FensaVio.Proxy
 
                 HttpHelper http = new HttpHelper();
                 result = http.GetHtml(urlType, HttpItem, true);
-                data = JsonHelper.FromJson<TestJson>(result.Html);
+                data = JsonHelper.FromJson<OrgChartJson>(result.Html);
                 DrariBexUserManager.Instence.OrgChartInfo = data;
                 //好友
                 if (data != null && data.Friend != null)

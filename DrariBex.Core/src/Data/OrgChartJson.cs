@@ -5,15 +5,15 @@ using agsXMPP;
 
 namespace DrariBex.Core.Data
 {
-	public class TestChart
+	public class OrgChartItem
 	{
 	}
-	public class TestJson
+	public class OrgChartJson
 	{
-		public TestChart[] ChartList { get; set; }
-		public TestTeacher[] TeacherList { get; set; }
-		public TestTree[] TreeList { get; set; }
-        public TestTree[] Friend { get; set; }
+		public OrgChartItem[] ChartList { get; set; }
+		public OrgChartTeacher[] TeacherList { get; set; }
+		public OrgChartTree[] TreeList { get; set; }
+        public OrgChartTree[] Friend { get; set; }
 	}
 
     public  class FriendJson
@@ -21,7 +21,7 @@ namespace DrariBex.Core.Data
         public Department[] GroupDepartment { get; set; }
     }
 
-	public class TestTeacher
+	public class OrgChartTeacher
 	{
 		public string Jzgno { get; set; }
 		public string Name { get; set; }
@@ -56,9 +56,9 @@ namespace DrariBex.Core.Data
         public string bgdh { get; set; }
 	}
 
-	public class TestTree
+	public class OrgChartTree
 	{
-		public TestTree[] Children { get; set; }
+		public OrgChartTree[] Children { get; set; }
 		public string FatherId { get; set; }
 		public string Id { get; set; }
 		public string Leaf { get; set; }
