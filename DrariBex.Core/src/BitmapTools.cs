@@ -79,13 +79,13 @@ namespace DrariBex.Core
         //比较两幅图像字节数组:
         private static bool CompareBmpByte(byte[] BTS1, byte[] BTS2)
         {
-            bool Esames = true;
+            bool isSame = true;
             try
             {
                 //两个位图字节长度不等
                 if (BTS1.Length != BTS2.Length)
                 {
-                    Esames = false;
+                    isSame = false;
                 }
 
                 else //两个位图字节长度相等
@@ -96,7 +96,7 @@ namespace DrariBex.Core
                     {
                         if (BTS1[i] != BTS2[i])
                         {
-                            Esames = false;
+                            isSame = false;
                             break;
                         }
                         else
@@ -109,7 +109,7 @@ namespace DrariBex.Core
             catch
             {
             }
-            return Esames;
+            return isSame;
         }
     }
 
