@@ -9,10 +9,8 @@ using DrariBex.SkyDrive.Core;
 
 namespace DrariBex.SkyDrive.Behaviors
 {
-
-    public class ListBoxDragSelectBehavior1 : Behavior<UIElement>
+    public class ListBoxStackPanelDragSelectBehavior : Behavior<UIElement>
     {
-
         CustomAdorner myAdorner { get; set; }
         Point? myDragStartPoint { get; set; }
 
@@ -20,7 +18,7 @@ namespace DrariBex.SkyDrive.Behaviors
         {
             base.OnAttached();
 
-            Panel panel = AssociatedObject as Panel;
+            StackPanel panel = AssociatedObject as StackPanel;
 
             if (panel != null)
             {
@@ -29,7 +27,7 @@ namespace DrariBex.SkyDrive.Behaviors
         }
         private void panel_Loaded(object sender, RoutedEventArgs e1)
         {
-            Panel panel = sender as Panel;
+            StackPanel panel = sender as StackPanel;
 
             ItemsPresenter itemsPresenter = panel.TemplatedParent as ItemsPresenter;
             if (itemsPresenter != null)
@@ -66,31 +64,21 @@ namespace DrariBex.SkyDrive.Behaviors
                         {
                             Rect selectionArea = new Rect(myDragStartPoint.Value, e.GetPosition(panel) - myDragStartPoint.Value);
                             myAdorner.HighlightArea = selectionArea;
-                            List<ISelecteble> selectedItems = GetItemAt<ISelecteble>(panel, selectionArea);
+                            List<ItemModel> selectedItems = GetItemAt<ItemModel>(panel, selectionArea);
                             if (selectedItems.Count > 0)
                             {
-                                lstbox.SelectedItem = null;
-
-                                if (lstbox.SelectedItems != null)
-                                {
-                                    lstbox.SelectedItems.Clear();
-                                }
-
+                                lstbox.SelectedItems.Clear();
 
                                 foreach (var i in selectedItems)
                                 {
-                                    i.Selected();
+                                    lstbox.SelectedItems.Add(i);
                                 }
                             }
                             else
                             {
-
-                                lstbox.SelectedItem = null;
-                                if (lstbox.SelectedItems != null)
-                                {
-                                    lstbox.SelectedItems.Clear();
-                                }
+                                lstbox.SelectedItems.Clear();
                             }
+
                         }
                     };
 
@@ -99,17 +87,18 @@ namespace DrariBex.SkyDrive.Behaviors
                         if (e.ChangedButton == MouseButton.Left)
                         {
                             myDragStartPoint = null;
-                            myAdorner.HighlightArea = new Rect();
                             panel.ReleaseMouseCapture();
+                            myAdorner.HighlightArea = new Rect();
                         }
                     };
                 }
             }
         }
+
         protected override void OnDetaching()
         {
             base.OnDetaching();
-            Panel panel = AssociatedObject as Panel;
+            StackPanel panel = AssociatedObject as StackPanel;
 
             if (panel != null)
             {
@@ -117,7 +106,7 @@ namespace DrariBex.SkyDrive.Behaviors
             }
         }
 
-        public static List<T> GetItemAt<T>(Panel wrap, Rect areaOfInterest)
+        public static List<T> GetItemAt<T>(StackPanel wrap, Rect areaOfInterest)
         {
             List<T> rect = new List<T>();
             GeometryHitTestParameters hitTestParameters = new GeometryHitTestParameters(new RectangleGeometry(areaOfInterest));

@@ -9,8 +9,10 @@ using DrariBex.SkyDrive.Core;
 
 namespace DrariBex.SkyDrive.Behaviors
 {
-    public class ListBoxDragSelectBehavior2 : Behavior<UIElement>
+
+    public class ListBoxPanelDragSelectBehavior : Behavior<UIElement>
     {
+
         CustomAdorner myAdorner { get; set; }
         Point? myDragStartPoint { get; set; }
 
@@ -18,7 +20,7 @@ namespace DrariBex.SkyDrive.Behaviors
         {
             base.OnAttached();
 
-            StackPanel panel = AssociatedObject as StackPanel;
+            Panel panel = AssociatedObject as Panel;
 
             if (panel != null)
             {
@@ -27,7 +29,7 @@ namespace DrariBex.SkyDrive.Behaviors
         }
         private void panel_Loaded(object sender, RoutedEventArgs e1)
         {
-            StackPanel panel = sender as StackPanel;
+            Panel panel = sender as Panel;
 
             ItemsPresenter itemsPresenter = panel.TemplatedParent as ItemsPresenter;
             if (itemsPresenter != null)
@@ -64,21 +66,31 @@ namespace DrariBex.SkyDrive.Behaviors
                         {
                             Rect selectionArea = new Rect(myDragStartPoint.Value, e.GetPosition(panel) - myDragStartPoint.Value);
                             myAdorner.HighlightArea = selectionArea;
-                            List<ItemModel> selectedItems = GetItemAt<ItemModel>(panel, selectionArea);
+                            List<ISelecteble> selectedItems = GetItemAt<ISelecteble>(panel, selectionArea);
                             if (selectedItems.Count > 0)
                             {
-                                lstbox.SelectedItems.Clear();
+                                lstbox.SelectedItem = null;
+
+                                if (lstbox.SelectedItems != null)
+                                {
+                                    lstbox.SelectedItems.Clear();
+                                }
+
 
                                 foreach (var i in selectedItems)
                                 {
-                                    lstbox.SelectedItems.Add(i);
+                                    i.Selected();
                                 }
                             }
                             else
                             {
-                                lstbox.SelectedItems.Clear();
-                            }
 
+                                lstbox.SelectedItem = null;
+                                if (lstbox.SelectedItems != null)
+                                {
+                                    lstbox.SelectedItems.Clear();
+                                }
+                            }
                         }
                     };
 
@@ -87,18 +99,17 @@ namespace DrariBex.SkyDrive.Behaviors
                         if (e.ChangedButton == MouseButton.Left)
                         {
                             myDragStartPoint = null;
-                            panel.ReleaseMouseCapture();
                             myAdorner.HighlightArea = new Rect();
+                            panel.ReleaseMouseCapture();
                         }
                     };
                 }
             }
         }
-
         protected override void OnDetaching()
         {
             base.OnDetaching();
-            StackPanel panel = AssociatedObject as StackPanel;
+            Panel panel = AssociatedObject as Panel;
 
             if (panel != null)
             {
@@ -106,7 +117,7 @@ namespace DrariBex.SkyDrive.Behaviors
             }
         }
 
-        public static List<T> GetItemAt<T>(StackPanel wrap, Rect areaOfInterest)
+        public static List<T> GetItemAt<T>(Panel wrap, Rect areaOfInterest)
         {
             List<T> rect = new List<T>();
             GeometryHitTestParameters hitTestParameters = new GeometryHitTestParameters(new RectangleGeometry(areaOfInterest));
