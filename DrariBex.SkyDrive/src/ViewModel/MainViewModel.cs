@@ -392,7 +392,7 @@ namespace DrariBex.SkyDrive.ViewModel
             {
                 return;
             }
-            ForwardWindowEx2 win = new ForwardWindowEx2();
+            ShareForwardWindow win = new ShareForwardWindow();
             win.Owner = owner;
             win.InitData(items.Select(item => item.Id).ToArray(), items.Select(item => item.Name).ToArray());
             win.ShowDialog();

@@ -506,7 +506,7 @@ namespace DrariBex.SkyDrive.ViewModel
             FolderIds.Add(task.UploadFiles[0].FileOrFolderId);
             NameList.Add(task.UploadFiles[0].Name);
                     
-            ForwardWindowEx1 window = new ForwardWindowEx1();
+            InsideShareForwardWindow window = new InsideShareForwardWindow();
             window.Owner = this.Owner;
             window.InitData(null, NameList.ToArray());
             window.ShowDialog();

@@ -498,7 +498,7 @@ namespace DrariBex.SkyDrive.ViewModel
             //设置了上传后分享：先选择分享人员和留言，上传完成后分享给他们
             if (userids == null && SkyDriveSetting.skyDriveSettting.IsShowShareAfterUpload)
             {
-                var win = new ForwardWindowEx1();
+                var win = new InsideShareForwardWindow();
                 win.Owner = Application.Current.MainWindow;
                 win.InitData(null, filelst.Select(Path.GetFileName).ToArray());
                 win.ShowDialog();
@@ -610,7 +610,7 @@ namespace DrariBex.SkyDrive.ViewModel
             userlist.Add(task.UploadFiles[0].FileOrFolderId);
             filenamelst.Add(task.UploadFiles[0].Name);
 
-            var win = new ForwardWindowEx1();
+            var win = new InsideShareForwardWindow();
             win.Owner = Application.Current.MainWindow;
             win.InitData(null, filenamelst.ToArray());
             win.ShowDialog();

@@ -196,7 +196,7 @@ namespace DrariBex.SkyDrive.ViewModel
             fileIds.Add(task.UploadFiles[0].FileOrFolderId);
             filenames.Add(task.UploadFiles[0].Name);
 
-            ForwardWindowEx1 win = new ForwardWindowEx1();
+            InsideShareForwardWindow win = new InsideShareForwardWindow();
             win.Owner = owner;
             win.InitData(null, filenames.ToArray());
             win.ShowDialog();

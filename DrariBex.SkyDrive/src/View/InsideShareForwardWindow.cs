@@ -3,9 +3,9 @@ namespace DrariBex.SkyDrive.View
     /// <summary>
     /// 上传后分享：只有校内分享（选择人员）的分享窗口
     /// </summary>
-    public class ForwardWindowEx1 : ForwardWindowEx2
+    public class InsideShareForwardWindow : ShareForwardWindow
     {
-        public ForwardWindowEx1()
+        public InsideShareForwardWindow()
         {
             SetMode(true);
         }

@@ -11,27 +11,27 @@ using DrariBex.SkyDrive.ViewModel;
 namespace DrariBex.SkyDrive.View
 {
     /// <summary>
-    /// ForwardWindowEx2.xaml 的交互逻辑
+    /// ShareForwardWindow.xaml 的交互逻辑
     /// </summary>
-    public partial class ForwardWindowEx2 : Window
+    public partial class ShareForwardWindow : Window
     {
         string[] fileIds;
         string[] filenames;
 
         public string ShareMemo { get; private set; }
 
-        public ForwardWindowEx2()
+        public ShareForwardWindow()
         {
             InitializeComponent();
             titleBar.SetOwner(this, false);
             ShareMemo = null;
 
-            this.Loaded += ForwardWindowEx1_Loaded;
+            this.Loaded += ShareForwardWindow_Loaded;
 
             rbtnSchool.IsChecked = true;
         }
 
-        void ForwardWindowEx1_Loaded(object sender, RoutedEventArgs e)
+        void ShareForwardWindow_Loaded(object sender, RoutedEventArgs e)
         {
             SelectedAndSearchViewModel vm = this.usercontrollist.DataContext as SelectedAndSearchViewModel;
             if (vm != null) vm.AsyncInitData();
