@@ -19,7 +19,7 @@ namespace DrariBex.SkyDrive.View
     /// <summary>
     /// ShareWindow.xaml 的交互逻辑
     /// </summary>
-    public partial class ShareWindow1 : Window
+    public partial class ShareWindow : Window
     {
         private String[] filenames;
 
@@ -29,7 +29,7 @@ namespace DrariBex.SkyDrive.View
             private set;
         }
 
-        public ShareWindow1()
+        public ShareWindow()
         {
             InitializeComponent();
             this.titleBar.SetOwner(this, false);
