@@ -124,22 +124,11 @@ namespace DrariBex.Tests.Core
             {
                 Assert.True(new FensaVioProxy().GetMyDocumentFiles("document", 1, 20, "scrq", "desc", out files));
                 Assert.StartsWith("/cloudlexueserver/", server.RawUrl);
-            }
-            Assert.Equal("a.doc", files.files[0].fileName);
-            Assert.Equal(1, files.totalCount);
-        }
-
-        [Fact]
-        public void GetMyDocumentFiles_SendsPageSizeAndSortDirection()
-        {
-            GardaViaUserManager.GardaViaMnger.NorrolixLoginInfo = new NorrolixLoginData();
-            RecvFileListInfo files;
-            using (CoreServer server = new CoreServer(200, "{\"files\":[],\"totalCount\":0,\"totalpages\":0}"))
-            {
-                Assert.True(new FensaVioProxy().GetMyDocumentFiles("document", 1, 20, "scrq", "desc", out files));
                 Assert.Contains("limit=20", server.Body);
                 Assert.Contains("sequence=desc", server.Body);
             }
+            Assert.Equal("a.doc", files.files[0].fileName);
+            Assert.Equal(1, files.totalCount);
         }
     }
 }
