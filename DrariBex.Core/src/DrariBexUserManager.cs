@@ -65,6 +65,19 @@ namespace DrariBex.Core
         }
 
         /// <summary>
+        /// 用户对应的教师ID，找不到该用户则为null
+        /// </summary>
+        public string GetTeacherId(string strUserBare)
+        {
+            if (string.IsNullOrWhiteSpace(strUserBare))
+            {
+                return null;
+            }
+            TreeListItemViewModel item = GetUser(strUserBare);
+            return item != null ? item.Teacher.UserId : null;
+        }
+
+        /// <summary>
         /// 获取所有好友  通过递归
         /// </summary>
         /// <param name="treelist"></param>

@@ -63,15 +63,7 @@ namespace DrariBex.SkyDrive.ViewModel
                     HttpResult result = null;
                     iRecvTotalPage ++;
 
-                    String strOtherUserTeacherId = null;
-                    if (!string.IsNullOrWhiteSpace(strOtherUserId))
-                    {
-                        TreeListItemViewModel item = DrariBexUserManager.Instence.GetUser(strOtherUserId);
-                        if (item != null)
-                        {
-                            strOtherUserTeacherId = item.Teacher.UserId;
-                        }
-                    }
+                    String strOtherUserTeacherId = DrariBexUserManager.Instence.GetTeacherId(strOtherUserId);
                     new FensaVioProxy(FensaVioProxy.NorrolixHttpItem).GetMyReceivedFiles(iRecvTotalPage, ilimit, SortConverter.GetSortBy(sortby), SortConverter.GetSortFor(sortforward), strFilterType, strOtherUserTeacherId, out rfi, out result);
 
                     if (rfi != null)
@@ -123,15 +115,7 @@ namespace DrariBex.SkyDrive.ViewModel
                 XMessageManager.MessageMnger.SendMsg_SetSkyDriveBusy(true);
                 RecvFileListInfo rfi = null;
                 HttpResult result = null;
-                String strOtherUserTeacherId = null;
-                if (!string.IsNullOrWhiteSpace(strOtherUserId))
-                {
-                    TreeListItemViewModel item = DrariBexUserManager.Instence.GetUser(strOtherUserId);
-                    if (item != null)
-                    {
-                        strOtherUserTeacherId = item.Teacher.UserId;
-                    }
-                }
+                String strOtherUserTeacherId = DrariBexUserManager.Instence.GetTeacherId(strOtherUserId);
 
                 new FensaVioProxy(FensaVioProxy.NorrolixHttpItem).GetMyReceivedFiles(iRecvTotalPage, ilimit, SortConverter.GetSortBy(sortby), SortConverter.GetSortFor(sortforward), strFilterType, strOtherUserTeacherId, out rfi, out result);
 

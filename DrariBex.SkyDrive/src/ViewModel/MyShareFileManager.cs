@@ -59,15 +59,7 @@ namespace DrariBex.SkyDrive.ViewModel
                     iRecvTotalPage++;
 
 
-                    String strOtherUserTeacherId = null;
-                    if (!string.IsNullOrWhiteSpace(strOtherUserId))
-                    {
-                        TreeListItemViewModel item = DrariBexUserManager.Instence.GetUser(strOtherUserId);
-                        if (item != null)
-                        {
-                            strOtherUserTeacherId = item.Teacher.UserId;
-                        }
-                    }
+                    String strOtherUserTeacherId = DrariBexUserManager.Instence.GetTeacherId(strOtherUserId);
                     new FensaVioProxy(FensaVioProxy.NorrolixHttpItem).GetMySharedFiles(iRecvTotalPage, ilimit, SortConverter.GetSortBy(sortby), SortConverter.GetSortFor(sortforward), strOtherUserTeacherId, out rfi, out result);
                     
                     if (rfi != null)
@@ -116,15 +108,7 @@ namespace DrariBex.SkyDrive.ViewModel
                 XMessageManager.MessageMnger.SendMsg_SetSkyDriveBusy(true);
                 RecvFileListInfo rfi = null;
                 HttpResult result = null;
-                String strOtherUserTeacherId = null;
-                if (!string.IsNullOrWhiteSpace(strOtherUserId))
-                {
-                    TreeListItemViewModel item = DrariBexUserManager.Instence.GetUser(strOtherUserId);
-                    if (item != null)
-                    {
-                        strOtherUserTeacherId = item.Teacher.UserId;
-                    }
-                }
+                String strOtherUserTeacherId = DrariBexUserManager.Instence.GetTeacherId(strOtherUserId);
 
                 new FensaVioProxy(FensaVioProxy.NorrolixHttpItem).GetMySharedFiles(iRecvTotalPage, ilimit, SortConverter.GetSortBy(sortby), SortConverter.GetSortFor(sortforward), strOtherUserTeacherId, out rfi, out result);
 
