@@ -860,27 +860,12 @@ namespace DrariBex.ResLibUploadControl.ResLib
 
         private String ReadUTF(NetworkStream stream)
         {
-            byte[] head = ReadFully(stream, 2);
+            BinaryReader reader = new BinaryReader(stream);
+            byte[] head = reader.ReadBytes(2);
             byte[] len = new byte[] { head[1], head[0] };
             ushort length = BitConverter.ToUInt16(new List<byte>(len).ToArray(), 0);
-            byte[] buffer = ReadFully(stream, length);
+            byte[] buffer = reader.ReadBytes(length);
             return Encoding.UTF8.GetString(buffer, 0, length);
-        }
-
-        private byte[] ReadFully(NetworkStream stream, int count)
-        {
-            byte[] buf = new byte[count];
-            int read = 0;
-            while (read < count)
-            {
-                int n = stream.Read(buf, read, count - read);
-                if (n <= 0)
-                {
-                    throw new EndOfStreamException();
-                }
-                read += n;
-            }
-            return buf;
         }
     }
 }
