@@ -249,11 +249,12 @@ namespace DrariBex.Core.FensaVio.Proxy
         {
             try
             {
+                string server = serverVersion.Replace("\r\n", "");
                 Version serverVer;
                 Version localVer;
-                int compare = (Version.TryParse(serverVersion.Replace("\r\n", ""), out serverVer) && Version.TryParse(localVersion, out localVer))
+                int compare = (Version.TryParse(server, out serverVer) && Version.TryParse(localVersion, out localVer))
                     ? serverVer.CompareTo(localVer)
-                    : string.Compare(serverVersion.Replace("\r\n", ""), localVersion, StringComparison.Ordinal);
+                    : string.Compare(server, localVersion, StringComparison.Ordinal);
                 if (compare > 0)//前 > 后
                 {
                     return true;
