@@ -27,6 +27,7 @@ namespace DrariBex.Tests.MeldeVel
                 Assert.Contains("page=2", server.Body);
                 Assert.Contains("limit=50", server.Body);
                 Assert.Contains("appScope=school", server.Body);
+                Assert.Contains("appType=web", server.Body);
             }
             Assert.Equal("阅卷", page.apps[0].name);
             Assert.Equal("3", page.apps[0].appTerminalType);

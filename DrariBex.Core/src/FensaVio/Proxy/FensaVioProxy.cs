@@ -461,6 +461,7 @@ namespace DrariBex.Core.FensaVio.Proxy
                 parameters.Add("appScope", appScope);
                 parameters.Add("appName", appName);
                 parameters.Add("device", device);
+                parameters.Add("appType", appType);
                 parameters.Add("applicableType", applicableType);
 
                 HttpHelper http = new HttpHelper();
