@@ -123,10 +123,10 @@ namespace DrariBex.SkyDrive.ViewModel
                 new FensaVioProxy(FensaVioProxy.NorrolixHttpItem).GetMyDocumentFiles(strDocId, iRecvTotalPage, this.ilimit,
                     SortConverter.GetSortBy(sortby), SortConverter.GetSortFor(sortforward), out files);
 
-                iTotalPage = files.totalpages;
-                iTotalFilesCount = files.totalCount;
+                iTotalPage = files != null ? files.totalpages : 0;
+                iTotalFilesCount = files != null ? files.totalCount : 0;
                 List<ItemModel> infos = new List<ItemModel>();
-                if (files.folders != null)
+                if (files != null && files.folders != null)
                 {
                     foreach (FloderInfoRecord folder in files.folders)
                     {
@@ -144,7 +144,7 @@ namespace DrariBex.SkyDrive.ViewModel
 
                 if (this.RefreshList != null)
                 {
-                    this.RefreshList(files.totalCount, infos);
+                    this.RefreshList(iTotalFilesCount, infos);
                 }
 
                 XMessageManager.MessageMnger.SendMsg_SetSkyDriveBusy(false);
