@@ -138,6 +138,10 @@ namespace DrariBex.Core
                 }
                 offset += blockSize;
             }
+            if (fileStream.Length == 0)
+            {
+                md5Provider.TransformFinalBlock(buffer, 0, 0);
+            }
             fileStream.Close();
             byte[] hash = md5Provider.Hash;
             md5Provider.Clear();
