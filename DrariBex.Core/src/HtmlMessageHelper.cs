@@ -49,8 +49,8 @@ namespace DrariBex.Core
             {
                 string src = htmlmsg.Substring(startIndex, endIndex - startIndex + 4);
                 string imgUrl = src.Substring(src.IndexOf(">") + 1, src.LastIndexOf("<") - src.IndexOf(">") - 1);
-                Uri uri = new Uri(imgUrl);
-                if (uri.Host != SettingsFactory.CurrentSettings.HttpServerIP)
+                Uri uri;
+                if (Uri.TryCreate(imgUrl, UriKind.Absolute, out uri) && uri.Host != SettingsFactory.CurrentSettings.HttpServerIP)
                 {
                     imgUrl = uri.AbsoluteUri.Replace(uri.Host, SettingsFactory.CurrentSettings.HttpServerIP);
                 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using DrariBex.Common;
 using DrariBex.Contacts.ChatMessageHandle;
+using DrariBex.Core;
 using DrariBex.Core.GardaVia;
 using WebChartLibrary.Template;
 using Xunit;
@@ -37,6 +38,12 @@ namespace DrariBex.Tests.Contacts
             Assert.Equal("it'" + mark + "s</span>&nbsp;" + mark + "s</span>nowing", FaceTextToUrlHelper.Convert("it's&nbsp;snowing", "m3", null, null, "s"));
             Assert.Equal(mark + "good&nbsp;morning</span>", FaceTextToUrlHelper.Convert("good&nbsp;morning", "m4", null, null, "good morning"));
             Assert.Equal(mark + "it's</span>&nbsp;ok", FaceTextToUrlHelper.Convert("it's&nbsp;ok", "m5", null, null, "it's"));
+        }
+
+        [Fact]
+        public void HtmlMessage_AnchorWithPlainText_IsConvertedWithoutError()
+        {
+            Assert.Equal("<img src=\"说明\"></img><br />", HtmlMessageHelper.ConvertHtmlMessage("<A href=\"#\">说明</A>"));
         }
 
         [Fact]
