@@ -114,6 +114,20 @@ namespace DrariBex.Tests.SkyDrive
         }
 
         [Fact]
+        public void MD5File_OfAnEmptyFile_GivesTheEmptyDigest()
+        {
+            string path = Path.GetTempFileName();
+            try
+            {
+                Assert.Equal("D41D8CD98F00B204E9800998ECF8427E", FileMD5Checksum.MD5File(path));
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
         public void XmlLocalCache_KeepsRecordsAndDeletesFolderWithItsFiles()
         {
             string user = "t" + Guid.NewGuid().ToString("N");
@@ -284,6 +298,36 @@ namespace DrariBex.Tests.SkyDrive
             {
                 release.Set();
                 http.Dispose();
+                manager.iTotalPage = 0;
+                manager.iRecvTotalPage = 0;
+            }
+        }
+
+        /// <summary>
+        /// 打开文件夹时服务器不可用：列表仍刷新为空，不保留上一个文件夹的文件与页数
+        /// </summary>
+        [Fact]
+        public void OpenFolder_ServerUnavailable_ShowsAnEmptyList()
+        {
+            GardaViaUserManager.GardaViaMnger.NorrolixLoginInfo = new NorrolixLoginData() { userId = "u1" };
+            MyDocumentManager manager = MyDocumentManager.Mnger;
+            List<ItemModel> shown = null;
+            Action<int, IEnumerable<ItemModel>> refresh = (count, items) => shown = items.ToList();
+            manager.RefreshList += refresh;
+            try
+            {
+                manager.iTotalPage = 3;
+                using (new CoreServer(500, ""))
+                {
+                    manager.RefreshMyDocumentFiles("document", SortBy.Time, SortForward.Down);
+                }
+                Assert.NotNull(shown);
+                Assert.Empty(shown);
+                Assert.Equal(0, manager.iTotalPage);
+            }
+            finally
+            {
+                manager.RefreshList -= refresh;
                 manager.iTotalPage = 0;
                 manager.iRecvTotalPage = 0;
             }
