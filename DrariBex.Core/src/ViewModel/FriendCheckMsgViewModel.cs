@@ -304,11 +304,11 @@ namespace DrariBex.Core.ViewModel
             {
                 if (value == Visibility.Collapsed)
                 {
-                    operateButtonVisibility = Visibility.Collapsed;
+                    operateButtonVisibility = Visibility.Visible;
                 }
                 else
                 {
-                    operateButtonVisibility = Visibility.Visible;
+                    operateButtonVisibility = Visibility.Collapsed;
                 }
                 textVisibility = value;
                 RaisePropertyChanged("TextVisibility");
@@ -326,11 +326,11 @@ namespace DrariBex.Core.ViewModel
             {
                 if (value == Visibility.Collapsed)
                 {
-                    textVisibility = Visibility.Collapsed;
+                    textVisibility = Visibility.Visible;
                 }
                 else
                 {
-                    textVisibility = Visibility.Visible;
+                    textVisibility = Visibility.Collapsed;
                 }
                 operateButtonVisibility = value;
                 RaisePropertyChanged("OperateButtonVisibility");
