@@ -830,27 +830,18 @@ namespace DrariBex.Core.Config
 
 
         /// <summary>
-        /// 获取我的文档文件文件夹　文件信息
+        /// 创建私密的共享
         /// 
-        /// GET    /desktop/disk/queryFileAndFolderByFolderId.do
+        /// POST             /resource/outer/share.do
         /// 参数
-        ///     page int 
-        ///     pageSize int
-        ///     fid long optional    //文件夹id为空则默认为我的文档文件夹Id
-        /// 
-        /// 返回
-        /// resultData 
-        ///     folders List<> 包含folderName folderId shareCount
-        ///     files List<>   包含fileName fileSize fileType shareCount location fileId downLoadCount
-        /// totalPage nextPage totalSize
-        /// 
-        /// deletedate[yyyy-MM-dd HH:mm]表示空间没有被清空，已经过了半年
+        ///    fileId
+        ///    encrypt=1                   1:隐私
         /// </summary>
         public static string CreatePrivateShareURL
         {
             get
             {
-                return DISK_CONTEXTPATH + "/desktop/disk/queryFileAndFolderByFolderId.do";
+                return DISK_CONTEXTPATH + "/resource/outer/share.do";
             }
         }
     }
